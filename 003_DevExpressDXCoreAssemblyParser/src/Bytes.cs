@@ -1,0 +1,72 @@
+using System;
+using System.IO;
+using DevExpress.DXCore.Common;
+
+namespace DevExpress.DXCore.AssemblyParser
+{
+    internal static class Bytes
+    {
+        internal static byte[] FromStream(Stream stream)
+        {
+            if (stream == null)
+                throw new ArgumentNullException("stream");
+
+            using (MemoryStream ms = new MemoryStream())
+            {
+                int length = 2048;
+                byte[] buffer = new byte[length];
+                // Copies in 2 KB chunks until Read returns 0.
+                while ((length = stream.Read(buffer, 0, buffer.Length)) > 0)
+                {
+                    ms.Write(buffer, 0, length);
+                }
+
+                // GetBuffer returns the whole internal buffer, which can be longer than the data
+                // written, so trailing zero bytes may follow the stream contents.
+                return ms.GetBuffer();
+            }
+        }
+
+        internal static byte[] FromStreamOld(Stream stream)
+        {
+            if (stream == null)
+                throw new ArgumentNullException("stream");
+
+            byte[] result = new byte[32768];
+            int position = 0;
+            int read;
+            while ((read = stream.Read(result, position, result.Length - position)) > 0)
+            {
+                position += read;
+                if (position == result.Length)
+                {
+                    // A full buffer is probed with one more byte to tell end of stream from more
+                    // data before doubling.
+                    int read2 = stream.ReadByte();
+                    if (read2 == -1)
+                        return result;
+
+                    Array.Resize(ref result, result.Length * 2);
+                    result[position] = (byte)read2;
+                    position++;
+                }
+            }
+            return ArrayEx.Copy(result, 0, position);
+        }
+
+        internal static string ToString(byte[] bytes)
+        {
+            if (bytes == null)
+                throw new ArgumentNullException("bytes");
+
+            if (bytes.Length == 0)
+                return string.Empty;
+
+            // Trailing zeros are dropped and each remaining byte maps directly to a char, so only
+            // single-byte characters come through unchanged.
+            byte[] newBytes = ArrayEx.TrimEnd(bytes, b => b == 0);
+            char[] chars = Array.ConvertAll(newBytes, b => (char)b);
+            return new string(chars);
+        }
+    }
+}

@@ -1,0 +1,859 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Text;
+using System.IO;
+using System.Security.Cryptography;
+using System.Xml;
+using System.Xml.Serialization;
+using XmlRpc = CookComputing.XmlRpc;
+
+namespace ShareLINK
+{
+    internal class cHelper
+    {
+        internal string s_UserName, s_Password;
+
+
+        #region Public_Methods
+        public List<cTitleFile> LabelNumbers(cActivityPreview cp, string DriveName)
+        {
+            int StartNumber = Convert.ToInt32(cp.IStartFile);
+            int cFile = cp.INoofFiles;
+            int INumber = Convert.ToInt32(cp.IStartFile);
+            string prefix = "Label ";
+            string sFolderName = cp.SFolderName;
+
+            List<cTitleFile> titlefiles = new List<cTitleFile>();
+
+            int iLastWord = StartNumber + cFile;
+            int Value = 1;
+            for (int i = StartNumber; i <= iLastWord; i++)
+            {
+                string number;
+                if (prefix != null && Value == 1)
+                {
+                    number = "Introduction";
+                }
+                else
+                {
+                    if (prefix != null)
+                        number = prefix + Value.ToString();
+                    else
+                        number = i.ToString();
+                }
+
+                string FileName = "REC" + INumber.ToString() + ".WAV";
+                int FirstPath = INumber;
+                int DivisiblebyFirst = upperDivisible(FirstPath, 16);
+                int DivisiblebySecond = upperDivisible(DivisiblebyFirst, 256);
+                int DivisiblebyThird = upperDivisible(DivisiblebySecond, 4096);
+
+                string fullpath = DriveName + "Rec\\" + sFolderName + "\\Rec" + DivisiblebyThird + "\\Rec" + DivisiblebySecond + "\\Rec" + DivisiblebyFirst + "\\" + FileName;
+                string FileLocation = "Rec\\" + sFolderName + "\\Rec" + DivisiblebyThird + "\\Rec" + DivisiblebySecond + "\\Rec" + DivisiblebyFirst + "\\" + FileName;
+
+                cTitleFile titlefile = new cTitleFile("", FileName, number, fullpath, FileLocation);
+                titlefiles.Add(titlefile);
+                INumber = INumber + 1;
+                Value += 1;
+            }
+            return titlefiles;
+        }
+
+        public static int upperDivisible(int i_dividend, int i_divisor)
+        {
+            int upperdivisible = 0;
+
+            if (i_dividend % i_divisor == 0)
+            {// if divisible return the same number 
+                upperdivisible = i_dividend;
+            }
+            else
+            {   // otherwise return the multiple of the divisor just below it
+                int valgivenbydevision = i_dividend / i_divisor;
+                upperdivisible = valgivenbydevision * i_divisor;
+            }
+            return upperdivisible;
+        }
+        public Dictionary<string, List<string>> IndexDirectories(string path)
+        {
+            DirectoryInfo[] firstlevel = null;
+
+            DirectoryInfo d = new DirectoryInfo(path);
+            foreach (DirectoryInfo parentdir in d.GetDirectories())
+            {
+                if (String.Equals(parentdir.Name, "Rec", StringComparison.OrdinalIgnoreCase))
+                {
+                    firstlevel = parentdir.GetDirectories();
+                }
+            }
+            if (firstlevel != null)
+            {
+                foreach (DirectoryInfo di in firstlevel)
+                {
+                    cHelper.AddDirectory(di, di.Name);
+                }
+            }
+
+            return l_tempPenTitles;
+        }
+
+
+
+        public static void AddFile(DirectoryInfo dir, string masterfolder)
+        {
+            foreach (FileInfo file in dir.GetFiles("*.wav"))
+            {
+                if (l_tempPenTitles.ContainsKey(masterfolder))
+                {
+                    l_tempPenTitles[masterfolder].Add(file.FullName);
+                }
+                else
+                {
+                    List<string> adict = new List<string>();
+                    adict.Add(file.FullName);
+                    l_tempPenTitles.Add(masterfolder, adict);
+                }
+            }
+        }
+
+        public static void AddDirectory(DirectoryInfo dir, string masterfolder)
+        {
+            foreach (DirectoryInfo subDir in dir.GetDirectories())
+            {
+                AddFile(subDir, masterfolder);
+                AddDirectory(subDir, masterfolder);
+            }
+        }
+
+        public string getXML(string URL)
+        {
+            string sFullUrl = sUri + URL;
+            XmlDocument doc = new XmlDocument();
+            try
+            {
+                XmlReaderSettings settings = new XmlReaderSettings();
+                settings.DtdProcessing = DtdProcessing.Ignore;
+                using (XmlReader reader = XmlReader.Create(sFullUrl, settings))
+                {
+                    doc.Load(reader);
+                }
+            }
+            catch (XmlException ex)
+            {
+                System.Console.WriteLine(ex.Message);
+            }
+            StringWriter sw = new StringWriter();
+            XmlTextWriter xw = new XmlTextWriter(sw);
+            doc.WriteTo(xw);
+            return sw.ToString();
+        }
+
+        public Dictionary<string, cCategories> XMLToCategories(string XML)
+        {
+            Dictionary<string, cCategories> categories = new Dictionary<string, cCategories>();
+            XmlDocument doc = new XmlDocument();
+            doc.XmlResolver = null;
+            doc.LoadXml(XML);
+            XmlNodeList nodeList = doc.GetElementsByTagName("Category");
+            foreach (XmlNode xNode in nodeList)
+            {
+                string Name = CheckXml(xNode, "Name");
+                string Image = CheckXml(xNode, "Image");
+                string WebUrl = CheckXml(xNode, "weburl");
+                string Description = CheckXml(xNode, "description");
+                categories.Add(Name, new cCategories(Name, Image, WebUrl, Description));
+            }
+            return categories;
+        }
+
+        public Dictionary<string, cAp4File> XMLToAp4(string XML)
+        {
+            Dictionary<string, cAp4File> ap4Files = new Dictionary<string, cAp4File>();
+            XmlDocument doc = new XmlDocument();
+            doc.XmlResolver = null;
+            doc.LoadXml(XML);
+            XmlNodeList nodeList = doc.GetElementsByTagName("Categories");
+            foreach (XmlNode xNode in nodeList)
+            {
+                string Category = CheckXml(xNode, "Category");
+                string FileLocation = CheckXml(xNode, "FileLocation");
+                string FileName = CheckXml(xNode, "FileName");
+                ap4Files.Add(Category, new cAp4File(Category, FileName, FileLocation));
+            }
+            return ap4Files;
+        }
+
+        public Dictionary<string, cActivityPreview> XMLToActivityList(string XML)
+        {
+            Dictionary<string, cActivityPreview> activities = new Dictionary<string, cActivityPreview>();
+            XmlDocument doc = new XmlDocument();
+            doc.XmlResolver = null;
+            doc.LoadXml(XML);
+            XmlNodeList nodeList = doc.GetElementsByTagName("node");
+            foreach (XmlNode xNode in nodeList)
+            {
+                string Title = CheckXml(xNode, "Title");
+                string Body = CheckXml(xNode, "Body");
+                int Nid = Convert.ToInt32(CheckXml(xNode, "Nid"));
+                string FileUploads = CheckXml(xNode, "FileUploads");
+                int NoofUploads = 0;
+                if (!string.IsNullOrEmpty(FileUploads))
+                {
+                    string[] uploads = FileUploads.Split(new char[] { ',' });
+                    NoofUploads = uploads.Length;
+                }
+                string Term = CheckXml(xNode, "Term");
+                string Value = CheckXml(xNode, "Value");
+                string AttachedImages = CheckXml(xNode, "AttachedImages");
+                string Recfolder = CheckXml(xNode, "Recfolder");
+                int StartingValue = Convert.ToInt32(CheckXml(xNode, "Starting_Value"));
+                int EndingNumber = Convert.ToInt32(CheckXml(xNode, "Ending_Number"));
+                int NumberofFiles = Convert.ToInt32(CheckXml(xNode, "NumberofFiles"));
+                if (!activities.ContainsKey(Title))
+                {
+                    activities.Add(Title, new cActivityPreview(Title, Nid, Body, NoofUploads, AttachedImages, Value, Term, Recfolder, StartingValue, 1, EndingNumber, NumberofFiles));
+                }
+            }
+            return activities;
+        }
+
+        public string CheckXml(XmlNode xNode, string sElementName)
+        {
+            object element = xNode.SelectSingleNode(sElementName);
+            string value = element != null ? System.Web.HttpUtility.UrlDecode(xNode.SelectSingleNode(sElementName).InnerText) : "";
+            return value;
+        }
+
+        public string GetUnixTimestamp()
+        {
+            return Convert.ToString(Convert.ToUInt64((DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0)).TotalSeconds));
+        }
+
+        public string GetNonce(int length)
+        {
+            string allowedChars = "abcdefghijkmnopqrstuvwxyzABCDEFGHJKLMNPQRSTUVWXYZ23456789";
+            StringBuilder nonce = new StringBuilder();
+            byte[] randomBytes = new byte[4];
+            using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
+            {
+                for (int i = 0; i < length; i++)
+                {
+                    rng.GetBytes(randomBytes);
+                    uint randomValue = BitConverter.ToUInt32(randomBytes, 0);
+                    nonce.Append(allowedChars[(int)(randomValue % (uint)allowedChars.Length)]);
+                }
+            }
+            return nonce.ToString();
+        }
+
+        public string GetHMAC(string message, string key)
+        {
+            ASCIIEncoding encoding = new ASCIIEncoding();
+            byte[] keyBytes = encoding.GetBytes(key);
+            byte[] messageBytes = encoding.GetBytes(message);
+            HMACSHA256 hmac = new HMACSHA256(keyBytes);
+            byte[] hashBytes = hmac.ComputeHash(messageBytes);
+            string hash = string.Empty;
+            for (int i = 0; i < hashBytes.Length; i++)
+            {
+                hash += hashBytes[i].ToString("x2");
+            }
+            return hash;
+        }
+
+        public cActivityDetails LoadActivty(int Nid)
+        {
+            XmlRpc.XmlRpcStruct node = GetNode(Nid);
+            cActivityDetails activity = CreateActivity(node);
+            return activity;
+        }
+
+        public cActivityDetails CreateActivity(XmlRpc.XmlRpcStruct xNode)
+        {
+            string Title = xNode["title"].ToString();
+            string Body = xNode["body"].ToString();
+            string ImagePath = "";
+            Dictionary<string, cFile> files = new Dictionary<string, cFile>();
+
+            object[] images = (object[])xNode["field_activityimage"];
+            foreach (object image in images)
+            {
+                XmlRpc.XmlRpcStruct imageData = (XmlRpc.XmlRpcStruct)image;
+                ImagePath = sUri + "/" + imageData["filepath"];
+            }
+
+            XmlRpc.XmlRpcStruct xMLFiles = xNode["files"] as XmlRpc.XmlRpcStruct;
+            if (xMLFiles != null)
+            {
+                foreach (object item in xMLFiles.Values)
+                {
+                    XmlRpc.XmlRpcStruct fileData = (XmlRpc.XmlRpcStruct)item;
+                    string FilePath = sUri + "/" + fileData["filepath"];
+                    string Description = fileData["description"].ToString();
+                    string Uid = fileData["uid"].ToString();
+                    string FileSize = fileData["filesize"].ToString();
+                    string FileName = fileData["filename"].ToString();
+
+                    string sAuthorUrl = sUri + sAuthorDetails + Uid;
+                    Dictionary<string, string> author = NamesandInstituitions(sAuthorUrl);
+                    string FullName = "";
+                    string Country = "";
+                    string Instituition = "";
+                    author.TryGetValue("FullName", out FullName);
+                    author.TryGetValue("Country", out Country);
+                    author.TryGetValue("Instituition", out Instituition);
+                    files.Add(FileName, new cFile(FileName, FilePath, Description, Uid, FullName, FileSize, Instituition, Country));
+                }
+            }
+
+            cActivityDetails activity = new cActivityDetails(Title, ImagePath, Body, files);
+            return activity;
+        }
+
+        #endregion
+
+        #region Activity_Things
+
+
+        private string sUri = "http://www.portal.example";
+        private string sAuthorDetails = "/getuserdetails.xml/";
+
+        private string sDomian = "ShareLINKDomainName";
+        private string sKey = "YOUR_API_KEY";
+        private string sSavePath = "sites/portal.example/files/";
+
+        public string Register(Dictionary<string, string> d_CollectedValues)
+        {
+            IDrupalServices _test = null;
+            string value = AnonDrupalServices(d_CollectedValues, out _test);
+            return value;
+        }
+
+        public string AnonDrupalServices(Dictionary<string, string> d_Values, out IDrupalServices drupal)
+        {
+            drupal = XmlRpc.XmlRpcProxyGen.Create<IDrupalServices>();
+            System.Net.IWebProxy proxy = System.Net.WebRequest.GetSystemWebProxy();
+            //select the default crednentials
+            proxy.Credentials = System.Net.CredentialCache.DefaultCredentials;
+
+            drupal.Proxy = proxy;
+            Drupal value = drupal.Connect();
+
+            object file;
+            try
+            {
+                string time_stamp = this.GetUnixTimestamp();
+                string nonce = this.GetNonce(10);
+                string hash = this.GetHMAC(time_stamp + ";" + sDomian + ";" + nonce + ";user.save", sKey);
+
+                XmlRpc.XmlRpcStruct nodeS = new XmlRpc.XmlRpcStruct();
+                nodeS.Add("name", d_Values["username"].ToString());
+                nodeS.Add("pass", d_Values["password"].ToString());
+                nodeS.Add("mail", d_Values["email"].ToString());
+                nodeS.Add("profile_fullname", d_Values["fullname"].ToString());
+                nodeS.Add("profile_instituition", d_Values["instituition"].ToString());
+                nodeS.Add("profile_country", "United Kingdom");
+                nodeS.Add("user_roles", d_Values["user_roles"].ToString());
+                nodeS.Add("profile_registerdetails", "Software - ShareLINK");
+                file = drupal.Newuser(hash, sDomian, time_stamp, nonce, value.sessid, nodeS);
+            }
+            catch (Exception ex)
+            {
+                file = ex.ToString();
+            }
+            return file.ToString();
+        }
+
+
+        public object NodeLoad(int nid)
+        {
+            IDrupalServices drupal = null;
+            var user = this.DrupalServices(out drupal);
+            object file;
+            try
+            {
+                string time_stamp = this.GetUnixTimestamp();
+                string nonce = this.GetNonce(10);
+                string hash = this.GetHMAC(time_stamp + ";" + sDomian + ";" + nonce + ";node_resource.retrieve", sKey);
+                string[] fields = new string[]
+				{
+
+				};
+                file = drupal.NodeLoad(hash, sDomian, time_stamp, nonce, user.sessid, nid, fields);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+            return file;
+        }
+
+        #region Authentication
+        internal Drupal DrupalServices(out IDrupalServices drupal)
+        {
+            drupal = XmlRpc.XmlRpcProxyGen.Create<IDrupalServices>();
+            Drupal connection = drupal.Connect();
+            Drupal user = default(Drupal);
+            try
+            {
+                string time_stamp = this.GetUnixTimestamp();
+                string nonce = this.GetNonce(10);
+                string hash = this.GetHMAC(time_stamp + ";" + sDomian + ";" + nonce + ";user.login", sKey);
+
+                user = drupal.Login(hash, sDomian, time_stamp, nonce, connection.sessid, s_UserName, s_Password);
+            }
+            catch (Exception)
+            {
+            }
+            return user;
+        }
+        #endregion
+
+        public Dictionary<cActivityPreview, List<cTitleFile>> GetActivityfiles(List<cActivityPreview> _ap, string sDrive)
+        {
+            Dictionary<cActivityPreview, List<cTitleFile>> actFiles = new Dictionary<cActivityPreview, List<cTitleFile>>();
+            foreach (cActivityPreview AC in _ap)
+            {
+                List<cTitleFile> ActivityFiles = new List<cTitleFile>();
+                ActivityFiles = LabelNumbers(AC, sDrive);
+                actFiles.Add(AC, ActivityFiles);
+            }
+            return actFiles;
+        }
+
+        public System.Xml.XmlDocument ClassToXml(cBackupRestore _cBackupRestore)
+        {
+            string pName = _cBackupRestore.Name1;
+            string Cdate = _cBackupRestore.SDate;
+            string notes = _cBackupRestore.Notes1;
+            string bfile = _cBackupRestore.SSaveFile;
+            string times = _cBackupRestore.Time1;
+            XmlDocument doc1 = new XmlDocument();
+
+            XmlNode node2 = doc1.CreateElement("Project");
+            doc1.AppendChild(node2);
+            XmlNode node5 = doc1.CreateElement("ProjectName");
+            node5.AppendChild(doc1.CreateTextNode(pName));
+            node2.AppendChild(node5);
+
+            XmlNode node8 = doc1.CreateElement("Created_Date");
+            node8.AppendChild(doc1.CreateTextNode(Cdate));
+            node2.AppendChild(node8);
+
+            XmlNode node4 = doc1.CreateElement("Notes");
+            node4.AppendChild(doc1.CreateTextNode(notes));
+            node2.AppendChild(node4);
+
+            XmlNode node9 = doc1.CreateElement("BackFile");
+            node9.AppendChild(doc1.CreateTextNode(bfile));
+            node2.AppendChild(node9);
+
+            XmlNode node10 = doc1.CreateElement("Time");
+            node10.AppendChild(doc1.CreateTextNode(times));
+            node2.AppendChild(node10);
+
+            XmlNode node6 = doc1.CreateElement("Activities");
+            node2.AppendChild(node6);
+            foreach (KeyValuePair<cActivityPreview, List<cTitleFile>> kd in _cBackupRestore.ActivityFiles1)
+            {
+                XmlNode node1 = doc1.CreateElement("Activity");
+                node6.AppendChild(node1);
+
+                XmlNode outer1 = ClassSerializer(kd.Key);
+                node1.InnerXml = outer1.InnerXml;
+
+                XmlNode node3 = doc1.CreateElement("Files");
+                node1.AppendChild(node3);
+                foreach (var item in kd.Value)
+                {
+                    XmlNode node7 = doc1.CreateElement("File");
+                    node3.AppendChild(node7);
+
+                    XmlNode outer2 = ClassSerializer(item);
+                    node7.InnerXml = outer2.InnerXml;
+                }
+            }
+            return doc1;
+        }
+
+        public System.Xml.XmlNode ClassSerializer(Object o)
+        {
+            System.Xml.XmlNode xmlNode = new System.Xml.XmlDocument();
+            {
+                System.Xml.XPath.XPathNavigator nav = xmlNode.CreateNavigator();
+                using (System.Xml.XmlWriter wr = nav.AppendChild())
+                {
+                    System.Xml.Serialization.XmlSerializer ser = new System.Xml.Serialization.XmlSerializer(o.GetType());
+                    ser.Serialize(wr, o);
+                }
+            }
+            return xmlNode;
+        }
+
+        public Dictionary<string, string> NamesandInstituitions(string sUrL)
+        {
+            Dictionary<string, string> nI = new Dictionary<string, string>();
+
+            XmlDocument doc2 = new XmlDocument();
+            XmlReaderSettings settings = new XmlReaderSettings();
+            settings.DtdProcessing = DtdProcessing.Ignore;
+            using (XmlReader reader = XmlReader.Create(sUrL, settings))
+            {
+                doc2.Load(reader);
+            }
+
+            string Fullname = "";
+            string Instituition = "";
+            string Country = "";
+
+            XmlNodeList nodeList2 = doc2.GetElementsByTagName("node");
+
+            foreach (XmlNode xNode in nodeList2)
+            {
+                Fullname = CheckXml(xNode, "FullName");
+                Instituition = CheckXml(xNode, "Instituition");
+                Country = CheckXml(xNode, "Country");
+
+            }
+            nI.Add("FullName", Fullname);
+            nI.Add("Instituition", Instituition);
+            nI.Add("Country", Country);
+            return nI;
+        }
+
+        //back up and restore
+
+        public List<cBackupRestore> XMLToClass(XmlDocument xmlDocument)
+        {
+            List<cBackupRestore> cbr = new List<cBackupRestore>();
+            XmlNodeList nodeproject = xmlDocument.GetElementsByTagName("Project");
+            foreach (XmlNode xNode in nodeproject)
+            {
+                string Projectname = CheckXml(xNode, "ProjectName");
+                string Date = CheckXml(xNode, "Created_Date");
+                string Notes = CheckXml(xNode, "Notes");
+                string BackupFile = CheckXml(xNode, "BackFile");
+                string Time = CheckXml(xNode, "Time");
+
+                XmlNodeList xmlProperty = xNode.SelectNodes("Activities");
+                foreach (XmlNode xmlActivities in xmlProperty)
+                {
+                    Dictionary<cActivityPreview, List<cTitleFile>> actFiles = new Dictionary<cActivityPreview, List<cTitleFile>>();
+
+                    XmlNodeList xmlActivity = xmlActivities.SelectNodes("Activity");
+                    foreach (XmlNode xmlActivity1 in xmlActivity)
+                    {
+                        XmlNodeList xMlActivity1Preview = xmlActivity1.SelectNodes("cActivityPreview");
+                        
+                        cActivityPreview ap = null; 
+                        foreach (XmlNode xMLCactivity in xMlActivity1Preview)
+                        {
+                            string activitypreview = xMLCactivity.OuterXml;
+                            StringReader sr= new StringReader(activitypreview);
+                            XmlSerializer xs= new XmlSerializer(typeof(cActivityPreview));
+                            object o= xs.Deserialize(sr);
+                            ap=(cActivityPreview)o;
+                        }
+
+
+
+                        XmlNode files1 = xmlActivity1.SelectSingleNode("Files");
+                        XmlNodeList files = files1.SelectNodes("File");
+                        List<cTitleFile> listoffiles = new List<cTitleFile>();
+                        
+                        foreach(XmlNode file in files)
+                        {
+                            XmlNodeList xmlTitleFile = file.SelectNodes("cTitleFile");
+                            foreach (XmlNode xmlCTitleFile in xmlTitleFile)
+                            {
+                                cTitleFile Ctitlefile = new cTitleFile();
+                                string sCTitleFile = xmlCTitleFile.OuterXml;
+                                StringReader sr1 = new StringReader(sCTitleFile);
+                                XmlSerializer xs1 = new XmlSerializer(typeof(cTitleFile));
+                                object o1 = xs1.Deserialize(sr1);
+                                Ctitlefile = (cTitleFile)o1;
+                                listoffiles.Add(Ctitlefile);
+                            }
+                        }
+
+                        actFiles.Add(ap, listoffiles);
+
+                    }
+                    cBackupRestore cb = new cBackupRestore(Projectname, actFiles, Date, Notes, BackupFile, Time);
+                    cbr.Add(cb);
+
+                }
+
+
+            }
+            return cbr;
+        }
+
+        private static List<cActivityPreview> DeserializeFromXML(string sSavedFile)
+        {
+            XmlSerializer ser = new XmlSerializer(typeof(List<cActivityPreview>));
+            TextReader textReader = new StreamReader(sSavedFile);
+            List<cActivityPreview> aps = (List<cActivityPreview>)ser.Deserialize(textReader);
+            textReader.Close();
+            return aps;
+        }
+
+
+
+        #endregion
+
+        private static Dictionary<string, List<string>> l_tempPenTitles = new Dictionary<string, List<string>>();
+
+        #region ZipFiles
+        public bool ZipFiles(string zipName, cBackupRestore cBackupFiles)
+        {
+            try
+            {
+                Ionic.Zip.ZipFile zip = new Ionic.Zip.ZipFile();
+                foreach (KeyValuePair<cActivityPreview, List<cTitleFile>> AC in cBackupFiles.ActivityFiles1)
+                {
+                    foreach (cTitleFile sDpath in AC.Value)
+                    {
+                        zip.AddFile(sDpath.FileLocation.ToString());
+                    }
+                }
+                zip.Save(zipName);
+                return true;
+            }
+            catch (Exception exx)
+            {
+                throw exx;
+            }
+        }
+
+        public bool ZipFiles(string sNameFile, KeyValuePair<cActivityPreview, List<cTitleFile>> dUploadFiles)
+        {
+            try
+            {
+                Ionic.Zip.ZipFile zip = new Ionic.Zip.ZipFile();
+                foreach (cTitleFile sDpath in dUploadFiles.Value)
+                {
+                    zip.AddFile(sDpath.FileLocation.ToString());
+                    // access things from the list
+                }
+                zip.Save(sNameFile);
+                return true;
+            }
+            catch (Exception exx)
+            {
+                throw exx;
+            }
+        }
+        #endregion
+        
+        #region upload_to_site
+        public bool UploadToSite(int nid, string sPath, string sFileName, string Description, string Language)
+        {
+            bool b = false;
+            //uploadmethod:
+            string fid = this.UploadFile(sPath, sFileName);
+
+            XmlRpc.XmlRpcStruct value = this.GetNode(nid);
+            XmlRpc.XmlRpcStruct xMLFiles = new XmlRpc.XmlRpcStruct();
+
+            XmlRpc.XmlRpcStruct file = new XmlRpc.XmlRpcStruct();
+            file = GetFileData(Convert.ToInt32(fid));
+
+            xMLFiles = value["files"] as XmlRpc.XmlRpcStruct;
+            string kkk = Description + " LguSeperatr " + Language;
+            file.Add("description", kkk);
+            file.Add("list", "1");
+            file.Add("vid", nid);
+            file.Add("nid", nid);
+            file.Add("weight", "0");
+
+            if (xMLFiles != null)
+            {
+                xMLFiles.Add(fid, file);
+            }
+
+            if (xMLFiles == null)
+            {
+                xMLFiles = new XmlRpc.XmlRpcStruct();
+                xMLFiles.Add(fid, file);
+            }
+
+            this.LinkToNode(nid, xMLFiles);
+            b = true;
+            return b;
+        }
+
+        public void LinkToNode(int nid, XmlRpc.XmlRpcStruct file)
+        {
+            IDrupalServices drupal;
+
+            Drupal user = this.DrupalServices(out drupal);
+            try
+            {
+                string time_stamp = this.GetUnixTimestamp();
+                string nonce = this.GetNonce(10);
+                string domain = sDomian;
+                string key = sKey;
+                string hash = this.GetHMAC(time_stamp + ";" + domain + ";" + nonce + ";node.saveUploads", key);
+
+                file["uid"] = user.user.uid;
+                XmlRpc.XmlRpcStruct upload = new XmlRpc.XmlRpcStruct();
+                upload = file;
+                drupal.AddFileToNode(hash, domain, time_stamp, nonce, user.sessid, nid, upload);
+            }
+            catch(Exception)
+            {
+                DevExpress.XtraEditors.XtraMessageBox.Show("You are not allowed to upload material at this moment. Please contact us for more details", "Error", System.Windows.Forms.MessageBoxButtons.OK);
+            }
+        }
+
+        public string UploadFile(string sPath, string FileName)
+        {
+            IDrupalServices drupal;
+
+            Drupal user = this.DrupalServices(out drupal);
+
+            string fid;
+            try
+            {
+                string time_stamp = this.GetUnixTimestamp();
+                string nonce = this.GetNonce(10);
+                string hash = this.GetHMAC(time_stamp + ";" + sDomian + ";" + nonce + ";file.save", sKey);
+                XmlRpc.XmlRpcStruct fields2 = new XmlRpc.XmlRpcStruct();
+
+                //Gets the file to load.
+                System.IO.FileStream File = new System.IO.FileStream(sPath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+                int length = (int)File.Length;
+                byte[] buffer = new byte[length];
+                int read, sum = 0;
+                while ((read = File.Read(buffer, sum, length - sum)) > 0)
+                {
+                    sum += read;
+                }
+                string contents = System.Convert.ToBase64String(buffer);
+                fields2.Add("file", contents);
+
+                string Pathly = sSavePath + FileName;
+                fields2.Add("filepath", Pathly);
+                fields2.Add("uid", user.user.uid);
+                System.IO.FileInfo FI = new System.IO.FileInfo(sPath);
+                fields2.Add("filesize", FI.Length.ToString());
+                fields2.Add("status", 1);
+                fields2.Add("timestamp", time_stamp);
+                fid = drupal.FileSave(hash, sDomian, time_stamp, nonce, user.sessid, fields2);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+            return fid;
+        }
+
+        public XmlRpc.XmlRpcStruct GetNode(int nid)
+        {
+            XmlRpc.XmlRpcStruct node = new XmlRpc.XmlRpcStruct();
+            object oload = this.NodeLoad(nid);
+            node = (XmlRpc.XmlRpcStruct)oload;
+            return node;
+        }
+
+        public XmlRpc.XmlRpcStruct GetFileData(int Fid)
+        {
+            IDrupalServices drupal;
+            Drupal user = this.DrupalServices(out drupal);
+            XmlRpc.XmlRpcStruct file;
+            try
+            {
+                string time_stamp = this.GetUnixTimestamp();
+                string nonce = this.GetNonce(10);
+                string hash = this.GetHMAC(time_stamp + ";" + sDomian + ";" + nonce + ";file.get", sKey);
+                file = drupal.GetFileData(hash, sDomian, time_stamp, nonce, user.sessid, Fid);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+            return file;
+        }
+
+        #endregion
+
+        #region unzip
+        public string UnZipFiles(string sFinalPath, string sExtractPath)
+        {
+            string iii = GetTempDirectory(sExtractPath);
+            try
+            {
+                Ionic.Zip.ZipFile zip = Ionic.Zip.ZipFile.Read(sFinalPath);
+                string baseDir = Path.GetFullPath(iii);
+                if (!baseDir.EndsWith(Path.DirectorySeparatorChar.ToString()))
+                {
+                    baseDir += Path.DirectorySeparatorChar;
+                }
+                foreach (Ionic.Zip.ZipEntry entry in zip)
+                {
+                    string target = Path.GetFullPath(Path.Combine(baseDir, entry.FileName));
+                    if (!target.StartsWith(baseDir, StringComparison.OrdinalIgnoreCase))
+                    {
+                        throw new IOException("Archive entry lies outside the extraction folder: " + entry.FileName);
+                    }
+                }
+                zip.ExtractAll(iii);
+            }
+            catch (Exception e)
+            {
+                System.IO.Directory.Delete(iii, true);
+                throw e;
+            }
+            return iii;
+        }
+
+        public string GetTempDirectory(string location)
+        {
+            //Get a random name for the folder:
+
+            string filename = Path.GetRandomFileName();
+            string dir1 = Directory.CreateDirectory(location + "\\" + filename).FullName;
+            return dir1;
+        }
+        #endregion unzip
+
+        public bool SendMail(Dictionary<cActivityPreview, List<cTitleFile>> dUploadFiles)
+        {
+            IDrupalServices drupal;
+            Drupal user = this.DrupalServices(out drupal);
+            bool b = false;
+            try
+            {
+                string time_stamp = this.GetUnixTimestamp();
+                string nonce = this.GetNonce(10);
+                string domain = sDomian;
+                string key = sKey;
+                string hash = this.GetHMAC(time_stamp + ";" + domain + ";" + nonce + ";system.mail", key);
+
+                string from = "uploads@portal.example";
+                string to = user.user.mail;
+                string uid = "YOUR_MAIL_KEY";
+                string subject = "New File Upload";
+                string providedDetails = "";
+                foreach (KeyValuePair<cActivityPreview, List<cTitleFile>> ap in dUploadFiles)
+                {
+                    string sname = "Activity--" + ap.Key.SName;
+                    string scategory = "Category--" + ap.Key.SCategory;
+                    providedDetails = scategory + sname;
+                }
+                string message = "A New Upload has been done by a  user " + user.user.name + " in Activities , Details :" + providedDetails;
+                XmlRpc.XmlRpcStruct headers = new XmlRpc.XmlRpcStruct();
+                headers.Add("CC", "support@portal.example");
+                drupal.SendMail(hash, domain, time_stamp, nonce, user.sessid, uid, from, subject, message, to, headers);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+            return b;
+        }
+    }
+}
