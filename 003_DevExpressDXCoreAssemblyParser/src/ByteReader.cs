@@ -89,14 +89,12 @@ namespace DevExpress.DXCore.AssemblyParser
                 throw new InvalidOperationException("Can't read past end of stream.");
 
             int bytesRead = 0;
-            // The loop runs up to and including m_End, so the byte at m_End is read even though it
-            // lies past the readable range; when it is the array length this indexing throws.
+            // Reaching m_End stops the read like a byte the predicate rejects; the byte at m_End
+            // lies past the window and is not looked at.
             for (int i = this.m_Position; i <= m_End; i++)
             {
-                if (!predicate(m_Data[i]))
+                if (i == m_End || !predicate(m_Data[i]))
                 {
-                    // bytesRead is set only where the predicate first fails; if it never fails, it
-                    // stays zero and nothing is consumed.
                     bytesRead = i - this.m_Position;
                     break;
                 }
