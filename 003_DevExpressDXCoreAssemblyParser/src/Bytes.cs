@@ -21,9 +21,7 @@ namespace DevExpress.DXCore.AssemblyParser
                     ms.Write(buffer, 0, length);
                 }
 
-                // GetBuffer returns the whole internal buffer, which can be longer than the data
-                // written, so trailing zero bytes may follow the stream contents.
-                return ms.GetBuffer();
+                return ms.ToArray();
             }
         }
 
@@ -62,11 +60,9 @@ namespace DevExpress.DXCore.AssemblyParser
             if (bytes.Length == 0)
                 return string.Empty;
 
-            // Trailing zeros are dropped and each remaining byte maps directly to a char, so only
-            // single-byte characters come through unchanged.
+            // Trailing zeros are dropped and the rest is decoded as UTF-8, the encoding of #Strings.
             byte[] newBytes = ArrayEx.TrimEnd(bytes, b => b == 0);
-            char[] chars = Array.ConvertAll(newBytes, b => (char)b);
-            return new string(chars);
+            return System.Text.Encoding.UTF8.GetString(newBytes);
         }
     }
 }
