@@ -11,7 +11,7 @@ namespace DevExpress.DXCore.AssemblyParser
         private Int16 m_MajorRuntimeVersion;
         private Int16 m_MinorRuntimeVersion;
         private DataDirectory m_MetaData;
-        private UInt64 m_Flags;
+        private UInt32 m_Flags;
         private UInt32 m_EntryPoint;
         private DataDirectory m_Resources;
         private DataDirectory m_StrongNameSignature;
@@ -37,9 +37,7 @@ namespace DevExpress.DXCore.AssemblyParser
             this.m_MajorRuntimeVersion = this.ReadInt16();
             this.m_MinorRuntimeVersion = this.ReadInt16();
             this.m_MetaData = new DataDirectory(peImage);
-            // Read as 8 bytes, which takes in both the Flags and EntryPoint words; the next read
-            // then starts at the Resources directory.
-            this.m_Flags = this.ReadUInt64();
+            this.m_Flags = this.ReadUInt32();
             this.m_EntryPoint = this.ReadUInt32();
             this.m_Resources = new DataDirectory(peImage);
             this.m_StrongNameSignature = new DataDirectory(peImage);
