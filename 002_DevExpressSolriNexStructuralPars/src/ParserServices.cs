@@ -1,0 +1,27 @@
+using System;
+
+namespace DevExpress.SolriNex.StructuralParser
+{
+	/// <summary>
+	/// Holds the services the parser calls; each service registers itself here when it starts.
+	/// </summary>
+	public static partial class ParserServices
+	{
+		private static IStringService _StringService;
+
+		public static void RegisterStringService(IStringService service)
+		{
+			_StringService = service;
+		}
+
+		public static void UnregisterStringService()
+		{
+			_StringService = null;
+		}
+
+		public static IStringService StringService
+		{
+			get { return _StringService; }
+		}
+	}
+}
