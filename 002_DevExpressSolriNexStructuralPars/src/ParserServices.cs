@@ -21,7 +21,13 @@ namespace DevExpress.SolriNex.StructuralParser
 
 		public static IStringService StringService
 		{
-			get { return _StringService; }
+			get
+			{
+				// SolriNex starts the string service on first use, and starting registers it here.
+				if (_StringService == null && global::DevExpress.SolriNex.Core.SolriNex.StrUtil == null)
+					return null;
+				return _StringService;
+			}
 		}
 	}
 }
