@@ -578,7 +578,8 @@ namespace DevExpress.SolriNex.Core
 		/// <group>String</group>
 		public bool IsNumber(string text)
 		{
-			bool result = SolriNex.RegEx.IsMatch(text, "^(%HexNumber%)|(%FloatOrIntNumber%)$");
+			// Both branches sit inside the anchored group, so the whole text must be the number.
+			bool result = SolriNex.RegEx.IsMatch(text, "^((%HexNumber%)|(%FloatOrIntNumber%))$");
 			return result;
 		}
 
@@ -1034,10 +1035,11 @@ namespace DevExpress.SolriNex.Core
 		/// <group>String</group>
 		public string RemoveLastLineTerminator(string s)
 		{
-			int Index = GetLastLineTerminatorIndex(s);
-			// A terminator at index 0 is not removed, so a string that consists only of a
-			// terminator is returned unchanged.
-			if (Index > 0)
+			TagText Last = GetLastLineTerminator(s);
+			int Index = Last.StartIndex;
+			// Only a terminator that ends the string is removed. A terminator at index 0 is not
+			// removed, so a string that consists only of a terminator is returned unchanged.
+			if (Index > 0 && Last.EndIndex == s.Length - 1)
 			{
 				return s.Substring(0, Index);
 			}
@@ -1839,9 +1841,9 @@ namespace DevExpress.SolriNex.Core
 			if (foundIndex < 0)
 				return text.Length - 1;
 
-			// Despite the summary, this end index includes the terminator characters. For
-			// "ab\r\ncd", line 1 ends at index 3.
-			return foundIndex + termString.Length - 1;
+			// The end index is the line's last character before the terminator, as in the
+			// terminator-list overload. For "ab\r\ncd", line 1 ends at index 1.
+			return foundIndex - 1;
 		}
 
 		/// <summary>
@@ -1860,9 +1862,8 @@ namespace DevExpress.SolriNex.Core
 			ArrayList Terminators = GetLineTerminators(text, Index);
 			if (Terminators.Count == 0)
 				return text.Length - 1;
-			// This end index also includes the terminator: EndIndex is the last character of the
-			// terminator itself, so a CRLF adds two to the line length.
-			return ((TagText)Terminators[0]).EndIndex;
+			// The line ends one character before its terminator, so the terminator is excluded.
+			return ((TagText)Terminators[0]).StartIndex - 1;
 		}
 
 		/// <summary>
@@ -2175,15 +2176,15 @@ namespace DevExpress.SolriNex.Core
 
 			while (true)
 			{
-				// Each pass removes the first start tag, then searches for the end tag in the
-				// already shortened text. After both removals, StartIndex and EndIndex bracket the
-				// bare content in the cleaned text.
+				// Each pass removes the first start tag, then searches for the end tag after it in
+				// the already shortened text. After both removals, StartIndex and EndIndex bracket
+				// the bare content in the cleaned text.
 				StartIndex = Result.ToString().IndexOf(startTag);
 				if (StartIndex < 0)
 					break;
 				Result.Remove(StartIndex, StartTagLen);
 
-				EndIndex = Result.ToString().IndexOf(endTag);
+				EndIndex = Result.ToString().IndexOf(endTag, StartIndex);
 				// An unmatched start tag stops the scan, but the start tag has already been
 				// removed from the result.
 				if (EndIndex < 0)
@@ -2718,7 +2719,9 @@ namespace DevExpress.SolriNex.Core
 			if (value == null || value == string.Empty)
 				return string.Empty;
 
-			string Result = value;
+			// The code prefix itself is encoded first, so text that looks like a code stays text;
+			// DecodeName turns it back last.
+			string Result = value.Replace(STR_CodeBase, EncodeChar(STR_CodeBase[0]));
 			for (int Index = 0; Index < CH_SpecialChars.Length; Index++)
 			{
 				char Current = CH_SpecialChars[Index];
@@ -2741,6 +2744,7 @@ namespace DevExpress.SolriNex.Core
 				char Current = CH_SpecialChars[Index];
 				Result = Result.Replace(EncodeChar(Current), Current.ToString());
 			}
+			Result = Result.Replace(EncodeChar(STR_CodeBase[0]), STR_CodeBase);
 
 			return Result;
 		}
@@ -3005,9 +3009,9 @@ namespace DevExpress.SolriNex.Core
 						endSpacesIndex = charIndex;
 					}
 				}
-				// A trailing space run in a full chunk becomes one tab. In a short final chunk
-				// (end of line), the trailing spaces also collapse to a tab.
-				if (endSpacesIndex >= 0)
+				// A trailing space run in a full chunk becomes one tab. A short final chunk (end of
+				// line) reaches no tab stop, so its trailing spaces stay.
+				if (endSpacesIndex >= 0 && sourceChars.Length == tabSize)
 				{
 					// Does the space run end on a tabstop?
 					if (endSpacesIndex > 0)
@@ -3527,15 +3531,12 @@ namespace DevExpress.SolriNex.Core
 				edits[i] = new SourceRangeContainer(ranges[i], newTexts[i]);
 
 			// Edits are applied from the last range start to the first. Replacing later text first
-			// keeps earlier indexes valid, and it also lets the single terminator list, computed
-			// once from the original text, stay usable for the remaining edits.
+			// keeps earlier positions valid.
 			Array.Sort(edits, new ReverseSourceRangeContainerSorter());
-			// This terminator list describes the unedited text. It is reused for every edit, which
-			// works only because edits run back to front.
-			ArrayList terminators = SolriNex.StrUtil.GetLineTerminators(text);
 
+			// Each edit takes the line terminators of the text as the previous edits left it.
 			for (int i = 0; i < edits.Length; i++)
-				text = SetText(text, terminators, edits[i].Range, edits[i].Text);
+				text = SetText(text, SolriNex.StrUtil.GetLineTerminators(text), edits[i].Range, edits[i].Text);
 
 			return text;
 		}
