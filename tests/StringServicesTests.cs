@@ -82,11 +82,14 @@ public class StringServicesTests
 		Assert.Equal("a\r\ncd", S.RemoveText(text, new SourcePoint(1, 2), new SourcePoint(1, 3)));
 		Assert.Equal("aXb\r\ncd", S.PasteText(text, new SourcePoint(1, 2), "X"));
 		Assert.Equal(new SourcePoint(2, 3), S.GetLineEndPoint(text, 2));
+		Assert.True(S.IsStartLineTerminatorNeeded(text, new SourcePoint(1, 2)));
+		Assert.True(S.IsEndLineTerminatorNeeded(new TextDocument(text), new SourcePoint(1, 2)));
+		Assert.False(S.IsEndLineTerminatorNeeded(new TextDocument(text), new SourcePoint(1, 3)));
 
 		SourceRange[] newRanges;
-		string result = ParserServices.StringService.SetText("one two\r\nthree", new[] { R(1, 5, 1, 8), R(2, 1, 2, 6) }, "X", out newRanges);
-		Assert.Equal("one X\r\nX", result);
-		Assert.Equal(new[] { R(1, 5, 1, 6), R(2, 1, 2, 2) }, newRanges);
+		string result = ParserServices.StringService.SetText("ab\r\ncd\r\nef", new[] { R(3, 1, 3, 2), R(1, 2, 2, 2) }, "X", out newRanges);
+		Assert.Equal("aXd\r\nXf", result);
+		Assert.Equal(new[] { R(2, 1, 2, 2), R(1, 2, 1, 3) }, newRanges);
 		SourceRangeCollection ranges = new SourceRangeCollection();
 		ranges.Add(R(1, 1, 1, 4));
 		Assert.Equal("1 two\r\nthree", S.SetText("one two\r\nthree", ranges, "1"));
