@@ -79,6 +79,7 @@ namespace ShareLINK
         public Dictionary<string, List<string>> IndexDirectories(string path)
         {
             DirectoryInfo[] firstlevel = null;
+            l_tempPenTitles = new Dictionary<string, List<string>>();
 
             DirectoryInfo d = new DirectoryInfo(path);
             foreach (DirectoryInfo parentdir in d.GetDirectories())
@@ -425,11 +426,11 @@ namespace ShareLINK
 
         public System.Xml.XmlDocument ClassToXml(cBackupRestore _cBackupRestore)
         {
-            string pName = _cBackupRestore.Name1;
-            string Cdate = _cBackupRestore.SDate;
-            string notes = _cBackupRestore.Notes1;
-            string bfile = _cBackupRestore.SSaveFile;
-            string times = _cBackupRestore.Time1;
+            string pName = System.Web.HttpUtility.UrlEncode(_cBackupRestore.Name1);
+            string Cdate = System.Web.HttpUtility.UrlEncode(_cBackupRestore.SDate);
+            string notes = System.Web.HttpUtility.UrlEncode(_cBackupRestore.Notes1);
+            string bfile = System.Web.HttpUtility.UrlEncode(_cBackupRestore.SSaveFile);
+            string times = System.Web.HttpUtility.UrlEncode(_cBackupRestore.Time1);
             XmlDocument doc1 = new XmlDocument();
 
             XmlNode node2 = doc1.CreateElement("Project");
