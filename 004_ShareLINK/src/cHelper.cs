@@ -318,7 +318,7 @@ namespace ShareLINK
         #region Activity_Things
 
 
-        private string sUri = "http://www.portal.example";
+        private string sUri = System.Configuration.ConfigurationManager.AppSettings["PortalUri"];
         private string sAuthorDetails = "/getuserdetails.xml/";
 
         private string sDomian = "ShareLINKDomainName";

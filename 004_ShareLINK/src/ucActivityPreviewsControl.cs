@@ -12,7 +12,6 @@ using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraGrid.Views.Base;
 using ShareLINK.Properties;
 
-using CookComputing.XmlRpcV2;
 using System.Web;
 
 using System.IO.Compression;

@@ -12,7 +12,6 @@ using DevExpress.XtraGrid.Views.Grid;
 using System.IO;
 using DevExpress.XtraEditors.Repository;
 using AxWMPLib;
-using CookComputing.XmlRpcV2;
 
 namespace ShareLINK
 {

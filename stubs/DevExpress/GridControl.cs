@@ -22,6 +22,7 @@ namespace DevExpress.XtraGrid
             Table.AllowUserToDeleteRows = false;
             Table.MultiSelect = false;
             Table.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
+            Table.BackgroundColor = System.Drawing.SystemColors.Window;
             Table.CellDoubleClick += (s, e) => { if (e.RowIndex >= 0 && m_MainView != null) m_MainView.RaiseDoubleClick(e); };
             Controls.Add(Table);
         }
