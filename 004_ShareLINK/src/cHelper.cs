@@ -334,6 +334,7 @@ namespace ShareLINK
         public string AnonDrupalServices(Dictionary<string, string> d_Values, out IDrupalServices drupal)
         {
             drupal = XmlRpc.XmlRpcProxyGen.Create<IDrupalServices>();
+            drupal.Url = sUri + "/services/xmlrpc";
             System.Net.IWebProxy proxy = System.Net.WebRequest.GetSystemWebProxy();
             //select the default crednentials
             proxy.Credentials = System.Net.CredentialCache.DefaultCredentials;
@@ -394,6 +395,7 @@ namespace ShareLINK
         internal Drupal DrupalServices(out IDrupalServices drupal)
         {
             drupal = XmlRpc.XmlRpcProxyGen.Create<IDrupalServices>();
+            drupal.Url = sUri + "/services/xmlrpc";
             Drupal connection = drupal.Connect();
             Drupal user = default(Drupal);
             try
