@@ -1,0 +1,6 @@
+namespace DevExpress.SolriNex.StructuralParser {
+	public abstract class BaseVariable : Member, IBaseVariable {
+		protected BaseVariable(string type, string name) : base(type, name) {
+		}
+	}
+}

@@ -1,0 +1,8 @@
+namespace DevExpress.SolriNex.StructuralParser {
+	/// <summary>
+	/// An argument marked ref or out.
+	/// </summary>
+	public interface IArgumentDirectionExpression : IExpression {
+		ArgumentDirection Direction { get; }
+	}
+}

@@ -1,0 +1,5 @@
+namespace DevExpress.SolriNex.StructuralParser {
+	public interface IUsingDeclarationStatement : IElement {
+		INamespaceReference NamespaceReference { get; }
+	}
+}

@@ -1,0 +1,10 @@
+namespace DevExpress.SolriNex.StructuralParser {
+	public class Namespace : LanguageElement, INamespaceElement {
+		public Namespace(string name) : base(name) {
+		}
+
+		public override LanguageElementType ElementType {
+			get { return LanguageElementType.Namespace; }
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace DevExpress.SolriNex.StructuralParser {
+	public class NamespaceReference : LanguageElement, INamespaceReference {
+		public NamespaceReference(string name) : base(name) {
+		}
+
+		public override LanguageElementType ElementType {
+			get { return LanguageElementType.NamespaceReference; }
+		}
+	}
+}

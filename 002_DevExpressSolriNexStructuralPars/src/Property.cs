@@ -1,0 +1,10 @@
+namespace DevExpress.SolriNex.StructuralParser {
+	public class Property : Member, IPropertyElement {
+		public Property(string type, string name) : base(type, name) {
+		}
+
+		public override LanguageElementType ElementType {
+			get { return LanguageElementType.Property; }
+		}
+	}
+}
