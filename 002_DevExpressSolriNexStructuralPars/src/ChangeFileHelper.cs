@@ -36,8 +36,9 @@ namespace DevExpress.SolriNex.StructuralParser
 			// StreamReader detectes encoding for Unicode and UTF-8
 			using (StreamReader sr = new StreamReader(path, true))
 			{
-				encoding = sr.CurrentEncoding;
 				text = sr.ReadToEnd();
+				// The reader detects the encoding on its first read, so it is taken after reading.
+				encoding = sr.CurrentEncoding;
 			}
 
 			return text;
