@@ -12,6 +12,20 @@ namespace DevExpress.SolriNex.StructuralParser {
 		ElementReferenceExpression,
 		MethodReferenceExpression,
 		ArgumentDirectionExpression,
-		HtmlElement
+		HtmlElement,
+		SourceFile,
+		TypeDeclaration,
+		Struct,
+		Interface,
+		Module,
+		Enum,
+		Delegate,
+		EnumElement,
+		Event,
+		Const,
+		TypeParameter,
+		Attribute,
+		PrimitiveExpression,
+		TypeReferenceExpression
 	}
 }
