@@ -1,0 +1,7 @@
+namespace DevExpress.SolriNex.StructuralParser {
+	/// <summary>
+	/// A type declaration: class, struct, interface, module, enumeration or delegate.
+	/// </summary>
+	public interface ITypeElement : IMemberElement {
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace DevExpress.SolriNex.StructuralParser
+{
+	[Serializable]
+	class LiteAttributeElementCollection : LiteElementCollection, IAttributeElementCollection
+	{
+	}
+}

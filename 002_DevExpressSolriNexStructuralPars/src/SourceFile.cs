@@ -1,0 +1,13 @@
+namespace DevExpress.SolriNex.StructuralParser {
+	/// <summary>
+	/// A file of source code; its name is the file's path.
+	/// </summary>
+	public class SourceFile : LanguageElement, ISourceFile {
+		public SourceFile(string name) : base(name) {
+		}
+
+		public override LanguageElementType ElementType {
+			get { return LanguageElementType.SourceFile; }
+		}
+	}
+}
