@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 
 namespace DevExpress.SolriNex.StructuralParser
 {
@@ -21,16 +20,6 @@ namespace DevExpress.SolriNex.StructuralParser
 		public void AddMember(LiteMemberElement member)
 		{
 			AddChild(member);
-		}
-
-		public override void WriteData(BinaryWriter writer)
-		{
-			base.WriteData(writer);
-		}
-
-		public override void ReadData(BinaryReader reader)
-		{
-			base.ReadData(reader);
 		}
 
 		public override bool IsTypeDeclaration
