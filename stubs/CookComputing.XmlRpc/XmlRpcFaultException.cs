@@ -1,8 +1,10 @@
 // Stands in for the XML-RPC client library's fault exception: a <fault> reply from the server.
 using System;
+using System.Runtime.Serialization;
 
 namespace CookComputing.XmlRpc
 {
+    [Serializable]
     public class XmlRpcFaultException : Exception
     {
         public XmlRpcFaultException(int faultCode, string faultString)
@@ -10,6 +12,20 @@ namespace CookComputing.XmlRpc
         {
             FaultCode = faultCode;
             FaultString = faultString;
+        }
+
+        // The proxy's reply message carries the exception serialized.
+        protected XmlRpcFaultException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+            FaultCode = info.GetInt32("FaultCode");
+            FaultString = info.GetString("FaultString");
+        }
+
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+            info.AddValue("FaultCode", FaultCode);
+            info.AddValue("FaultString", FaultString);
         }
 
         public int FaultCode { get; private set; }
