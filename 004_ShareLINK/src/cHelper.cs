@@ -104,7 +104,7 @@ namespace ShareLINK
 
         public static void AddFile(DirectoryInfo dir, string masterfolder)
         {
-            foreach (FileInfo file in dir.GetFiles("*.wav"))
+            foreach (FileInfo file in dir.GetFiles().Where(f => string.Equals(f.Extension, ".wav", StringComparison.OrdinalIgnoreCase)))
             {
                 if (l_tempPenTitles.ContainsKey(masterfolder))
                 {
