@@ -17,8 +17,8 @@ namespace ShareLINK
     public partial class ShareLINK
     {
         private TabPage tp_Activity, tp_Account;
-        private Label lb_ActivityTitle, lb_LoggedIn, lb_RegisterAnswer;
-        private TextBox tb_ActivityBody, tb_LoginName, tb_LoginPassword, tb_UploadDescription;
+        private Label lb_ActivityTitle, lb_LoggedIn;
+        private TextBox tb_ActivityBody, tb_RegisterAnswer, tb_LoginName, tb_LoginPassword, tb_UploadDescription;
         private PictureBox pb_ActivityImage;
         private ListView lv_ActivityFiles;
         private Dictionary<string, TextBox> d_RegisterFields = new Dictionary<string, TextBox>();
@@ -33,7 +33,7 @@ namespace ShareLINK
             this.tb_ActivityBody = new TextBox { Dock = DockStyle.Fill, Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical };
             this.lv_ActivityFiles = new ListView { Dock = DockStyle.Bottom, Height = 260, View = View.Details, FullRowSelect = true };
             foreach (string sColumn in new string[] { "File", "Description", "Author", "Institution", "Country", "Size" })
-                this.lv_ActivityFiles.Columns.Add(sColumn, sColumn == "Description" ? 240 : 130);
+                this.lv_ActivityFiles.Columns.Add(sColumn, sColumn == "File" || sColumn == "Description" ? 220 : 130);
             Panel pnTop = new Panel { Dock = DockStyle.Fill };
             pnTop.Controls.Add(this.tb_ActivityBody);
             pnTop.Controls.Add(this.pb_ActivityImage);
@@ -54,12 +54,11 @@ namespace ShareLINK
             this.cb_RegisterRole = new ComboBox { Width = 200, DropDownStyle = ComboBoxStyle.DropDownList };
             this.cb_RegisterRole.Items.AddRange(new object[] { "teacher", "student" });
             this.cb_RegisterRole.SelectedIndex = 0;
-            this.lb_RegisterAnswer = new Label { AutoSize = true, MaximumSize = new Size(320, 0) };
-            fpAccount.Controls.Add(Group("Register", d_RegisterFields.Values.Cast<Control>().Concat(new Control[] { this.cb_RegisterRole, Action("Register", this.bt_Register_Click), this.lb_RegisterAnswer }).ToArray(),
-                "User name", "Password", "E-mail", "Full name", "Institution", "Role", "", ""));
+            this.tb_RegisterAnswer = new TextBox { Size = new Size(200, 80), Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical };
+            fpAccount.Controls.Add(Group("Register", d_RegisterFields.Values.Cast<Control>().Concat(new Control[] { this.cb_RegisterRole, Action("Register", this.bt_Register_Click), this.tb_RegisterAnswer }).ToArray(),
+                "User name", "Password", "E-mail", "Full name", "Institution", "Role", "", "Answer"));
 
             this.cb_UploadActivity = new ComboBox { Width = 200, DropDownStyle = ComboBoxStyle.DropDownList, DisplayMember = "SName" };
-            this.cb_UploadActivity.DropDown += (s, e) => FillUploadActivities();
             this.cb_UploadActivity.SelectedIndexChanged += new EventHandler(this.cb_UploadActivity_SelectedIndexChanged);
             this.clb_UploadRecordings = new CheckedListBox { Width = 200, Height = 100, DisplayMember = "FileLabel", CheckOnClick = true };
             this.tb_UploadDescription = new TextBox { Width = 200 };
@@ -72,6 +71,7 @@ namespace ShareLINK
 
             this.tabMain.TabPages.Add(this.tp_Activity);
             this.tabMain.TabPages.Add(this.tp_Account);
+            this.tabMain.SelectedIndexChanged += (s, e) => { if (tabMain.SelectedTab == tp_Account) FillUploadActivities(); };
         }
 
         private static Button Action(string sText, EventHandler click)
@@ -84,13 +84,13 @@ namespace ShareLINK
         /// <summary>A group box holding one labelled row per control.</summary>
         private static GroupBox Group(string sTitle, Control[] controls, params string[] labels)
         {
-            TableLayoutPanel tl = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2, AutoSize = true };
+            TableLayoutPanel tl = new TableLayoutPanel { Location = new Point(8, 20), ColumnCount = 2, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink };
             for (int i = 0; i < controls.Length; i++)
             {
                 tl.Controls.Add(new Label { Text = labels[i], AutoSize = true, Anchor = AnchorStyles.Left }, 0, i);
                 tl.Controls.Add(controls[i], 1, i);
             }
-            GroupBox gb = new GroupBox { Text = sTitle, AutoSize = true, Padding = new Padding(8), Margin = new Padding(8) };
+            GroupBox gb = new GroupBox { Text = sTitle, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, Margin = new Padding(8) };
             gb.Controls.Add(tl);
             return gb;
         }
@@ -140,11 +140,11 @@ namespace ShareLINK
             d_Values["user_roles"] = cb_RegisterRole.Text;
             try
             {
-                lb_RegisterAnswer.Text = "Portal's answer: " + m_Helper.Register(d_Values);
+                tb_RegisterAnswer.Text = "Portal's answer: " + m_Helper.Register(d_Values);
             }
             catch (Exception ex)
             {
-                lb_RegisterAnswer.Text = "The portal could not be reached: " + ex.Message;
+                tb_RegisterAnswer.Text = "The portal could not be reached: " + ex.Message;
             }
         }
 
@@ -163,8 +163,9 @@ namespace ShareLINK
             clb_UploadRecordings.Items.Clear();
             cActivityPreview ap = cb_UploadActivity.SelectedItem as cActivityPreview;
             if (ap != null)
-                foreach (cTitleFile file in m_PenFiles[ap])
-                    clb_UploadRecordings.Items.Add(file, true);
+                clb_UploadRecordings.Items.AddRange(m_PenFiles[ap].ToArray());
+            for (int i = 0; i < clb_UploadRecordings.Items.Count; i++)
+                clb_UploadRecordings.SetItemChecked(i, true);
         }
 
         private void bt_Upload_Click(object sender, EventArgs e)
