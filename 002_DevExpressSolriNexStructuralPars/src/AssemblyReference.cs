@@ -1,0 +1,25 @@
+namespace DevExpress.SolriNex.StructuralParser {
+	/// <summary>
+	/// An assembly a project references, with the model of the types read from it.
+	/// </summary>
+	public class AssemblyReference {
+		string _FilePath;
+		IAssemblyModel _AssemblyModel;
+
+		public AssemblyReference(string filePath, IAssemblyModel assemblyModel) {
+			_FilePath = filePath;
+			_AssemblyModel = assemblyModel;
+		}
+		public string FilePath {
+			get { return _FilePath; }
+		}
+		public IAssemblyModel AssemblyModel {
+			get { return _AssemblyModel; }
+		}
+		public IElement FindElementByFullName(string fullName, bool searchInNestedTypes, bool caseSensitive) {
+			if (_AssemblyModel == null)
+				return null;
+			return _AssemblyModel.FindElementByFullName(fullName, searchInNestedTypes, caseSensitive);
+		}
+	}
+}

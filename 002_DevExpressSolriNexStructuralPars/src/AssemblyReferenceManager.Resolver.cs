@@ -1,0 +1,28 @@
+// Stands in for AssemblyReferenceManager.cs (issue 10) while that file is out of the build: only
+// the members the resolver reads. Drop this file when AssemblyReferenceManager.cs joins.
+namespace DevExpress.SolriNex.StructuralParser {
+	public class AssemblyReferenceManager {
+		static AssemblyReferenceManager _Instance;
+		static readonly object _InstanceLock = new object();
+		AssemblyReferenceCollection _Assemblies = new AssemblyReferenceCollection();
+
+		public AssemblyReferenceCollection Assemblies {
+			get { return _Assemblies; }
+		}
+		public AssemblyReference GetAssemblyReference(string path) {
+			foreach (AssemblyReference reference in _Assemblies)
+				if (string.Compare(reference.FilePath, path, true) == 0)
+					return reference;
+			return null;
+		}
+		public static AssemblyReferenceManager Instance {
+			get {
+				lock (_InstanceLock) {
+					if (_Instance == null)
+						_Instance = new AssemblyReferenceManager();
+					return _Instance;
+				}
+			}
+		}
+	}
+}

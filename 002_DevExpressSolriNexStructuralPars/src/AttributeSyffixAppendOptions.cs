@@ -1,0 +1,7 @@
+namespace DevExpress.SolriNex.StructuralParser {
+	public enum AttributeSyffixAppendOptions {
+		DoNotAppend,
+		AppendIfAbsent,
+		Always
+	}
+}

@@ -1,0 +1,14 @@
+namespace DevExpress.SolriNex.StructuralParser {
+	/// <summary>
+	/// The types read from a referenced assembly.
+	/// </summary>
+	public interface IAssemblyModel {
+		IElement Assembly { get; }
+		string[] FriendAssemblyNames { get; }
+		IElement FindElementByFullName(string fullName, bool searchInNestedTypes, bool caseSensitive);
+		/// <summary>
+		/// Loads the members of an element that was read lazily (only its name at first).
+		/// </summary>
+		void CompleteElementIfNeeded(IElement element);
+	}
+}

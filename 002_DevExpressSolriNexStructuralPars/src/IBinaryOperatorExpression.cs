@@ -1,0 +1,7 @@
+namespace DevExpress.SolriNex.StructuralParser {
+	public interface IBinaryOperatorExpression : IExpression {
+		IExpression LeftSide { get; }
+		IExpression RightSide { get; }
+		BinaryOperatorType BinaryOperator { get; }
+	}
+}

@@ -1,0 +1,8 @@
+namespace DevExpress.SolriNex.StructuralParser {
+	public interface IFieldElement : IBaseVariable {
+		bool IsTypeDef { get; }
+		bool IsConst { get; }
+		IElement NodeLink { get; }
+		bool IsFixedSizeBuffer { get; }
+	}
+}

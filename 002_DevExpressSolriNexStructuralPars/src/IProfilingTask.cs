@@ -1,0 +1,5 @@
+namespace DevExpress.SolriNex.Common {
+	public interface IProfilingTask : System.IDisposable {
+
+	}
+}

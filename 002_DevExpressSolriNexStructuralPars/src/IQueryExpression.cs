@@ -1,0 +1,5 @@
+namespace DevExpress.SolriNex.StructuralParser {
+	public interface IQueryExpression : IExpression {
+		IExpression Translation { get; }
+	}
+}

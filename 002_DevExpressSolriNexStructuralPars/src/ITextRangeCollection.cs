@@ -1,0 +1,5 @@
+namespace DevExpress.SolriNex.StructuralParser {
+	public interface ITextRangeCollection : System.Collections.ICollection {
+		TextRange this[int index] { get; }
+	}
+}

@@ -1,0 +1,5 @@
+namespace DevExpress.SolriNex.StructuralParser {
+	public interface ITypeElementCollection : System.Collections.ICollection {
+		ITypeElement this[int index] { get; }
+	}
+}

@@ -1,0 +1,6 @@
+namespace DevExpress.SolriNex.StructuralParser {
+	public interface ITypeParameter : IElement {
+		ITypeParameterConstraintCollection Constraints { get; }
+		ITypeReferenceExpression ActivatedType { get; }
+	}
+}

@@ -1,0 +1,5 @@
+namespace DevExpress.SolriNex.StructuralParser {
+	public interface ITypeParameterConstraintCollection : System.Collections.ICollection {
+		ITypeParameterConstraint this[int index] { get; }
+	}
+}

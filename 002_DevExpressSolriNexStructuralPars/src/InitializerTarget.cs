@@ -1,0 +1,6 @@
+namespace DevExpress.SolriNex.StructuralParser {
+	public enum InitializerTarget {
+		ThisClass,
+		Ancestor
+	}
+}

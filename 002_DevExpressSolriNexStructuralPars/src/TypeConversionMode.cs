@@ -1,0 +1,9 @@
+namespace DevExpress.SolriNex.StructuralParser {
+	public enum TypeConversionMode {
+		Identity,
+		Implicit,
+		ImplicitConversion,
+		ImplicitOrExplicitConversion,
+		ImplicitAndExplicitConversion
+	}
+}

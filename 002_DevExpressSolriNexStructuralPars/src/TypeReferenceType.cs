@@ -1,0 +1,8 @@
+namespace DevExpress.SolriNex.StructuralParser {
+	public enum TypeReferenceType {
+		Simple,
+		Array,
+		Pointer,
+		Nullable
+	}
+}

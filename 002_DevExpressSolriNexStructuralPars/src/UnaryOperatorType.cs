@@ -1,0 +1,10 @@
+namespace DevExpress.SolriNex.StructuralParser {
+	public enum UnaryOperatorType {
+		None,
+		UnaryPlus,
+		UnaryNegation,
+		Increment,
+		Decrement,
+		PointerIndirection
+	}
+}
