@@ -1,7 +1,8 @@
 namespace DevExpress.SolriNex.StructuralParser {
+	/// <summary>
+	/// A file of source code, named by its path.
+	/// </summary>
 	public interface ISourceFile : IElement {
-		System.Collections.SortedList AssemblyList { get; }
-		string AspPageBaseType { get; }
-		LanguageElement ToLanguageElement();
+		string Name { get; }
 	}
 }

@@ -1,5 +1,6 @@
 namespace DevExpress.SolriNex.StructuralParser {
-	public interface ISourceFileCollection : System.Collections.ICollection {
+	public interface ISourceFileCollection {
+		int Count { get; }
 		ISourceFile this[int index] { get; }
 	}
 }

@@ -1,11 +1,9 @@
 namespace DevExpress.SolriNex.StructuralParser {
+	/// <summary>
+	/// Finds the declarations that expressions refer to.
+	/// </summary>
 	public interface ISourceTreeResolver {
-		SourceTreeResolverOptions Options { get; }
 		IElement Resolve(IPrimitiveExpression expression);
-		IElement ResolveExpression(IExpression expression);
-		IElement ResolveElementType(IElement element);
-		IElement ResolveType(ITypeReferenceExpression typeRef);
-		IElement FindFirstDeclaration(IExpression expression);
-		IElement ResolveMethodGroup(IExpression expression);
+		IElement ResolveType(ITypeReferenceExpression expression);
 	}
 }

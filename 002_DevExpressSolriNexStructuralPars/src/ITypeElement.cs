@@ -1,12 +1,7 @@
 namespace DevExpress.SolriNex.StructuralParser {
-	public interface ITypeElement : IMemberElement, IGenericElement {
-		ITypeReferenceExpression PrimaryAncestor { get; }
-		ITypeReferenceExpressionCollection SecondaryAncestors { get; }
-		IMemberElementCollection Members { get; }
-		IElementCollection Attributes { get; }
-		bool IsTypeParameter { get; }
-		IElement FindMember(string name, IElementFilter filter, bool searchInAncestors);
-		bool DescendsFrom(ITypeElement type);
-		bool Is(string fullTypeName);
+	/// <summary>
+	/// A type declaration: class, struct, interface, module, enumeration or delegate.
+	/// </summary>
+	public interface ITypeElement : IMemberElement {
 	}
 }

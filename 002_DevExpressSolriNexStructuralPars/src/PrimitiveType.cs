@@ -1,24 +1,21 @@
 namespace DevExpress.SolriNex.StructuralParser {
 	public enum PrimitiveType {
-		Unknown,
 		Void,
+		Object,
+		String,
+		Char,
 		Boolean,
 		Bool,
-		Char,
 		SByte,
 		Byte,
-		Int16,
-		UInt16,
-		Int32,
 		Int,
+		Int32,
 		UInt32,
 		Int64,
 		UInt64,
 		Single,
 		Double,
 		Decimal,
-		String,
-		Object,
 		DateTime,
 		Pointer
 	}
