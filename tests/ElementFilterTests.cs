@@ -92,10 +92,8 @@ public class ElementFilterTests
 		Assert.False(new LocalNameFilter(new SourceRange(1, 1, 99, 1)).Apply(null));
 	}
 
-	class Language : ILanguageService
+	class Language : CSharpLanguageService
 	{
-		public bool IsBasic { get; set; }
-		public bool IsCPlusPlus { get; set; }
 	}
 
 	static ExpressionCollection Args(params Expression[] args)

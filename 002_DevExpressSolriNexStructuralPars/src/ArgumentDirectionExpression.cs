@@ -2,7 +2,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 	/// <summary>
 	/// An argument with its ref or out marker; the marked expression is its child node.
 	/// </summary>
-	public class ArgumentDirectionExpression : Expression, IArgumentDirectionExpression {
+	public partial class ArgumentDirectionExpression : Expression, IArgumentDirectionExpression {
 		ArgumentDirection _Direction;
 
 		public ArgumentDirectionExpression(ArgumentDirection direction, Expression expression) : base(null) {

@@ -15,6 +15,16 @@ namespace DevExpress.SolriNex.StructuralParser {
 					return reference;
 			return null;
 		}
+		/// <summary>
+		/// The path of the core library (mscorlib) of the running framework.
+		/// </summary>
+		public string GetCoreAssemblyPath() {
+			return typeof(object).Assembly.Location;
+		}
+		public IElement FindElementByFullName(string assemblyPath, string fullName, bool caseSensitive) {
+			AssemblyReference reference = GetAssemblyReference(assemblyPath);
+			return reference == null ? null : reference.FindElementByFullName(fullName, true, caseSensitive);
+		}
 		public static AssemblyReferenceManager Instance {
 			get {
 				lock (_InstanceLock) {

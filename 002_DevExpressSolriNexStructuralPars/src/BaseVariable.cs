@@ -1,5 +1,5 @@
 namespace DevExpress.SolriNex.StructuralParser {
-	public abstract class BaseVariable : Member, IBaseVariable {
+	public abstract partial class BaseVariable : Member, IBaseVariable {
 		protected BaseVariable(string type, string name) : base(type, name) {
 		}
 	}

@@ -1,5 +1,5 @@
 namespace DevExpress.SolriNex.StructuralParser {
-	public class Class : TypeDeclaration {
+	public partial class Class : TypeDeclaration {
 		public Class(string name) : base(name) {
 		}
 

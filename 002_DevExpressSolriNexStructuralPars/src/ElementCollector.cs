@@ -1,5 +1,5 @@
 namespace DevExpress.SolriNex.StructuralParser {
-	public static class ElementCollector {
+	public static partial class ElementCollector {
 		/// <summary>
 		/// Walks the elements and, unless the filter skips them, their children at every depth, in
 		/// document order, returning those the filter passes.

@@ -3,7 +3,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 	/// A filter that by default looks at the given elements only; filters that search the whole
 	/// tree below them override SkipChildren.
 	/// </summary>
-	public abstract class ElementFilterBase : IElementFilter {
+	public abstract class ElementFilterBase : IElementFilter, IElementCollectionFilter {
 		public abstract bool Apply(IElement element);
 
 		public virtual bool SkipChildren(IElement element) {

@@ -2,7 +2,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 	/// <summary>
 	/// A reference to a variable, field, property or type by name.
 	/// </summary>
-	public class ElementReferenceExpression : ReferenceExpression {
+	public partial class ElementReferenceExpression : ReferenceExpression {
 		public ElementReferenceExpression(string name) : this(null, name) {
 		}
 

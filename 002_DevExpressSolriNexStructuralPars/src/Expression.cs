@@ -1,5 +1,5 @@
 namespace DevExpress.SolriNex.StructuralParser {
-	public abstract class Expression : LanguageElement, IExpression {
+	public abstract partial class Expression : LanguageElement, IExpression {
 		protected Expression(string name) : base(name) {
 		}
 	}

@@ -2,7 +2,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 	/// <summary>
 	/// A tag of an HTML or ASP.NET page; Name is the tag name.
 	/// </summary>
-	public class HtmlElement : LanguageElement {
+	public partial class HtmlElement : LanguageElement {
 		public HtmlElement(string name) : base(name) {
 		}
 

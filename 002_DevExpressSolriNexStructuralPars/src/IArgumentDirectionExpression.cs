@@ -3,6 +3,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 	/// An argument marked ref or out.
 	/// </summary>
 	public interface IArgumentDirectionExpression : IExpression {
+		IExpression Expression { get; }
 		ArgumentDirection Direction { get; }
 	}
 }

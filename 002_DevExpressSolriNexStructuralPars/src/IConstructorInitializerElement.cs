@@ -1,6 +1,6 @@
 namespace DevExpress.SolriNex.StructuralParser {
 	public interface IConstructorInitializerElement : IElement {
-		IExpression Target { get; }
+		InitializerTarget Target { get; }
 		IExpressionCollection Arguments { get; }
 	}
 }

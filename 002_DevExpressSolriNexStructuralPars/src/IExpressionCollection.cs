@@ -1,5 +1,5 @@
 namespace DevExpress.SolriNex.StructuralParser {
-	public interface IExpressionCollection {
+	public interface IExpressionCollection : System.Collections.IEnumerable {
 		int Count { get; }
 		IExpression this[int index] { get; }
 	}

@@ -1,5 +1,5 @@
 namespace DevExpress.SolriNex.StructuralParser {
-	public interface ILogicalInversionExpression : IExpression {
+	public interface ILogicalInversionExpression : IUnaryOperatorExpression {
 
 	}
 }

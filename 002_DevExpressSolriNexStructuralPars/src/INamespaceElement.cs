@@ -1,4 +1,5 @@
 namespace DevExpress.SolriNex.StructuralParser {
 	public interface INamespaceElement : IElement {
+		ITypeElementCollection Types { get; }
 	}
 }

@@ -1,8 +1,7 @@
 namespace DevExpress.SolriNex.StructuralParser {
-	/// <summary>
-	/// A file of source code, named by its path.
-	/// </summary>
 	public interface ISourceFile : IElement {
-		string Name { get; }
+		System.Collections.SortedList AssemblyList { get; }
+		string AspPageBaseType { get; }
+		LanguageElement ToLanguageElement();
 	}
 }

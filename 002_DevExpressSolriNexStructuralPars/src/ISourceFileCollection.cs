@@ -1,6 +1,5 @@
 namespace DevExpress.SolriNex.StructuralParser {
-	public interface ISourceFileCollection {
-		int Count { get; }
+	public interface ISourceFileCollection : System.Collections.ICollection {
 		ISourceFile this[int index] { get; }
 	}
 }

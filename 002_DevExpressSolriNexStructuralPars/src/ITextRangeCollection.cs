@@ -1,6 +1,5 @@
 namespace DevExpress.SolriNex.StructuralParser {
-	public interface ITextRangeCollection {
-		int Count { get; }
+	public interface ITextRangeCollection : System.Collections.ICollection {
 		TextRange this[int index] { get; }
 	}
 }

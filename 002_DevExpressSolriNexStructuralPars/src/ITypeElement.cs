@@ -1,7 +1,11 @@
 namespace DevExpress.SolriNex.StructuralParser {
-	/// <summary>
-	/// A type declaration: class, struct, interface, module, enumeration or delegate.
-	/// </summary>
-	public interface ITypeElement : IMemberElement {
+	public interface ITypeElement : IMemberElement, IGenericElement {
+		ITypeReferenceExpression PrimaryAncestor { get; }
+		ITypeReferenceExpressionCollection SecondaryAncestors { get; }
+		IMemberElementCollection Members { get; }
+		bool IsTypeParameter { get; }
+		IElement FindMember(string name, IElementFilter filter, bool searchInAncestors);
+		bool DescendsFrom(ITypeElement type);
+		bool Is(string fullTypeName);
 	}
 }

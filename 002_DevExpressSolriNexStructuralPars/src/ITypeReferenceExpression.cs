@@ -1,7 +1,17 @@
 namespace DevExpress.SolriNex.StructuralParser {
-	/// <summary>
-	/// A reference to a type by name, such as the type of a field or a base class.
-	/// </summary>
-	public interface ITypeReferenceExpression : IExpression {
+	public interface ITypeReferenceExpression : IReferenceExpression {
+		ITypeReferenceExpression BaseType { get; }
+		bool HasElementType { get; }
+		bool IsNullable { get; }
+		ITypeReferenceExpressionCollection TypeArguments { get; }
+		bool IsArrayType { get; }
+		TypeReferenceType TypeReferenceType { get; }
+		bool IsGeneric { get; }
+		ITypeReferenceExpression GetElementType();
+		string FullSignature { get; }
+		bool IsTypeParameter(IGenericElement generic);
+		int Rank { get; }
+		bool UsesTypeParameters(IGenericElement generic);
+		bool IsPointerType { get; }
 	}
 }

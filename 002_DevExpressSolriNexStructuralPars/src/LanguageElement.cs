@@ -3,7 +3,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 	/// An element of a parsed source tree. A parser builds the tree with AddNode; each node knows
 	/// its parent, name, range and element type.
 	/// </summary>
-	public abstract class LanguageElement : IElement {
+	public abstract partial class LanguageElement : IElement {
 		string _Name;
 		LanguageElement _Parent;
 		SourceRange _Range;

@@ -12,7 +12,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// (locations, then children) on a stream; Read creates the right kind and reads it back.
 	/// </summary>
 	[Serializable]
-	abstract class LiteElement : IElement
+	abstract partial class LiteElement : IElement
 	{
 		#region Fields
 		static readonly Dictionary<Type, LiteElementType> _ElementTypes = new Dictionary<Type, LiteElementType>

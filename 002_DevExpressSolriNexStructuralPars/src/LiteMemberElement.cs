@@ -7,7 +7,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// A lite member of a type, with its visibility.
 	/// </summary>
 	[Serializable]
-	abstract class LiteMemberElement : LiteElement, IMemberElement
+	abstract partial class LiteMemberElement : LiteElement, IMemberElement
 	{
 		MemberVisibility _Visibility;
 

@@ -72,7 +72,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// A method of a compiled assembly; the kinds below differ only in their class.
 	/// </summary>
 	[Serializable]
-	abstract class LiteMetaDataMethodElement : LiteMetaDataWithParametersElement, IMethodElement
+	abstract partial class LiteMetaDataMethodElement : LiteMetaDataWithParametersElement, IMethodElement
 	{
 		public override LanguageElementType ElementType
 		{

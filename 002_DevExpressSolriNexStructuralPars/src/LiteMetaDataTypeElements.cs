@@ -8,7 +8,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// A namespace of a compiled assembly; its types and nested namespaces are its children.
 	/// </summary>
 	[Serializable]
-	class LiteMetaDataNamespaceElement : LiteMetaDataElement, INamespaceElement
+	partial class LiteMetaDataNamespaceElement : LiteMetaDataElement, INamespaceElement
 	{
 		public override LanguageElementType ElementType
 		{
@@ -23,7 +23,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// type is PrimaryAncestor and its interfaces are SecondaryAncestors.
 	/// </summary>
 	[Serializable]
-	abstract class LiteMetaDataTypeElement : LiteMetaDataMemberElement, ITypeElement
+	abstract partial class LiteMetaDataTypeElement : LiteMetaDataMemberElement, ITypeElement
 	{
 		LiteMetaDataTypeReferenceExpression _PrimaryAncestor;
 		LiteElementCollection _SecondaryAncestors;

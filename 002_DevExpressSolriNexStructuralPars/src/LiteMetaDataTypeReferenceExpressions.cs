@@ -9,7 +9,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// gives it.
 	/// </summary>
 	[Serializable]
-	abstract class LiteMetaDataTypeReferenceExpression : LiteMetaDataExpression, ITypeReferenceExpression
+	abstract partial class LiteMetaDataTypeReferenceExpression : LiteMetaDataExpression, ITypeReferenceExpression
 	{
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{

@@ -9,7 +9,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// type. A missing type is written as a single zero byte.
 	/// </summary>
 	[Serializable]
-	abstract class LiteMetaDataTypedMemberElement : LiteMetaDataMemberElement
+	abstract partial class LiteMetaDataTypedMemberElement : LiteMetaDataMemberElement
 	{
 		LiteMetaDataTypeReferenceExpression _MemberType;
 

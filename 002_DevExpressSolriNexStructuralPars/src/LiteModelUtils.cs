@@ -1,6 +1,6 @@
 namespace DevExpress.SolriNex.StructuralParser
 {
-	static class LiteModelUtils
+	static partial class LiteModelUtils
 	{
 		/// <summary>
 		/// Hands each element of the list to the visitor.

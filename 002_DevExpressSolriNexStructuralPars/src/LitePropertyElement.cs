@@ -7,7 +7,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// A lite property with the reference to its type.
 	/// </summary>
 	[Serializable]
-	class LitePropertyElement : LiteMemberElement, IPropertyElement
+	partial class LitePropertyElement : LiteMemberElement, IPropertyElement
 	{
 		LiteTypeReferenceExpression _MemberType;
 

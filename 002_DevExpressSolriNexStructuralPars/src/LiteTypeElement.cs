@@ -7,7 +7,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// A lite type; its members are its children.
 	/// </summary>
 	[Serializable]
-	abstract class LiteTypeElement : LiteMemberElement, ITypeElement
+	abstract partial class LiteTypeElement : LiteMemberElement, ITypeElement
 	{
 		protected LiteTypeElement()
 		{

@@ -6,7 +6,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// A lite reference to a type by its name.
 	/// </summary>
 	[Serializable]
-	class LiteTypeReferenceExpression : LiteElement, ITypeReferenceExpression
+	partial class LiteTypeReferenceExpression : LiteElement, ITypeReferenceExpression
 	{
 		public LiteTypeReferenceExpression()
 		{

@@ -2,7 +2,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 	/// <summary>
 	/// A declaration with a visibility: a type, a method, a property or a variable.
 	/// </summary>
-	public abstract class Member : LanguageElement, IMemberElement {
+	public abstract partial class Member : LanguageElement, IMemberElement {
 		string _MemberType;
 		MemberVisibility _Visibility;
 

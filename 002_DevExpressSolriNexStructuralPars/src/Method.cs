@@ -2,7 +2,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 	/// <summary>
 	/// A method; its parameters are the Parameter nodes added to it.
 	/// </summary>
-	public class Method : Member, IMethodElement {
+	public partial class Method : Member, IMethodElement {
 		public Method(string returnType, string name) : base(returnType, name) {
 		}
 

@@ -2,7 +2,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 	/// <summary>
 	/// The method named by a call ("M" in "M()" or "a.M()").
 	/// </summary>
-	public class MethodReferenceExpression : ReferenceExpression {
+	public partial class MethodReferenceExpression : ReferenceExpression {
 		public MethodReferenceExpression(Expression source, string name) : base(source, name) {
 		}
 

@@ -1,5 +1,5 @@
 namespace DevExpress.SolriNex.StructuralParser {
-	public class Namespace : LanguageElement, INamespaceElement {
+	public partial class Namespace : LanguageElement, INamespaceElement {
 		public Namespace(string name) : base(name) {
 		}
 

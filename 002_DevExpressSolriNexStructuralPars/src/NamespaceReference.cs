@@ -1,5 +1,5 @@
 namespace DevExpress.SolriNex.StructuralParser {
-	public class NamespaceReference : LanguageElement, INamespaceReference {
+	public partial class NamespaceReference : LanguageElement, INamespaceReference {
 		public NamespaceReference(string name) : base(name) {
 		}
 

@@ -1,5 +1,5 @@
 namespace DevExpress.SolriNex.StructuralParser {
-	public class Parameter : BaseVariable, IParameterElement {
+	public partial class Parameter : BaseVariable, IParameterElement {
 		ArgumentDirection _Direction;
 		bool _IsOptional;
 

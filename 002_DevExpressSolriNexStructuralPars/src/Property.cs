@@ -1,5 +1,5 @@
 namespace DevExpress.SolriNex.StructuralParser {
-	public class Property : Member, IPropertyElement {
+	public partial class Property : Member, IPropertyElement {
 		public Property(string type, string name) : base(type, name) {
 		}
 

@@ -2,7 +2,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 	/// <summary>
 	/// A name, plain ("x") or qualified by a source expression ("a.x"); the source is a child node.
 	/// </summary>
-	public abstract class ReferenceExpression : Expression, IReferenceExpression {
+	public abstract partial class ReferenceExpression : Expression, IReferenceExpression {
 		Expression _Source;
 
 		protected ReferenceExpression(Expression source, string name) : base(name) {

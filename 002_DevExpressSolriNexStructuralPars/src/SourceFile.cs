@@ -2,7 +2,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 	/// <summary>
 	/// A file of source code; its name is the file's path.
 	/// </summary>
-	public class SourceFile : LanguageElement, ISourceFile {
+	public partial class SourceFile : LanguageElement, ISourceFile {
 		public SourceFile(string name) : base(name) {
 		}
 

@@ -11,6 +11,9 @@ namespace DevExpress.SolriNex.StructuralParser {
 			_Range = range;
 		}
 
+		public static implicit operator SourceRange(TextRange range) {
+			return range.ToSourceRange();
+		}
 		public static explicit operator TextRange(SourceRange range) {
 			return new TextRange(range);
 		}

@@ -1,5 +1,5 @@
 namespace DevExpress.SolriNex.StructuralParser {
-	public abstract class TypeDeclaration : Member {
+	public abstract partial class TypeDeclaration : Member {
 		protected TypeDeclaration(string name) : base(null, name) {
 		}
 

@@ -2,7 +2,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 	/// <summary>
 	/// A field, or a local variable (Visibility Local).
 	/// </summary>
-	public class Variable : BaseVariable {
+	public partial class Variable : BaseVariable {
 		public Variable(string type, string name) : base(type, name) {
 		}
 

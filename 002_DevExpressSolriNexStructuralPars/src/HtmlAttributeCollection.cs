@@ -1,0 +1,24 @@
+using System;
+
+namespace DevExpress.SolriNex.StructuralParser {
+	/// <summary>
+	/// The attributes among a tag's nodes, found by name without regard to case.
+	/// </summary>
+	public class HtmlAttributeCollection {
+		IElement _Owner;
+
+		public HtmlAttributeCollection(IElement owner) {
+			_Owner = owner;
+		}
+		public HtmlAttribute this[string name] {
+			get {
+				foreach (IElement child in _Owner.Children) {
+					HtmlAttribute attribute = child as HtmlAttribute;
+					if (attribute != null && String.Compare(attribute.Name, name, StringComparison.OrdinalIgnoreCase) == 0)
+						return attribute;
+				}
+				return null;
+			}
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace DevExpress.SolriNex.StructuralParser {
+	public partial class Namespace {
+		public ITypeElementCollection Types {
+			get { return TypeElementCollection.FromChildren(this); }
+		}
+	}
+}
