@@ -38,5 +38,159 @@ class CSharpLanguageService : ILanguageService
 	public bool SupportsPartialClasses() { return true; }
 	public bool SupportsPrototypesAndImplementations() { return false; }
 	public bool SupportsNestedNamespaceSearch() { return true; }
-	public bool CheckBaseMemberVirtualModifier() { return false; }
+	public bool CheckBaseMemberVirtualModifier() { return true; }
+}
+
+/// <summary>
+/// The caller's source model service: no project is active, so the resolver works on the tree it
+/// is given.
+/// </summary>
+class TreeSourceModelService : ISourceModelService
+{
+	public IProjectElement ActiveProject { get { return null; } }
+	public void OnFarCacheInSync() { }
+	public void OnBeforeCacheElementUpdate(string fileName) { }
+	public void OnAfterCacheElementUpdate(string fileName) { }
+	public void OnProjectItemParsed(string fileName) { }
+	public void OnProjectItemLoaded(string fileName) { }
+	public System.Collections.Specialized.StringCollection GetAspImportedNamespaces(ProjectElement project) { return null; }
+}
+
+// namespace Shapes {
+//   class Base { protected int count; public void M(int value) {} public void M(string text) {} public virtual string Describe() {} }
+//   class Derived : Base { string name; public Derived(int start) {} public T Echo<T>(T value) {} public override string Describe() {}
+//     void Run() { int local = 5; Derived other; M(local); M("text"); other.count; new Derived(1); 5; local * 1.5; Base; missing; } } }
+[Collection("ParserServices")]
+public class ResolverTests : IDisposable
+{
+	readonly ILanguageService _OldLanguage = ParserServices.LanguageService;
+	readonly ISourceModelService _OldModel = ParserServices.SourceModelService;
+	readonly SourceTreeResolver _Resolver;
+	readonly Class _Base = new Class("Base");
+	readonly Class _Derived = new Class("Derived");
+	readonly Variable _Count = new Variable("int", "count") { Visibility = MemberVisibility.Protected };
+	readonly Method _MInt = new Method("void", "M") { Visibility = MemberVisibility.Public };
+	readonly Method _MString = new Method("void", "M") { Visibility = MemberVisibility.Public };
+	readonly Method _BaseDescribe = new Method("string", "Describe") { Visibility = MemberVisibility.Public, IsVirtual = true };
+	readonly Method _Constructor = new Method(null, "Derived") { Visibility = MemberVisibility.Public, IsConstructor = true };
+	readonly Method _Echo = new Method("T", "Echo") { Visibility = MemberVisibility.Public };
+	readonly Method _Describe = new Method("string", "Describe") { Visibility = MemberVisibility.Public };
+	readonly Method _Run = new Method("void", "Run");
+	readonly Variable _Local = new Variable("int", "local") { Visibility = MemberVisibility.Local };
+	readonly Variable _Other = new Variable("Derived", "other") { Visibility = MemberVisibility.Local };
+
+	public ResolverTests()
+	{
+		ILanguageService language = new CSharpLanguageService();
+		ISourceModelService model = new TreeSourceModelService();
+		ParserServices.LanguageService = language;
+		ParserServices.SourceModelService = model;
+		_Resolver = new SourceTreeResolver(SourceTreeResolverOptions.Default, model, language);
+
+		// The caller's project: one file, and the core library among its references.
+		ProjectElement project = new ProjectElement("Shapes", "Shapes.csproj");
+		AssemblyReferenceManager references = AssemblyReferenceManager.Instance;
+		project.AddReference(references.GetAssemblyReference(references.GetCoreAssemblyPath()), null);
+		SourceFile file = new SourceFile("Shapes.cs");
+		project.AddFile(file);
+		Namespace shapes = new Namespace("Shapes");
+		file.AddNode(shapes);
+		shapes.AddNode(_Base);
+		_Base.AddNode(_Count);
+		_MInt.AddNode(new Parameter("int", "value"));
+		_Base.AddNode(_MInt);
+		_MString.AddNode(new Parameter("string", "text"));
+		_Base.AddNode(_MString);
+		_Base.AddNode(_BaseDescribe);
+		shapes.AddNode(_Derived);
+		_Derived.AddSecondaryAncestor(new TypeReferenceExpression("Base"));
+		_Derived.AddNode(new Variable("string", "name"));
+		_Constructor.AddNode(new Parameter("int", "start"));
+		_Derived.AddNode(_Constructor);
+		_Echo.AddNode(new TypeParameter("T"));
+		_Echo.AddNode(new Parameter("T", "value"));
+		_Derived.AddNode(_Echo);
+		_Derived.AddNode(_Describe);
+		_Derived.AddNode(_Run);
+		_Run.AddNode(_Local);
+		_Run.AddNode(_Other);
+	}
+
+	public void Dispose()
+	{
+		ParserServices.LanguageService = _OldLanguage;
+		ParserServices.SourceModelService = _OldModel;
+	}
+
+	T InRun<T>(T expression) where T : Expression
+	{
+		_Run.AddNode(expression);
+		return expression;
+	}
+
+	[Fact]
+	public void ResolvesALocalReferenceToItsDeclaration()
+	{
+		ElementReferenceExpression reference = InRun(new ElementReferenceExpression("local"));
+		Assert.Same(_Local, _Resolver.FindFirstDeclaration(reference));
+	}
+
+	[Fact]
+	public void ResolvesACallToTheOverloadItsArgumentsPick()
+	{
+		MethodCallExpression withInt = InRun(new MethodCallExpression(new MethodReferenceExpression(null, "M")));
+		withInt.AddArgument(new ElementReferenceExpression("local"));
+		MethodCallExpression withString = InRun(new MethodCallExpression(new MethodReferenceExpression(null, "M")));
+		withString.AddArgument(new PrimitiveExpression("text"));
+		Assert.Same(_MInt, _Resolver.FindFirstDeclaration(withInt));
+		Assert.Same(_MString, _Resolver.FindFirstDeclaration(withString));
+	}
+
+	[Fact]
+	public void ResolvesAMemberAccessThroughTheBaseClass()
+	{
+		ElementReferenceExpression access = InRun(new ElementReferenceExpression(new ElementReferenceExpression("other"), "count"));
+		Assert.Same(_Count, _Resolver.FindFirstDeclaration(access));
+	}
+
+	[Fact]
+	public void ResolvesAConstructorCall()
+	{
+		ObjectCreationExpression creation = InRun(new ObjectCreationExpression(new TypeReferenceExpression("Derived")));
+		creation.AddArgument(new PrimitiveExpression(1));
+		IElementCollection constructors = _Resolver.FindConstructors(creation, creation.Arguments);
+		Assert.Same(_Constructor, Assert.Single(constructors.GetEnumerable()));
+		Assert.Same(_Derived, _Resolver.ResolveExpression(creation));
+	}
+
+	[Fact]
+	public void ResolvesATypeReference()
+	{
+		TypeReferenceExpression reference = InRun(new TypeReferenceExpression("Base"));
+		Assert.Same(_Base, _Resolver.ResolveType(reference));
+	}
+
+	[Fact]
+	public void FindsTheBaseMember()
+	{
+		Assert.Same(_BaseDescribe, _Resolver.GetBaseMember(_Describe));
+	}
+
+	[Fact]
+	public void ResolvesTheTypesOfALiteralAndOfABinaryExpression()
+	{
+		PrimitiveExpression literal = InRun(new PrimitiveExpression(5));
+		Assert.Equal("System.Int32", _Resolver.ResolveExpression(literal).FullName);
+		// int * double promotes to double.
+		BinaryOperatorExpression product = InRun(new BinaryOperatorExpression(new ElementReferenceExpression("local"), BinaryOperatorType.Multiply, new PrimitiveExpression(1.5)));
+		Assert.Equal("System.Double", _Resolver.ResolveExpression(product).FullName);
+	}
+
+	[Fact]
+	public void AnUnknownNameResolvesToNothing()
+	{
+		ElementReferenceExpression reference = InRun(new ElementReferenceExpression("missing"));
+		Assert.Null(_Resolver.FindFirstDeclaration(reference));
+		Assert.Null(_Resolver.ResolveExpression(reference));
+	}
 }

@@ -1,5 +1,8 @@
 // Stands in for AssemblyReferenceManager.cs (issue 10) while that file is out of the build: only
 // the members the resolver reads. Drop this file when AssemblyReferenceManager.cs joins.
+using System.IO;
+using System.Reflection;
+
 namespace DevExpress.SolriNex.StructuralParser {
 	public class AssemblyReferenceManager {
 		static AssemblyReferenceManager _Instance;
@@ -9,11 +12,18 @@ namespace DevExpress.SolriNex.StructuralParser {
 		public AssemblyReferenceCollection Assemblies {
 			get { return _Assemblies; }
 		}
+		/// <summary>
+		/// The reference for an assembly file; a file not yet referenced is loaded and added.
+		/// </summary>
 		public AssemblyReference GetAssemblyReference(string path) {
 			foreach (AssemblyReference reference in _Assemblies)
 				if (string.Compare(reference.FilePath, path, true) == 0)
 					return reference;
-			return null;
+			if (string.IsNullOrEmpty(path) || !File.Exists(path))
+				return null;
+			AssemblyReference result = new AssemblyReference(path, new ReflectionAssemblyModel(Assembly.LoadFrom(path)));
+			_Assemblies.Add(result);
+			return result;
 		}
 		/// <summary>
 		/// The path of the core library (mscorlib) of the running framework.

@@ -1,5 +1,5 @@
 namespace DevExpress.SolriNex.StructuralParser {
-	public interface IReferenceExpression : IExpression {
+	public interface IReferenceExpression : IExpression, IWithSource {
 		/// <summary>
 		/// The qualifier before the name ("a" in "a.x"); null for a plain name.
 		/// </summary>

@@ -15,7 +15,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if (resolver == null)
 				return null;
-			return resolver.ResolveType(this);
+			return resolver.Resolve((ITypeReferenceExpression)this);
 		}
 
 		public override LanguageElementType ElementType

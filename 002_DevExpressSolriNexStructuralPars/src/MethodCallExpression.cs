@@ -3,7 +3,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 	/// A call used as a value ("M(a, b)", "x.M()"); the method reference and the arguments are
 	/// child nodes.
 	/// </summary>
-	public class MethodCallExpression : Expression, IMethodCallExpression {
+	public class MethodCallExpression : Expression, IMethodCallExpression, IWithSource, IWithArguments {
 		Expression _Source;
 		ExpressionCollection _Arguments = new ExpressionCollection();
 
@@ -23,6 +23,9 @@ namespace DevExpress.SolriNex.StructuralParser {
 			get { return _Source; }
 		}
 		public IExpressionCollection Arguments {
+			get { return _Arguments; }
+		}
+		public IExpressionCollection Args {
 			get { return _Arguments; }
 		}
 	}

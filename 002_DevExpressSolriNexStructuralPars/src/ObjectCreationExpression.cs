@@ -2,7 +2,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 	/// <summary>
 	/// "new T(args)": the type reference and the arguments are child nodes.
 	/// </summary>
-	public class ObjectCreationExpression : Expression, IObjectCreationExpression {
+	public class ObjectCreationExpression : Expression, IObjectCreationExpression, IWithArguments {
 		TypeReferenceExpression _ObjectType;
 		ExpressionCollection _Arguments = new ExpressionCollection();
 
@@ -25,6 +25,9 @@ namespace DevExpress.SolriNex.StructuralParser {
 			get { return null; }
 		}
 		public IExpressionCollection Arguments {
+			get { return _Arguments; }
+		}
+		public IExpressionCollection Args {
 			get { return _Arguments; }
 		}
 	}

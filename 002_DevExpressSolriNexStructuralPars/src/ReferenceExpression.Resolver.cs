@@ -1,6 +1,9 @@
 namespace DevExpress.SolriNex.StructuralParser {
 	// The dotted signature of a reference and the kinds the resolver tells apart.
 	public abstract partial class ReferenceExpression {
+		IExpression IWithSource.Source {
+			get { return Source; }
+		}
 		/// <summary>
 		/// The qualifier written between source and name (C++ "A::B"); none in a C#-like tree.
 		/// </summary>

@@ -1,0 +1,4 @@
+namespace DevExpress.SolriNex.StructuralParser {
+	public partial class Class : IClassElement {
+	}
+}
