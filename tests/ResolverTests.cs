@@ -59,7 +59,7 @@ class TreeSourceModelService : ISourceModelService
 // namespace Shapes {
 //   class Base { protected int count; public void M(int value) {} public void M(string text) {} public virtual string Describe() {} }
 //   class Derived : Base { string name; public Derived(int start) {} public T Echo<T>(T value) {} public override string Describe() {}
-//     void Run() { int local = 5; Derived other; M(local); M("text"); other.count; new Derived(1); 5; local * 1.5; Base; missing; } } }
+//     void Run() { int local = 5; Derived other; M(local); M("text"); Echo(5); other.count; new Derived(1); 5; local * 1.5; Base; missing; } } }
 [Collection("ParserServices")]
 public class ResolverTests : IDisposable
 {
@@ -144,6 +144,10 @@ public class ResolverTests : IDisposable
 		withString.AddArgument(new PrimitiveExpression("text"));
 		Assert.Same(_MInt, _Resolver.FindFirstDeclaration(withInt));
 		Assert.Same(_MString, _Resolver.FindFirstDeclaration(withString));
+		// A parameter typed by the method's type parameter takes the argument.
+		MethodCallExpression generic = InRun(new MethodCallExpression(new MethodReferenceExpression(null, "Echo")));
+		generic.AddArgument(new PrimitiveExpression(5));
+		Assert.Same(_Echo, _Resolver.FindFirstDeclaration(generic));
 	}
 
 	[Fact]

@@ -17,9 +17,24 @@ namespace DevExpress.SolriNex.StructuralParser
 				return file == null ? null : file.Project;
 			}
 		}
-		public virtual IAssemblyModel AssemblyModel
+		IAssemblyModel _AssemblyModel;
+
+		/// <summary>
+		/// The assembly model the element was read from; elements below an element read from an
+		/// assembly share its model.
+		/// </summary>
+		public IAssemblyModel AssemblyModel
 		{
-			get { return null; }
+			get
+			{
+				if (_AssemblyModel != null)
+					return _AssemblyModel;
+				return Parent == null ? null : Parent.AssemblyModel;
+			}
+		}
+		public void SetAssemblyModel(IAssemblyModel model)
+		{
+			_AssemblyModel = model;
 		}
 		public bool InReferencedAssembly
 		{

@@ -66,6 +66,9 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis {
 				return false;
 			if (toName == "System.Object")
 				return true;
+			ITypeElement typeParameter = to as ITypeElement;
+			if (typeParameter != null && typeParameter.IsTypeParameter)
+				return SatisfiesConstraints(resolver, from, typeParameter, mode);
 			if (IsNumericWidening(fromName, toName))
 				return true;
 			IPrimitiveExpression literal = argument as IPrimitiveExpression;
@@ -83,6 +86,20 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis {
 					return true;
 			}
 			return false;
+		}
+		/// <summary>
+		/// A type parameter not yet bound to a type argument takes any type that converts to each
+		/// of its constraint types.
+		/// </summary>
+		static bool SatisfiesConstraints(ISourceTreeResolver resolver, IElement from, ITypeElement typeParameter, TypeConversionMode mode) {
+			if (typeParameter.PrimaryAncestor != null && !HasConversion(resolver, from, typeParameter.PrimaryAncestor, mode))
+				return false;
+			ITypeReferenceExpressionCollection others = typeParameter.SecondaryAncestors;
+			if (others != null)
+				foreach (ITypeReferenceExpression constraint in others)
+					if (!HasConversion(resolver, from, constraint, mode))
+						return false;
+			return true;
 		}
 		static bool IsNumericWidening(string from, string to) {
 			foreach (string[] row in s_NumericConversions)
