@@ -136,6 +136,18 @@ public class ResolverTests : IDisposable
 	}
 
 	[Fact]
+	public void ALocalHidesAFieldAndStaysInItsMethod()
+	{
+		_Base.AddNode(new Variable("int", "local") { Visibility = MemberVisibility.Private });
+		Method other = new Method("void", "Other");
+		_Derived.AddNode(other);
+		ElementReferenceExpression inOther = new ElementReferenceExpression("local");
+		other.AddNode(inOther);
+		Assert.Same(_Local, _Resolver.FindFirstDeclaration(InRun(new ElementReferenceExpression("local"))));
+		Assert.NotSame(_Local, _Resolver.FindFirstDeclaration(inOther));
+	}
+
+	[Fact]
 	public void ResolvesACallToTheOverloadItsArgumentsPick()
 	{
 		MethodCallExpression withInt = InRun(new MethodCallExpression(new MethodReferenceExpression(null, "M")));

@@ -6,7 +6,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 		public static readonly ElementFilterBase Type = new TypeDeclarationFilter();
 		public static readonly ElementFilterBase Method = new MethodFilter();
 		public static readonly ElementFilterBase Property = new PropertyFilter();
-		public static readonly ElementFilterBase Field = new ElementTypeFilter(typeof(IFieldElement));
+		public static readonly ElementFilterBase Field = new PredicateElementFilter(IsField);
 		public static readonly ElementFilterBase Local = new PredicateElementFilter(IsLocal);
 		public static readonly ElementFilterBase PublicParameterLessMethod = new PublicParameterLessMethodFilter();
 
@@ -37,6 +37,12 @@ namespace DevExpress.SolriNex.StructuralParser {
 			if (variable == null || element is IParameterElement)
 				return false;
 			return variable.Visibility == MemberVisibility.Local || element is ILocalDeclaration;
+		}
+		/// <summary>
+		/// A variable declared by a type or namespace: neither a local nor a parameter.
+		/// </summary>
+		public static bool IsField(IElement element) {
+			return element is IFieldElement || (element is IBaseVariable && !(element is IParameterElement) && !IsLocal(element));
 		}
 		public static bool IsExternMember(IElement element) {
 			return element != null && element.ElementType == LanguageElementType.ExternMarker;

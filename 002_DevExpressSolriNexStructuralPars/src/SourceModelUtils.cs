@@ -66,7 +66,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// <summary>
 		/// Turns the C++ and pointer member access operators ("::", "->") into dots.
 		/// </summary>
-		public static string ReplaceAccessOperators(string name) {
+		public static string ReplaceAccessOperators(string name)
+		{
 			if (name == null)
 				return null;
 			return name.Replace("::", ".").Replace("->", ".");
@@ -74,7 +75,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// <summary>
 		/// Drops the verbatim-identifier mark ("@class" is the name "class").
 		/// </summary>
-		public static string CleanUpName(string name) {
+		public static string CleanUpName(string name)
+		{
 			if (name != null && name.StartsWith("@"))
 				return name.Substring(1);
 			return name;
@@ -82,10 +84,12 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// <summary>
 		/// The scope a declaration belongs to: the element that holds it.
 		/// </summary>
-		public static IElement GetParent(IElement element) {
+		public static IElement GetParent(IElement element)
+		{
 			return element == null ? null : element.Parent;
 		}
-		static bool HasExtension(ISourceFile file, params string[] extensions) {
+		static bool HasExtension(ISourceFile file, params string[] extensions)
+		{
 			if (file == null || file.Name == null)
 				return false;
 			string extension = Path.GetExtension(file.Name);
@@ -94,16 +98,19 @@ namespace DevExpress.SolriNex.StructuralParser
 					return true;
 			return false;
 		}
-		public static bool IsXamlFile(ISourceFile file) {
+		public static bool IsXamlFile(ISourceFile file)
+		{
 			return HasExtension(file, ".xaml");
 		}
-		public static bool IsAspxFile(ISourceFile file) {
+		public static bool IsAspxFile(ISourceFile file)
+		{
 			return HasExtension(file, ".aspx", ".ascx", ".asmx", ".master", ".ashx");
 		}
 		/// <summary>
 		/// A markup name without its namespace prefix ("local:MyControl" gives "MyControl").
 		/// </summary>
-		public static string GetXamlNameWithoutQualifier(string name) {
+		public static string GetXamlNameWithoutQualifier(string name)
+		{
 			if (name == null)
 				return null;
 			int index = name.IndexOf(':');
@@ -112,23 +119,27 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// <summary>
 		/// The name of the attribute that gives a markup file's class ("x:Class").
 		/// </summary>
-		public static string GetXamlClassQualifiedName(SourceFile file) {
+		public static string GetXamlClassQualifiedName(SourceFile file)
+		{
 			return IsXamlFile(file) ? "x:Class" : null;
 		}
 		/// <summary>
 		/// True for the "global" alias qualifier ("global::System").
 		/// </summary>
-		public static bool IsGlobalReferenceExpression(IReferenceExpression expression) {
+		public static bool IsGlobalReferenceExpression(IReferenceExpression expression)
+		{
 			IQualifiedAliasExpression alias = expression as IQualifiedAliasExpression;
 			return alias != null && alias.IsGlobal;
 		}
 		/// <summary>
 		/// The elements below an element, depth first, that the filter passes.
 		/// </summary>
-		public static IEnumerable<IElement> GetElementEnumerator(IElement element, PredicateElementFilter filter) {
+		public static IEnumerable<IElement> GetElementEnumerator(IElement element, PredicateElementFilter filter)
+		{
 			if (element == null)
 				yield break;
-			foreach (IElement child in element.Children) {
+			foreach (IElement child in element.Children)
+			{
 				if (filter.Apply(child))
 					yield return child;
 				foreach (IElement nested in GetElementEnumerator(child, filter))
@@ -139,7 +150,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// Strict semantics allow implicit conversions only when choosing overloads: true for
 		/// every language but Basic.
 		/// </summary>
-		public static bool HasStrictSemantics() {
+		public static bool HasStrictSemantics()
+		{
 			ILanguageService languageService = ParserServices.LanguageService;
 			return languageService == null || !languageService.IsBasic;
 		}
