@@ -9,13 +9,13 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// gives it.
 	/// </summary>
 	[Serializable]
-	abstract class LiteMetaDataTypeReferenceExpression : LiteMetaDataExpression, ITypeReferenceExpression
+	abstract partial class LiteMetaDataTypeReferenceExpression : LiteMetaDataExpression, ITypeReferenceExpression
 	{
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
 			if (resolver == null)
 				return null;
-			return resolver.ResolveType(this);
+			return resolver.Resolve((ITypeReferenceExpression)this);
 		}
 
 		public override LanguageElementType ElementType
