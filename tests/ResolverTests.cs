@@ -203,6 +203,18 @@ public class ResolverTests : IDisposable
 	}
 
 	[Fact]
+	public void MemberSignatureFilterMatchesMethodsBySignatureAndOtherMembersByName()
+	{
+		MemberSignatureFilter bySignature = new MemberSignatureFilter(_Resolver, _MInt);
+		Assert.True(bySignature.Apply(_MInt));
+		Assert.False(bySignature.Apply(_MString));
+		Assert.False(bySignature.Apply(_Count));
+		MemberSignatureFilter byName = new MemberSignatureFilter(_Resolver, _Count);
+		Assert.True(byName.Apply(new Variable("string", "count")));
+		Assert.False(byName.Apply(_Local));
+	}
+
+	[Fact]
 	public void AnUnknownNameResolvesToNothing()
 	{
 		ElementReferenceExpression reference = InRun(new ElementReferenceExpression("missing"));

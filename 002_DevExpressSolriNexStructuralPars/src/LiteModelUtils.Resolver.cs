@@ -100,6 +100,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			return NamesMatch(element, name, IsCaseSensitive(element));
 		}
+		public static bool NamesMatch(IElement element, IElement other)
+		{
+			return NamesMatch(element, GetSignaturePart(other));
+		}
 		public static string GetSimpleName(IProjectElement project, IElement element)
 		{
 			string name = GetSignaturePart(element);
