@@ -12,9 +12,9 @@ public class LiteElementTests
 {
 	static LiteElementTests()
 	{
-		// The registry takes each class once per process; another test may have registered already.
-		try { LiteMetaDataElementRegistry.RegisterLiteMetaDataElements(); }
-		catch (ArgumentException) { }
+		// The registry takes each class once per process: the program's own path registers them,
+		// when AssemblyReferenceManager is first created.
+		GC.KeepAlive(AssemblyReferenceManager.Instance);
 	}
 
 	static T Typed<T>(T member, string typeName) where T : LiteMetaDataTypedMemberElement

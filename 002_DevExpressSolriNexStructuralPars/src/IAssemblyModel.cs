@@ -12,5 +12,6 @@ namespace DevExpress.SolriNex.StructuralParser {
 		/// Loads the members of an element that was read lazily (only its name at first).
 		/// </summary>
 		void CompleteElementIfNeeded(IElement element);
+		void CompleteElement(IElement element, bool full);
 	}
 }

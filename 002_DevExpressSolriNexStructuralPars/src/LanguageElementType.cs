@@ -52,6 +52,8 @@ namespace DevExpress.SolriNex.StructuralParser {
 		Volatile,
 		With,
 		XmlProcessingInstruction,
-		Project
+		Project,
+		Solution,
+		AssemblyReference
 	}
 }

@@ -38,6 +38,12 @@ namespace DevExpress.SolriNex.StructuralParser {
 		public string FilePath {
 			get { return _FilePath; }
 		}
+		/// <summary>
+		/// The solution that holds the project (SolutionElement.AddProject), or null.
+		/// </summary>
+		public SolutionElement Solution {
+			get { return Parent as SolutionElement; }
+		}
 		public ProjectSourceModelCache SourceModel {
 			get { return _SourceModel; }
 		}

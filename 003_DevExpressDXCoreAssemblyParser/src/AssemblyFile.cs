@@ -40,5 +40,13 @@ namespace DevExpress.DXCore.AssemblyParser
             // relative to the metadata root.
             m_MetaData = new MetaData(peImage.Reader.Read(cliHeader.MetaData.Size));
         }
+
+        /// <summary>
+        /// Gets the metadata root of the assembly.
+        /// </summary>
+        internal MetaData MetaData
+        {
+            get { return m_MetaData; }
+        }
     }
 }

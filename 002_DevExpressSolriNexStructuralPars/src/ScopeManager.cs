@@ -1,0 +1,46 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using DevExpress.DXCore.AssemblyParser;
+using DevExpress.DXCore.IO;
+using DevExpress.DXCore.MetaData;
+using DevExpress.DXCore.MetaData.Internal;
+using DevExpress.SolriNex.VSCore;
+
+namespace DevExpress.SolriNex.StructuralParser {
+	/// <summary>
+	/// The metadata scopes of the assembly files the models read, opened once per file through the
+	/// assembly reader and kept until CloseAll.
+	/// </summary>
+	public static class ScopeManager {
+		static Dictionary<string, MetaDataScope> _Scopes = new Dictionary<string, MetaDataScope>(StringComparer.OrdinalIgnoreCase);
+
+		/// <summary>
+		/// Reads the file's metadata; a file that is not a managed assembly throws ArgumentException.
+		/// </summary>
+		internal static MetaDataScope OpenScope(string path, ScopeOptions options) {
+			lock (_Scopes) {
+				MetaDataScope scope;
+				if (!_Scopes.TryGetValue(path, out scope)) {
+					scope = new MetaDataScope(new AssemblyFile(new PEImage(path)).MetaData);
+					_Scopes.Add(path, scope);
+				}
+				return scope;
+			}
+		}
+		public static void CloseAll() {
+			lock (_Scopes)
+				_Scopes.Clear();
+		}
+		/// <summary>
+		/// The file of a referenced assembly with the full name, else the shared assembly with its
+		/// simple name.
+		/// </summary>
+		public static string GetAssemblyPath(string fullName) {
+			foreach (AssemblyReference reference in AssemblyReferenceManager.Instance.Assemblies)
+				if (string.Compare(reference.FullName, fullName, true) == 0 && !string.IsNullOrEmpty(reference.FilePath))
+					return reference.LocaPath;
+			return FrameworkHelper.GetAssemblyPath(new AssemblyName(fullName).Name);
+		}
+	}
+}
