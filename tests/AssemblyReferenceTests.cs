@@ -171,10 +171,26 @@ public class AssemblyReferenceTests : IDisposable
 	}
 
 	[Fact]
+	public void ARebuildReadsAChangedFileAgain()
+	{
+		string path = Copy(ParserDll, _Folder);
+		AssemblyReference reference = _Manager.GetAssemblyReference(path);
+		Assert.NotNull(_Manager.FindElementByFullName(path, "DevExpress.SolriNex.StructuralParser.AssemblyCacheTable", true));
+		File.Copy(TestsDll, path, true);
+		File.SetLastWriteTime(path, DateTime.Now.AddMinutes(1));
+		Assert.Null(_Manager.FindElementByFullName(path, "AssemblyReferenceTests", true));
+
+		_Manager.Rebuild();
+		Assert.Same(reference, _Manager.GetAssemblyReference(path));
+		Assert.NotNull(_Manager.FindElementByFullName(path, "AssemblyReferenceTests", true));
+		Assert.Null(_Manager.FindElementByFullName(path, "DevExpress.SolriNex.StructuralParser.AssemblyCacheTable", true));
+	}
+
+	[Fact]
 	public void AFileThatIsNotAnAssemblyIsRefused()
 	{
 		string text = Path.Combine(_Folder, "notes.dll");
 		File.WriteAllText(text, new string('x', 512));
-		Assert.ThrowsAny<Exception>(() => _Manager.FindElementByFullName(text, "System.Object", true));
+		Assert.Throws<ArgumentException>(() => _Manager.FindElementByFullName(text, "System.Object", true));
 	}
 }

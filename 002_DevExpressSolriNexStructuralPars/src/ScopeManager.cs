@@ -9,23 +9,25 @@ using DevExpress.SolriNex.VSCore;
 
 namespace DevExpress.SolriNex.StructuralParser {
 	/// <summary>
-	/// The metadata scopes of the assembly files the models read, opened once per file through the
-	/// assembly reader and kept until CloseAll.
+	/// The metadata scopes of the assembly files the models read, opened through the assembly
+	/// reader once per file and write time (a file written since is read again) and kept until
+	/// CloseAll.
 	/// </summary>
 	public static class ScopeManager {
-		static Dictionary<string, MetaDataScope> _Scopes = new Dictionary<string, MetaDataScope>(StringComparer.OrdinalIgnoreCase);
+		static Dictionary<string, KeyValuePair<DateTime, MetaDataScope>> _Scopes = new Dictionary<string, KeyValuePair<DateTime, MetaDataScope>>(StringComparer.OrdinalIgnoreCase);
 
 		/// <summary>
 		/// Reads the file's metadata; a file that is not a managed assembly throws ArgumentException.
 		/// </summary>
 		internal static MetaDataScope OpenScope(string path, ScopeOptions options) {
 			lock (_Scopes) {
-				MetaDataScope scope;
-				if (!_Scopes.TryGetValue(path, out scope)) {
-					scope = new MetaDataScope(new AssemblyFile(new PEImage(path)).MetaData);
-					_Scopes.Add(path, scope);
+				KeyValuePair<DateTime, MetaDataScope> scope;
+				DateTime writeTime = System.IO.File.GetLastWriteTimeUtc(path);
+				if (!_Scopes.TryGetValue(path, out scope) || scope.Key != writeTime) {
+					scope = new KeyValuePair<DateTime, MetaDataScope>(writeTime, new MetaDataScope(new AssemblyFile(new PEImage(path)).MetaData));
+					_Scopes[path] = scope;
 				}
-				return scope;
+				return scope.Value;
 			}
 		}
 		public static void CloseAll() {
