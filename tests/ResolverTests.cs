@@ -39,6 +39,11 @@ class CSharpLanguageService : ILanguageService
 	public bool SupportsPrototypesAndImplementations() { return false; }
 	public bool SupportsNestedNamespaceSearch() { return true; }
 	public bool CheckBaseMemberVirtualModifier() { return true; }
+	public string GetLanguageID(string language) { return "CSharp"; }
+	public string SupportedFileExtensions { get { return ".cs"; } }
+	public bool SupportsFileBuildAction(SourceFile file) { return true; }
+	public SourceFile ParseFile(string code, string languageID) { throw new NotSupportedException("the caller's trees are built, not parsed"); }
+	public Expression ParseExpression(string code, int line, int offset, string languageID) { throw new NotSupportedException("the caller's trees are built, not parsed"); }
 }
 
 /// <summary>

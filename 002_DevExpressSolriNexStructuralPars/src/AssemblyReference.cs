@@ -10,6 +10,10 @@ namespace DevExpress.SolriNex.StructuralParser {
 			_FilePath = filePath;
 			_AssemblyModel = assemblyModel;
 		}
+		public AssemblyReference(string filePath) : this(filePath, null) {
+		}
+		public AssemblyReference(System.Reflection.AssemblyName assemblyName) : this(new System.Uri(assemblyName.CodeBase).LocalPath, null) {
+		}
 		public string FilePath {
 			get { return _FilePath; }
 		}
@@ -20,6 +24,12 @@ namespace DevExpress.SolriNex.StructuralParser {
 			if (_AssemblyModel == null)
 				return null;
 			return _AssemblyModel.FindElementByFullName(fullName, searchInNestedTypes, caseSensitive);
+		}
+		public IElement FindElementByFullName(string fullName, bool cache, bool caseSensitive, bool complete) {
+			return FindElementByFullName(fullName, true, caseSensitive);
+		}
+		public IElementCollection FindExtensionMethods(string namespaceName, string name, bool caseSensitive) {
+			return null;
 		}
 	}
 }

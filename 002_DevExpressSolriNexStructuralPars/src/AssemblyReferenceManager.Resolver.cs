@@ -28,6 +28,18 @@ namespace DevExpress.SolriNex.StructuralParser {
 		/// <summary>
 		/// The path of the core library (mscorlib) of the running framework.
 		/// </summary>
+		public AssemblyReference AddAssemblyReference(ProjectElement project, AssemblyReference assembly, DevExpress.DXCore.MetaData.ScopeOptions options) {
+			AssemblyReference result = GetAssemblyReference(assembly.FilePath);
+			return result == null ? assembly : result;
+		}
+		public void RemoveAssemblyReference(ProjectElement project, AssemblyReference assembly) {
+		}
+		public string GetAssemblyPath(string assemblyName) {
+			return null;
+		}
+		public string GetVBRuntimeAssemblyPath() {
+			return null;
+		}
 		public string GetCoreAssemblyPath() {
 			return typeof(object).Assembly.Location;
 		}

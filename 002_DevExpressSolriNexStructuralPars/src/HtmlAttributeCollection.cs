@@ -1,10 +1,11 @@
 using System;
+using System.Collections;
 
 namespace DevExpress.SolriNex.StructuralParser {
 	/// <summary>
 	/// The attributes among a tag's nodes, found by name without regard to case.
 	/// </summary>
-	public class HtmlAttributeCollection {
+	public class HtmlAttributeCollection : IEnumerable {
 		IElement _Owner;
 
 		public HtmlAttributeCollection(IElement owner) {
@@ -19,6 +20,22 @@ namespace DevExpress.SolriNex.StructuralParser {
 				}
 				return null;
 			}
+		}
+		ArrayList GetAttributes() {
+			ArrayList result = new ArrayList();
+			foreach (IElement child in _Owner.Children)
+				if (child is HtmlAttribute)
+					result.Add(child);
+			return result;
+		}
+		public HtmlAttribute this[int index] {
+			get { return (HtmlAttribute)GetAttributes()[index]; }
+		}
+		public int Count {
+			get { return GetAttributes().Count; }
+		}
+		public IEnumerator GetEnumerator() {
+			return GetAttributes().GetEnumerator();
 		}
 	}
 }

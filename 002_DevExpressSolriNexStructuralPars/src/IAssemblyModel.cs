@@ -11,6 +11,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 		/// <summary>
 		/// Loads the members of an element that was read lazily (only its name at first).
 		/// </summary>
+		void CompleteElement(IElement element, bool full);
 		void CompleteElementIfNeeded(IElement element);
 	}
 }

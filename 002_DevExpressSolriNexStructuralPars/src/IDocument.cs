@@ -5,5 +5,10 @@ namespace DevExpress.SolriNex.StructuralParser {
 	public interface IDocument {
 		QueuedReplace QueueReplace(SourceRange range, string text);
 		void ApplyQueuedEdits();
+		/// <summary>
+		/// Set when the macros the document uses were defined anew, so that it is parsed again.
+		/// </summary>
+		bool MacrosRedefined { get; set; }
+		ISourceFile FileNode { get; }
 	}
 }

@@ -31,7 +31,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 		/// <summary>
 		/// Every element below this one, depth first.
 		/// </summary>
-		System.Collections.Generic.IEnumerable<IElement> AllChildren { get; }
+		IElementCollection AllChildren { get; }
 		ITypeElement ParentType { get; }
 		IMethodElement ParentMethod { get; }
 		IPropertyElement ParentProperty { get; }

@@ -52,5 +52,24 @@ namespace DevExpress.SolriNex.StructuralParser {
 		/// True when an override must still say how the base member was declared (virtual).
 		/// </summary>
 		bool CheckBaseMemberVirtualModifier();
+		/// <summary>
+		/// The language of a page's Language attribute ("C#", "VB", ...).
+		/// </summary>
+		string GetLanguageID(string language);
+		/// <summary>
+		/// The file extensions of the language, separated by ';' (".cs").
+		/// </summary>
+		string SupportedFileExtensions { get; }
+		/// <summary>
+		/// Whether the project system gives the file's build action, so that only compiled files
+		/// count.
+		/// </summary>
+		bool SupportsFileBuildAction(SourceFile file);
+		/// <summary>
+		/// Parses code of the language into a file; the expression form places it at a line and
+		/// offset of its document.
+		/// </summary>
+		SourceFile ParseFile(string code, string languageID);
+		Expression ParseExpression(string code, int line, int offset, string languageID);
 	}
 }

@@ -6,7 +6,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 		/// The variable a Basic function declares implicitly under its own name; none in C#.
 		/// </summary>
 		bool HasImplicitVariable { get; }
-		IElement ImplicitVariable { get; }
+		IBaseVariable ImplicitVariable { get; }
 		/// <summary>
 		/// True for a static method whose first parameter is marked "this".
 		/// </summary>

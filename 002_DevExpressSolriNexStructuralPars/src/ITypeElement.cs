@@ -3,6 +3,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 		ITypeReferenceExpression PrimaryAncestor { get; }
 		ITypeReferenceExpressionCollection SecondaryAncestors { get; }
 		IMemberElementCollection Members { get; }
+		IAttributeElementCollection Attributes { get; }
 		bool IsTypeParameter { get; }
 		IElement FindMember(string name, IElementFilter filter, bool searchInAncestors);
 		bool DescendsFrom(ITypeElement type);

@@ -19,7 +19,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			get { return ElementTreeHelper.GetFile(this); }
 		}
 		public TextRange FirstNameRange {
-			get { return new TextRange(_Range); }
+			get { return new TextRange(NameRange); }
 		}
 		public ITextRangeCollection Ranges {
 			get {
@@ -46,8 +46,12 @@ namespace DevExpress.SolriNex.StructuralParser {
 		public bool IsFakeNode {
 			get { return false; }
 		}
-		public IEnumerable<IElement> AllChildren {
-			get { return ElementTreeHelper.GetAllChildren(this); }
+		public IElementCollection AllChildren {
+			get {
+				IElementCollection result = new IElementCollection();
+				result.AddRange(ElementTreeHelper.GetAllChildren(this));
+				return result;
+			}
 		}
 		public ITypeElement ParentType {
 			get { return ElementTreeHelper.GetParent<ITypeElement>(this); }

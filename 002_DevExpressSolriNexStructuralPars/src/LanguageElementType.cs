@@ -52,6 +52,9 @@ namespace DevExpress.SolriNex.StructuralParser {
 		Volatile,
 		With,
 		XmlProcessingInstruction,
-		Project
+		Project,
+		TemplateModifier,
+		HtmlScriptDefinition,
+		InExpression
 	}
 }

@@ -5,5 +5,9 @@ namespace DevExpress.SolriNex.StructuralParser
 	[Serializable]
 	class LiteAttributeElementCollection : LiteElementCollection, IAttributeElementCollection
 	{
+		IAttributeElement IAttributeElementCollection.this[int index]
+		{
+			get { return (IAttributeElement)this[index]; }
+		}
 	}
 }

@@ -8,6 +8,9 @@ namespace DevExpress.SolriNex.StructuralParser
 	[Serializable]
 	class LiteClassElement : LiteTypeElement, IClassElement
 	{
+		public LiteClassElement()
+		{
+		}
 		public LiteClassElement(string name)
 			: base(name)
 		{

@@ -44,9 +44,14 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return false; }
 		}
-		public IEnumerable<IElement> AllChildren
+		public IElementCollection AllChildren
 		{
-			get { return ElementTreeHelper.GetAllChildren(this); }
+			get
+			{
+				IElementCollection result = new IElementCollection();
+				result.AddRange(ElementTreeHelper.GetAllChildren(this));
+				return result;
+			}
 		}
 		public ITypeElement ParentType
 		{

@@ -20,7 +20,14 @@ namespace DevExpress.SolriNex.StructuralParser
 			{ typeof(LiteArrayTypeElement), LiteElementType.ArrayTypeElement },
 			{ typeof(LiteAnonymousTypeElement), LiteElementType.AnonymousTypeElement },
 			{ typeof(LitePropertyElement), LiteElementType.PropertyElement },
-			{ typeof(LiteTypeReferenceExpression), LiteElementType.TypeReferenceExpression }
+			{ typeof(LiteTypeReferenceExpression), LiteElementType.TypeReferenceExpression },
+			{ typeof(LiteNamespaceElement), LiteElementType.NamespaceElement },
+			{ typeof(LiteClassElement), LiteElementType.ClassElement },
+			{ typeof(LiteStructElement), LiteElementType.StructElement },
+			{ typeof(LiteMethodElement), LiteElementType.MethodElement },
+			{ typeof(LiteFieldElement), LiteElementType.FieldElement },
+			{ typeof(LiteParameterElement), LiteElementType.ParameterElement },
+			{ typeof(LiteTypeParameterElement), LiteElementType.TypeParameterElement }
 		};
 
 		string _Name;
@@ -55,6 +62,20 @@ namespace DevExpress.SolriNex.StructuralParser
 					return new LitePropertyElement();
 				case LiteElementType.TypeReferenceExpression:
 					return new LiteTypeReferenceExpression();
+				case LiteElementType.NamespaceElement:
+					return new LiteNamespaceElement();
+				case LiteElementType.ClassElement:
+					return new LiteClassElement();
+				case LiteElementType.StructElement:
+					return new LiteStructElement();
+				case LiteElementType.MethodElement:
+					return new LiteMethodElement();
+				case LiteElementType.FieldElement:
+					return new LiteFieldElement();
+				case LiteElementType.ParameterElement:
+					return new LiteParameterElement();
+				case LiteElementType.TypeParameterElement:
+					return new LiteTypeParameterElement();
 			}
 			return null;
 		}
@@ -130,16 +151,20 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 
 		/// <summary>
-		/// Locations (file path, range, name range) and then the children; ReadData reads them in
-		/// the same order.
+		/// Locations (file path, or its index in a LiteDataWriter's file table, range, name range)
+		/// and then the children; ReadData reads them in the same order.
 		/// </summary>
 		public virtual void WriteData(BinaryWriter writer)
 		{
 			int count = _Files == null ? 0 : _Files.Count;
 			writer.Write(count);
+			LiteDataWriter dataWriter = writer as LiteDataWriter;
 			for (int i = 0; i < count; i++)
 			{
-				writer.Write(_Files[i].Name);
+				if (dataWriter != null)
+					dataWriter.WriteFile(_Files[i]);
+				else
+					writer.Write(_Files[i].Name);
 				WriteRange(writer, _Ranges[i]);
 				WriteRange(writer, _NameRanges[i]);
 			}
@@ -149,9 +174,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		public virtual void ReadData(BinaryReader reader)
 		{
 			int count = reader.ReadInt32();
+			LiteDataReader dataReader = reader as LiteDataReader;
 			for (int i = 0; i < count; i++)
 			{
-				SourceFile file = new SourceFile(reader.ReadString());
+				SourceFile file = dataReader != null ? dataReader.ReadFile() : new SourceFile(reader.ReadString());
 				TextRange range = ReadRange(reader);
 				AddLocation(file, range, ReadRange(reader));
 			}

@@ -31,6 +31,11 @@ namespace DevExpress.SolriNex.StructuralParser
 			return result;
 		}
 
+		public static implicit operator IElementCollection(LiteElementCollection elements)
+		{
+			return elements == null ? null : elements.ToIElementCollection();
+		}
+
 		public IElementCollection ToIElementCollection()
 		{
 			IElementCollection result = new IElementCollection();

@@ -9,6 +9,13 @@ namespace DevExpress.SolriNex.StructuralParser
 		ArrayTypeElement = 128,
 		AnonymousTypeElement,
 		PropertyElement,
-		TypeReferenceExpression
+		TypeReferenceExpression,
+		NamespaceElement,
+		ClassElement,
+		StructElement,
+		MethodElement,
+		FieldElement,
+		ParameterElement,
+		TypeParameterElement
 	}
 }

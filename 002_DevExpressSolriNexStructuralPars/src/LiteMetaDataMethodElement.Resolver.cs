@@ -15,7 +15,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return false; }
 		}
-		public IElement ImplicitVariable
+		public IBaseVariable ImplicitVariable
 		{
 			get { return null; }
 		}

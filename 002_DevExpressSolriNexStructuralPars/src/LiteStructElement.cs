@@ -8,6 +8,9 @@ namespace DevExpress.SolriNex.StructuralParser
 	[Serializable]
 	class LiteStructElement : LiteTypeElement, IStructElement
 	{
+		public LiteStructElement()
+		{
+		}
 		public LiteStructElement(string name)
 			: base(name)
 		{

@@ -18,7 +18,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 		public bool HasImplicitVariable {
 			get { return false; }
 		}
-		public IElement ImplicitVariable {
+		public IBaseVariable ImplicitVariable {
 			get { return null; }
 		}
 		/// <summary>

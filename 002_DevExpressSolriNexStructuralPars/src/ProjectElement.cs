@@ -17,7 +17,9 @@ namespace DevExpress.SolriNex.StructuralParser {
 		AssemblyReferenceCollection _References = new AssemblyReferenceCollection();
 		Hashtable _Aliases = new Hashtable();
 		StringCollection _ImportedNamespaces = new StringCollection();
-		ProjectSourceModelCache _SourceModel = new ProjectSourceModelCache();
+		ProjectSourceModelCache _SourceModel;
+		SolutionElement _Solution;
+		string[] _Defines = new string[0];
 
 		public ProjectElement(string name, string filePath) : base(name) {
 			_FilePath = filePath;
@@ -39,7 +41,48 @@ namespace DevExpress.SolriNex.StructuralParser {
 			get { return _FilePath; }
 		}
 		public ProjectSourceModelCache SourceModel {
-			get { return _SourceModel; }
+			get {
+				if (_SourceModel == null)
+					_SourceModel = new ProjectSourceModelCache(this);
+				return _SourceModel;
+			}
+		}
+		public SolutionElement Solution {
+			get { return _Solution; }
+			set { _Solution = value; }
+		}
+		/// <summary>
+		/// The conditional compilation symbols.
+		/// </summary>
+		public string[] Defines {
+			get { return _Defines; }
+			set { _Defines = value; }
+		}
+		/// <summary>
+		/// The project of loose files that belong to no project; its symbols are not cached on disk.
+		/// </summary>
+		public bool IsMiscProject {
+			get { return false; }
+		}
+		/// <summary>
+		/// Whether the root namespace is put before every declaration of the project, as Basic does.
+		/// </summary>
+		public bool SupportsRootNamespace {
+			get { return ParserServices.LanguageService != null && ParserServices.LanguageService.IsBasic; }
+		}
+		/// <summary>
+		/// Symbols the language declares in every project; a C#-like project has none.
+		/// </summary>
+		public LanguageElementCollection GetDefaultProjectSymbols() {
+			return null;
+		}
+		/// <summary>
+		/// The files are the caller's parsed trees, kept as handed in: there is no parsed copy to
+		/// release or to read again from disk.
+		/// </summary>
+		public void ReleaseDiskFile(SourceFile file) {
+		}
+		public void SynchronizeDiskFile(string path, object document) {
 		}
 		public string RootNamespace {
 			get { return _RootNamespace; }
@@ -86,14 +129,20 @@ namespace DevExpress.SolriNex.StructuralParser {
 		public ISourceFileCollection GetAllFiles() {
 			return _Files;
 		}
-		public ISourceFile FindDiskFile(ISourceFile file) {
+		public SourceFile FindDiskFile(ISourceFile file) {
 			return file == null ? null : FindDiskFile(file.Name);
 		}
-		public ISourceFile FindDiskFile(string path) {
+		public SourceFile FindDiskFile(string path) {
 			foreach (ISourceFile file in _Files)
 				if (String.Compare(file.Name, path, StringComparison.OrdinalIgnoreCase) == 0)
-					return file;
+					return file as SourceFile;
 			return null;
+		}
+		ISourceFile IProjectElement.FindDiskFile(ISourceFile file) {
+			return FindDiskFile(file);
+		}
+		ISourceFile IProjectElement.FindDiskFile(string path) {
+			return FindDiskFile(path);
 		}
 		/// <summary>
 		/// The files that declare something with the name.

@@ -65,6 +65,9 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// A type gets its members (fields, properties, methods and constructors that code outside
 		/// the assembly can reach) when the model creates it, so nothing is left to complete.
 		/// </summary>
+		public void CompleteElement(IElement element, bool full)
+		{
+		}
 		public void CompleteElementIfNeeded(IElement element)
 		{
 		}

@@ -7,6 +7,8 @@ namespace DevExpress.SolriNex.StructuralParser
 {
 	static class SourceModelUtils
 	{
+		const string STR_XamlNamespace = "http://schemas.microsoft.com/winfx/2006/xaml";
+
 		/// <summary>
 		/// C# code of an override of the member: a method with the same parameters, or a property
 		/// with a getter. With callBase the body calls the base member; codeBefore and codeAfter
@@ -150,6 +152,57 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// Strict semantics allow implicit conversions only when choosing overloads: true for
 		/// every language but Basic.
 		/// </summary>
+		/// <summary>
+		/// The project's own node of the element's file (the file the project lists under that
+		/// path), or the element's file when it belongs to no project.
+		/// </summary>
+		public static SourceFile GetSourceFileProxy(IElement element)
+		{
+			SourceFile file = element == null ? null : element.FirstFile as SourceFile;
+			if (file == null || file.Project == null)
+				return file;
+			SourceFile proxy = file.Project.FindDiskFile(file);
+			return proxy != null ? proxy : file;
+		}
+		/// <summary>
+		/// The innermost namespace of a dotted name, each part nested in the one before; the
+		/// outermost is added to the collection.
+		/// </summary>
+		public static Namespace RequestNamespace(LanguageElementCollection elements, string name)
+		{
+			Namespace result = null;
+			foreach (string part in name.Split('.'))
+			{
+				Namespace ns = new Namespace(part);
+				if (result == null)
+					elements.Add(ns);
+				else
+					result.AddNode(ns);
+				result = ns;
+			}
+			return result;
+		}
+		/// <summary>
+		/// The prefix a markup file gives the xaml namespace ("x" for xmlns:x="...xaml"); "x" when
+		/// the file declares none.
+		/// </summary>
+		public static string GetXamlNamesQualifier(SourceFile file)
+		{
+			foreach (IElement element in file.AllChildren)
+			{
+				HtmlAttribute attribute = element as HtmlAttribute;
+				if (attribute != null && attribute.Name.StartsWith("xmlns:") && attribute.Value == STR_XamlNamespace)
+					return attribute.Name.Substring("xmlns:".Length);
+			}
+			return "x";
+		}
+		/// <summary>
+		/// A name with the markup prefix ("Class" and "x" give "x:Class").
+		/// </summary>
+		public static string GetXamlQualifiedName(string name, string qualifier)
+		{
+			return String.IsNullOrEmpty(qualifier) ? name : qualifier + ":" + name;
+		}
 		public static bool HasStrictSemantics()
 		{
 			ILanguageService languageService = ParserServices.LanguageService;

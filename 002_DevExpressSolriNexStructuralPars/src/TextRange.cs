@@ -14,12 +14,19 @@ namespace DevExpress.SolriNex.StructuralParser {
 		public static implicit operator SourceRange(TextRange range) {
 			return range.ToSourceRange();
 		}
-		public static explicit operator TextRange(SourceRange range) {
+		public static implicit operator TextRange(SourceRange range) {
 			return new TextRange(range);
 		}
 
 		public SourceRange ToSourceRange() {
 			return _Range;
+		}
+
+		public static bool operator ==(TextRange a, TextRange b) {
+			return a._Range == b._Range;
+		}
+		public static bool operator !=(TextRange a, TextRange b) {
+			return a._Range != b._Range;
 		}
 
 		public override bool Equals(object obj) {

@@ -8,6 +8,9 @@ namespace DevExpress.SolriNex.StructuralParser {
 
 		public TypeReferenceExpression(string name) : this(null, name) {
 		}
+		public TypeReferenceExpression(string name, SourceRange range) : this(null, name) {
+			SetRange(range);
+		}
 		public TypeReferenceExpression(Expression source, string name) : base(source, name) {
 		}
 		public void AddTypeArgument(TypeReferenceExpression typeArgument) {

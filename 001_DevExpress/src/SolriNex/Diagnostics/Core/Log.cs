@@ -17,5 +17,23 @@ namespace DevExpress.SolriNex.Diagnostics.Core
 		{
 			Trace.TraceWarning(message + Environment.NewLine + new StackTrace(1, false));
 		}
+
+		public static void SendException(Exception e)
+		{
+			Trace.TraceError(e.ToString());
+		}
+
+		public static void SendException(string message, Exception e)
+		{
+			Trace.TraceError(message + e);
+		}
+
+		/// <summary>
+		/// Sends at once, without queuing behind other messages; the trace listeners do so anyway.
+		/// </summary>
+		public static void SendExceptionSync(Exception e)
+		{
+			SendException(e);
+		}
 	}
 }
