@@ -109,7 +109,7 @@ public class AssemblyReferenceTests : IDisposable
 		Assert.True(AssemblyReferenceInfo.IsSystemAssembly(core));
 		Assert.False(AssemblyReferenceInfo.IsSystemAssembly(TestsDll));
 		Assert.StartsWith(DevExpress.SolriNex.VSCore.DXCorePaths.GetInstance().UserPath, _Manager.GetAssemblyCachePath(null, core));
-		Assert.Equal(Path.Combine(_Folder, "AssemblyCache", CacheUtils.GetHashedFileName(TestsDll)), _Manager.GetAssemblyCachePath(_Solution, TestsDll));
+		Assert.Equal(Path.Combine(_Folder, ".cache", "AssemblyCache", CacheUtils.GetHashedFileName(TestsDll)), _Manager.GetAssemblyCachePath(_Solution, TestsDll));
 		Assert.Null(_Manager.GetAssemblyCachePath(null, TestsDll));
 	}
 

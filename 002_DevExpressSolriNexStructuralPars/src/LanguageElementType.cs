@@ -54,6 +54,9 @@ namespace DevExpress.SolriNex.StructuralParser {
 		XmlProcessingInstruction,
 		Project,
 		Solution,
-		AssemblyReference
+		AssemblyReference,
+		TemplateModifier,
+		HtmlScriptDefinition,
+		InExpression
 	}
 }

@@ -2,12 +2,14 @@ using System.IO;
 
 namespace DevExpress.SolriNex.StructuralParser {
 	/// <summary>
-	/// The open solution: its projects are its nodes; the caches of its assemblies are kept in
-	/// the folder of its solution file.
+	/// The open solution: its projects are its nodes; the caches of its projects and assemblies
+	/// are kept in the ".cache" folder beside its solution file.
 	/// </summary>
 	public class SolutionElement : LanguageElement {
 		string _FilePath;
 
+		public SolutionElement(string filePath) : this(Path.GetFileNameWithoutExtension(filePath), filePath) {
+		}
 		public SolutionElement(string name, string filePath) : base(name) {
 			_FilePath = filePath;
 		}
@@ -19,14 +21,20 @@ namespace DevExpress.SolriNex.StructuralParser {
 		}
 		public void AddProject(ProjectElement project) {
 			AddNode(project);
+			project.Solution = this;
 		}
 		/// <summary>
-		/// The folder of the solution file; empty when the solution has no file.
+		/// The ".cache" folder beside the solution file; empty when the solution has no file.
 		/// </summary>
 		public string GetStorageBasePath() {
 			if (string.IsNullOrEmpty(_FilePath))
 				return string.Empty;
-			return Path.GetDirectoryName(Path.GetFullPath(_FilePath));
+			return Path.Combine(Path.GetDirectoryName(Path.GetFullPath(_FilePath)), ".cache");
+		}
+		/// <summary>
+		/// The resolver keeps no results between calls, so there is nothing to drop.
+		/// </summary>
+		public void ClearResolvingCache() {
 		}
 	}
 }
