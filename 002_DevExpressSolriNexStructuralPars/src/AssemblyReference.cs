@@ -41,9 +41,11 @@ namespace DevExpress.SolriNex.StructuralParser {
 		}
 		public new AssemblyModelBase AssemblyModel {
 			get {
-				lock (this) {
+				// The manager's lock: models are made on the parsing thread too.
+				AssemblyReferenceManager manager = AssemblyReferenceManager.Instance;
+				lock (manager) {
 					if (_AssemblyModel == null)
-						_AssemblyModel = AssemblyReferenceManager.Instance.CreateAssemblyModel(this);
+						_AssemblyModel = manager.CreateAssemblyModel(this);
 					return _AssemblyModel;
 				}
 			}
