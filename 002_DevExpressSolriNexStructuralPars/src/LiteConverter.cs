@@ -18,11 +18,11 @@ namespace DevExpress.SolriNex.StructuralParser
 			return type == null ? null : ConvertType(type.Name);
 		}
 
-		static void AddLocation(LiteElement lite, LanguageElement element)
+		static void AddLocation(LiteElement lite, LanguageElement element, SourceRange nameRange)
 		{
 			SourceFile file = SourceModelUtils.GetSourceFileProxy(element);
 			if (file != null)
-				lite.AddLocation(file, element.Range, element.NameRange);
+				lite.AddLocation(file, element.Range, nameRange);
 		}
 
 		static LiteElement Create(LanguageElement element)
@@ -90,14 +90,15 @@ namespace DevExpress.SolriNex.StructuralParser
 			}
 			if (result is LiteTypeElement && element is TypeDeclaration)
 				CopyType((LiteTypeElement)result, (TypeDeclaration)element);
-			AddLocation(result, element);
+			AddLocation(result, element, element.NameRange);
 			ConvertChildren(result, element);
 			return result;
 		}
 
 		/// <summary>
 		/// A dotted namespace ("A.B") becomes one lite namespace per part, each nested in the one
-		/// before and located at the declaration; the declaration's content goes into the last. The
+		/// before and located at the declaration, with the part's own name range when the name is
+		/// written on one line as it is; the declaration's content goes into the last. The
 		/// outermost is returned.
 		/// </summary>
 		public LiteElement RequestNamespace(Namespace ns)
@@ -106,10 +107,14 @@ namespace DevExpress.SolriNex.StructuralParser
 				return null;
 			LiteNamespaceElement outer = null;
 			LiteNamespaceElement inner = null;
+			SourceRange nameRange = ns.NameRange;
+			bool splitRange = nameRange.Start.Line == nameRange.End.Line && nameRange.End.Offset - nameRange.Start.Offset == ns.Name.Length;
+			int offset = nameRange.Start.Offset;
 			foreach (string part in ns.Name.Split('.'))
 			{
 				LiteNamespaceElement lite = new LiteNamespaceElement(part);
-				AddLocation(lite, ns);
+				AddLocation(lite, ns, splitRange ? new SourceRange(nameRange.Start.Line, offset, nameRange.Start.Line, offset + part.Length) : nameRange);
+				offset += part.Length + 1;
 				if (inner == null)
 					outer = lite;
 				else
