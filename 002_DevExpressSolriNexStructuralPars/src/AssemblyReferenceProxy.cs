@@ -5,7 +5,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 	public class AssemblyReferenceProxy : AssemblyReference {
 		AssemblyReference _Assembly;
 
-		public AssemblyReferenceProxy(AssemblyReference assembly) : base(assembly.FilePath, assembly.AssemblyModel) {
+		public AssemblyReferenceProxy(AssemblyReference assembly) : base(assembly.FilePath) {
 			_Assembly = assembly;
 		}
 		public AssemblyReference Assembly {

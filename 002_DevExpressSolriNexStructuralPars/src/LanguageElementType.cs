@@ -53,6 +53,8 @@ namespace DevExpress.SolriNex.StructuralParser {
 		With,
 		XmlProcessingInstruction,
 		Project,
+		Solution,
+		AssemblyReference,
 		TemplateModifier,
 		HtmlScriptDefinition,
 		InExpression

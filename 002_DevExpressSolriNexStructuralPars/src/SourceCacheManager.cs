@@ -9,7 +9,9 @@ namespace DevExpress.SolriNex.StructuralParser {
 	/// source file's path, in a folder named by the hash of the project's path (under the
 	/// solution's storage folder, else beside the project file). A cache file starts with the
 	/// CacheUtils version marker and the source file's time of last change; a file of another
-	/// version or of an older source is not loaded, and the next save writes it anew.
+	/// version or of an older source is not loaded, and the next save writes it anew. An
+	/// assembly model's cache file is made by Create and kept open (others may read it) until
+	/// Close.
 	/// </summary>
 	public class SourceCacheManager {
 		const string STR_SourceCache = "SourceCache";
@@ -17,6 +19,10 @@ namespace DevExpress.SolriNex.StructuralParser {
 		const string STR_MacrosCalls = ".calls";
 		ProjectElement _Project;
 		string _Folder;
+		FileStream _Stream;
+
+		public SourceCacheManager() {
+		}
 
 		public SourceCacheManager(ProjectElement project) {
 			_Project = project;
@@ -122,10 +128,20 @@ namespace DevExpress.SolriNex.StructuralParser {
 			if (value != null)
 				writer.Write(value);
 		}
+		public Stream Create(string fileName) {
+			Close();
+			_Stream = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.Read);
+			return _Stream;
+		}
 		/// <summary>
-		/// Each cache file is opened and closed by the call that uses it, so none stays open.
+		/// Each source cache file is opened and closed by the call that uses it; only the file made
+		/// by Create stays open until here.
 		/// </summary>
 		public void Close() {
+			if (_Stream == null)
+				return;
+			_Stream.Close();
+			_Stream = null;
 		}
 		static void WriteLines(string path, IEnumerable<string> lines) {
 			Directory.CreateDirectory(Path.GetDirectoryName(path));
