@@ -52,6 +52,11 @@ namespace DevExpress.SolriNex.StructuralParser {
 		Volatile,
 		With,
 		XmlProcessingInstruction,
-		Project
+		Project,
+		Solution,
+		AssemblyReference,
+		TemplateModifier,
+		HtmlScriptDefinition,
+		InExpression
 	}
 }
