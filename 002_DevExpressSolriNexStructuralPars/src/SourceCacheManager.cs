@@ -7,9 +7,10 @@ namespace DevExpress.SolriNex.StructuralParser {
 	/// <summary>
 	/// The disk cache of a project's symbols: one file per source file, named by the hash of the
 	/// source file's path, in a folder named by the hash of the project's path (under the
-	/// solution's storage folder, else beside the project file). A cache file starts with the
-	/// CacheUtils version marker and the source file's time of last change; a file of another
-	/// version or of an older source is not loaded, and the next save writes it anew. An
+	/// solution's storage folder, else, as for a solution without a file, beside the project
+	/// file). A cache file starts with the CacheUtils version marker and the source file's time
+	/// of last change; a file of another version or of an older source is not loaded, and the
+	/// next save writes it anew. An
 	/// assembly model's cache file is made by Create and kept open (others may read it) until
 	/// Close.
 	/// </summary>
@@ -26,7 +27,9 @@ namespace DevExpress.SolriNex.StructuralParser {
 
 		public SourceCacheManager(ProjectElement project) {
 			_Project = project;
-			string basePath = project.Solution != null ? project.Solution.GetStorageBasePath() : Path.GetDirectoryName(Path.GetFullPath(project.FilePath));
+			string basePath = project.Solution != null ? project.Solution.GetStorageBasePath() : null;
+			if (String.IsNullOrEmpty(basePath))
+				basePath = Path.GetDirectoryName(Path.GetFullPath(project.FilePath));
 			_Folder = Path.Combine(Path.Combine(basePath, STR_SourceCache), CacheUtils.GetHashedFileName(project.FilePath));
 		}
 		string GetCachePath(string name) {
