@@ -49,7 +49,7 @@ namespace DevExpress.SolriNex.Core
 			/// <summary>
 			/// Replaces each %Alias% with its pattern; unknown names stay as written.
 			/// </summary>
-			public static string Expand(string pattern)
+			private static string Expand(string pattern)
 			{
 				return _AliasRef.Replace(pattern, delegate(Match m)
 				{
@@ -66,7 +66,7 @@ namespace DevExpress.SolriNex.Core
 
 		/// <summary>
 		/// String providers called by name with comma-separated parameters: "Set" stores
-		/// "name,value", "Get" returns the value stored under a name.
+		/// "name,value".
 		/// </summary>
 		public static class Strings
 		{
@@ -79,12 +79,6 @@ namespace DevExpress.SolriNex.Core
 					int comma = parameters.IndexOf(',');
 					if (comma >= 0)
 						_Variables[parameters.Substring(0, comma)] = parameters.Substring(comma + 1);
-					return string.Empty;
-				}
-				if (name == "Get")
-				{
-					string value = (string)_Variables[parameters];
-					return value == null ? string.Empty : value;
 				}
 				return string.Empty;
 			}

@@ -20,11 +20,6 @@ namespace DevExpress.SolriNex.Text
 			_Text = text;
 		}
 
-		public override string ToString()
-		{
-			return _Text;
-		}
-
 		public int StartIndex { get { return _StartIndex; } }
 		public int EndIndex { get { return _EndIndex; } }
 		public string Text { get { return _Text; } }
