@@ -23,16 +23,6 @@ namespace DevExpress.DXCore.AssemblyParser
             ReadHeaders();
         }
 
-        /// <summary>
-        /// Opens the image held in <paramref name="data"/>.
-        /// </summary>
-        /// <exception cref="System.ArgumentException"><paramref name="data"/> is not a PE image.</exception>
-        internal PEImage(Byte[] data)
-        {
-            this.m_Reader = new ByteReader(data);
-            ReadHeaders();
-        }
-
         private void ReadHeaders()
         {
             // "MZ", and the offset of the PE signature at 0x3C.
