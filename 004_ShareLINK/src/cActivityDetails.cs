@@ -24,25 +24,21 @@ namespace ShareLINK
         public string STitle
         {
             get { return sTitle; }
-            set { sTitle = value; }
         }
 
         public string SImageLocation
         {
             get { return sImageLocation; }
-            set { sImageLocation = value; }
         }
 
         public string SBody
         {
             get { return sBody; }
-            set { sBody = value; }
         }
 
         public Dictionary<string, cFile> DFiles
         {
             get { return d_Files; }
-            set { d_Files = value; }
         }
     }
 }

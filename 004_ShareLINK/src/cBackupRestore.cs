@@ -28,37 +28,31 @@ namespace ShareLINK
         public string Name1
         {
             get { return name; }
-            set { name = value; }
         }
 
         public Dictionary<cActivityPreview, List<cTitleFile>> ActivityFiles1
         {
             get { return activityFiles; }
-            set { activityFiles = value; }
         }
 
         public string SDate
         {
             get { return sDate; }
-            set { sDate = value; }
         }
 
         public string Notes1
         {
             get { return notes; }
-            set { notes = value; }
         }
 
         public string SSaveFile
         {
             get { return sSaveFile; }
-            set { sSaveFile = value; }
         }
 
         public string Time1
         {
             get { return time; }
-            set { time = value; }
         }
     }
 }
