@@ -133,16 +133,12 @@ public class StringServicesTests
 		Assert.True(S.IsNumber("-1.5e3"));
 		Assert.True(S.IsNumber("42"));
 		Assert.False(S.IsNumber("abc"));
-	}
-
-	// Faults mended
-
-	[Fact]
-	public void IsNumberAnchorsBothBranches()
-	{
+		// Both branches are anchored: a number inside other text is not a number.
 		Assert.False(S.IsNumber("abc 12"));
 		Assert.False(S.IsNumber("0x1F zz"));
 	}
+
+	// Faults mended
 
 	[Fact]
 	public void RemoveLastLineTerminatorOnlyCutsATerminatorAtTheEnd()
