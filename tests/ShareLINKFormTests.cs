@@ -27,7 +27,7 @@ public class ShareLINKFormTests
   <packs><pack category='arts' name='Arts pack 1' filepath='packs/arts 1.ap4' /></packs>
   <uploads /></site>";
 
-    static T Find<T>(Control parent) where T : Control
+    internal static T Find<T>(Control parent) where T : Control
     {
         foreach (Control c in parent.Controls)
         {
