@@ -7,10 +7,8 @@ namespace DevExpress.SolriNex.StructuralParser {
 		SourceRange _ValueRange;
 		LanguageElementCollection _ScriptCode = new LanguageElementCollection();
 
-		public HtmlAttribute(string name, string value) : base(name) {
+		public HtmlAttribute(string name, string value, SourceRange valueRange) : base(name) {
 			_Value = value;
-		}
-		public HtmlAttribute(string name, string value, SourceRange valueRange) : this(name, value) {
 			_ValueRange = valueRange;
 		}
 		public override LanguageElementType ElementType {

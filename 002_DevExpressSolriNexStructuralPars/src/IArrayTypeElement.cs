@@ -4,6 +4,5 @@ namespace DevExpress.SolriNex.StructuralParser {
 	/// </summary>
 	public interface IArrayTypeElement : ITypeElement {
 		ITypeElement BaseType { get; }
-		int Rank { get; }
 	}
 }

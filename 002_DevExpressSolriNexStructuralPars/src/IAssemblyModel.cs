@@ -6,7 +6,6 @@ namespace DevExpress.SolriNex.StructuralParser {
 		string Name { get; }
 		IElement Assembly { get; }
 		string[] FriendAssemblyNames { get; }
-		IElement FindElementByFullName(string fullName, bool searchInNestedTypes, bool caseSensitive);
 		IElement FindElementByFullName(string fullName, bool caseSensitive);
 		/// <summary>
 		/// Loads the members of an element that was read lazily (only its name at first).

@@ -1,5 +1,4 @@
 namespace DevExpress.SolriNex.StructuralParser {
 	public interface ITypeElementCollection : System.Collections.ICollection {
-		ITypeElement this[int index] { get; }
 	}
 }

@@ -22,9 +22,5 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return LanguageElementType.MethodGroup; }
 		}
-		public IElementCollection Methods
-		{
-			get { return _Methods; }
-		}
 	}
 }

@@ -8,16 +8,11 @@ namespace DevExpress.SolriNex.StructuralParser {
 	public class SolutionElement : LanguageElement {
 		string _FilePath;
 
-		public SolutionElement(string filePath) : this(Path.GetFileNameWithoutExtension(filePath), filePath) {
-		}
 		public SolutionElement(string name, string filePath) : base(name) {
 			_FilePath = filePath;
 		}
 		public override LanguageElementType ElementType {
 			get { return LanguageElementType.Solution; }
-		}
-		public string FilePath {
-			get { return _FilePath; }
 		}
 		public void AddProject(ProjectElement project) {
 			AddNode(project);

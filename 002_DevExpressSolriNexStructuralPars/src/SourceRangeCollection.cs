@@ -14,10 +14,5 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			InnerList.CopyTo(array, index);
 		}
-
-		public SourceRange this[int index]
-		{
-			get { return (SourceRange)InnerList[index]; }
-		}
 	}
 }

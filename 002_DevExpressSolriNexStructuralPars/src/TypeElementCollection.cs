@@ -5,9 +5,6 @@ namespace DevExpress.SolriNex.StructuralParser {
 		public int Add(ITypeElement type) {
 			return List.Add(type);
 		}
-		public ITypeElement this[int index] {
-			get { return (ITypeElement)List[index]; }
-		}
 		/// <summary>
 		/// The types among an element's children.
 		/// </summary>
