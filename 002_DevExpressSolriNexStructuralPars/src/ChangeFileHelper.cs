@@ -37,7 +37,6 @@ namespace DevExpress.SolriNex.StructuralParser
 			using (StreamReader sr = new StreamReader(path, true))
 			{
 				text = sr.ReadToEnd();
-				// The reader detects the encoding on its first read, so it is taken after reading.
 				encoding = sr.CurrentEncoding;
 			}
 
