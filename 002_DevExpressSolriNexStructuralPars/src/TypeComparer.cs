@@ -113,13 +113,7 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis {
 			SourceTreeResolver sourceResolver = resolver as SourceTreeResolver;
 			if (sourceResolver == null)
 				return type.DescendsFrom(ancestor);
-			ITypeElement[] bases = sourceResolver.ResolveAllBaseTypes(type);
-			if (bases == null)
-				return false;
-			foreach (ITypeElement baseType in bases)
-				if (baseType == ancestor || (baseType != null && baseType.FullName == ancestor.FullName))
-					return true;
-			return false;
+			return TypeElementHelper.DescendsFrom(sourceResolver, type, ancestor);
 		}
 	}
 }

@@ -48,7 +48,10 @@ namespace DevExpress.SolriNex.StructuralParser {
 				return false;
 			if (ParserServices.LanguageService == null || !ParserServices.HasSourceModelService)
 				return false;
-			ITypeElement[] bases = new SourceTreeResolver().ResolveAllBaseTypes(type);
+			return DescendsFrom(new SourceTreeResolver(), type, ancestor);
+		}
+		internal static bool DescendsFrom(SourceTreeResolver resolver, ITypeElement type, ITypeElement ancestor) {
+			ITypeElement[] bases = resolver.ResolveAllBaseTypes(type);
 			if (bases == null)
 				return false;
 			foreach (ITypeElement baseType in bases)
