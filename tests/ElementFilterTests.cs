@@ -92,10 +92,6 @@ public class ElementFilterTests
 		Assert.False(new LocalNameFilter(new SourceRange(1, 1, 99, 1)).Apply(null));
 	}
 
-	class Language : CSharpLanguageService
-	{
-	}
-
 	static ExpressionCollection Args(params Expression[] args)
 	{
 		ExpressionCollection result = new ExpressionCollection();
@@ -140,7 +136,7 @@ public class ElementFilterTests
 		ILanguageService old = ParserServices.LanguageService;
 		try
 		{
-			Language language = new Language();
+			CSharpLanguageService language = new CSharpLanguageService();
 			ParserServices.LanguageService = language;
 			Assert.Equal("Add", Names(new ParamsCountAndDirectionFilter(byRef).Apply(_C.Children)));
 			Assert.Equal("", Names(new ParamsCountAndDirectionFilter(byValue).Apply(_C.Children)));
