@@ -11,7 +11,7 @@ using MainForm = ShareLINK.ShareLINK;
 /// <summary>The main form against the portal stand-in, and the readers of the portal's XML pages.</summary>
 public class ShareLINKFormTests
 {
-    const string Site = @"<site><users />
+    const string Site = @"<site><users><user uid='1' name='ana' fullname='Ana Reis' institution='Escola Sul' country='Portugal' /></users>
   <categories>
     <category slug='arts' name='Arts &amp; Crafts' image='images/a.png' description='Make things, say how' />
     <category slug='music' name='Music' image='images/a.png' description='Sing and play' />
@@ -43,8 +43,8 @@ public class ShareLINKFormTests
         return card.Controls.Find(name, true)[0].Text;
     }
 
-    [Fact]
-    public void MainForm_ListsThePortalsCategoriesAndTheChosenCategorysCardsAndPacks()
+    // Starts the portal stand-in with Site on the PortalUri setting's port and shows a main form that reads it.
+    static void OnPortal(Action<MainForm> check)
     {
         string data = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         Directory.CreateDirectory(Path.Combine(data, "images"));
@@ -59,23 +59,7 @@ public class ShareLINKFormTests
             {
                 form.Show();
                 Application.DoEvents();
-                TabPage page = form.tabMain.TabPages[0];
-                ListBox categories = Find<ListBox>(page);
-                Assert.Equal(new[] { "Arts & Crafts", "Music" }, categories.Items.Cast<cCategories>().Select(c => c.SCategoryName));
-                Assert.Equal(new[] { "Paper birds", "Clay pots", "Songs" }, form.m_Activities.Keys);
-
-                Control[] cards = Find<FlowLayoutPanel>(page).Controls.Cast<Control>().ToArray();
-                Assert.Equal(new[] { "Paper birds", "Clay pots" }, cards.Select(c => Shown(c, "gc_Activity")));
-                Assert.Equal("Fold a bird, then name its colour", Shown(cards[0], "tb_Description"));
-                Assert.Equal("2", Shown(cards[0], "lb_FilesAvailable"));
-                Assert.NotNull(((PictureBox)cards[0].Controls.Find("pb_ActivityImage", true)[0]).Image);
-                ListViewItem pack = Find<ListView>(page).Items.Cast<ListViewItem>().Single();
-                Assert.Equal(new[] { "Arts pack 1", "arts 1.ap4" }, new[] { pack.SubItems[0].Text, pack.SubItems[1].Text });
-
-                categories.SelectedIndex = 1;
-                Application.DoEvents();
-                Assert.Equal(new[] { "Songs" }, Find<FlowLayoutPanel>(page).Controls.Cast<Control>().Select(c => Shown(c, "gc_Activity")));
-                Assert.Empty(Find<ListView>(page).Items);
+                check(form);
             }
         }
         finally
@@ -83,6 +67,54 @@ public class ShareLINKFormTests
             portal.Stop();
             Directory.Delete(data, true);
         }
+    }
+
+    [Fact]
+    public void MainForm_ListsThePortalsCategoriesAndTheChosenCategorysCardsAndPacks()
+    {
+        OnPortal(form =>
+        {
+            TabPage page = form.tabMain.TabPages[0];
+            ListBox categories = Find<ListBox>(page);
+            Assert.Equal(new[] { "Arts & Crafts", "Music" }, categories.Items.Cast<cCategories>().Select(c => c.SCategoryName));
+            Assert.Equal(new[] { "Paper birds", "Clay pots", "Songs" }, form.m_Activities.Keys);
+
+            Control[] cards = Find<FlowLayoutPanel>(page).Controls.Cast<Control>().ToArray();
+            Assert.Equal(new[] { "Paper birds", "Clay pots" }, cards.Select(c => Shown(c, "gc_Activity")));
+            Assert.Equal("Fold a bird, then name its colour", Shown(cards[0], "tb_Description"));
+            Assert.Equal("2", Shown(cards[0], "lb_FilesAvailable"));
+            Assert.NotNull(((PictureBox)cards[0].Controls.Find("pb_ActivityImage", true)[0]).Image);
+            ListViewItem pack = Find<ListView>(page).Items.Cast<ListViewItem>().Single();
+            Assert.Equal(new[] { "Arts pack 1", "arts 1.ap4" }, new[] { pack.SubItems[0].Text, pack.SubItems[1].Text });
+
+            categories.SelectedIndex = 1;
+            Application.DoEvents();
+            Assert.Equal(new[] { "Songs" }, Find<FlowLayoutPanel>(page).Controls.Cast<Control>().Select(c => Shown(c, "gc_Activity")));
+            Assert.Empty(Find<ListView>(page).Items);
+        });
+    }
+
+    [Fact]
+    public void ViewActivityOnACard_ShowsTheActivitysTitleBodyImageAndSharedFilesWithTheirAuthors()
+    {
+        OnPortal(form =>
+        {
+            // A failed load shows a message box: it is closed, so the test fails instead of waiting on it.
+            Timer close = new Timer { Interval = 200 };
+            close.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList().ForEach(f => f.Close());
+            close.Start();
+            Control card = Find<FlowLayoutPanel>(form.tabMain.TabPages[0]).Controls[0];
+            ((Button)card.Controls.Find("bt_ViewActivity", true)[0]).PerformClick();
+            close.Dispose();
+            Application.DoEvents();
+            TabPage shown = form.tabMain.SelectedTab;
+            Assert.Equal("Activity", shown.Text);
+            Assert.Equal("Paper birds", shown.Controls[2].Text);
+            Assert.Equal("Fold a bird, then name its colour", Find<TextBox>(shown).Text);
+            Assert.NotNull(Find<PictureBox>(shown).Image);
+            Assert.Equal(new[] { "a.zip|x|Ana Reis|Escola Sul|Portugal|1", "b.zip|y|Ana Reis|Escola Sul|Portugal|1" }, Find<ListView>(shown).Items.Cast<ListViewItem>()
+                .Select(i => string.Join("|", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(c => c.Text))).OrderBy(t => t));
+        });
     }
 
     [Fact]
