@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
+using DevExpress.XtraEditors;
 using Mantra.Shared.General;
 
 namespace ShareLINK
@@ -132,7 +134,7 @@ namespace ShareLINK
                     uc.RefreshTitles += (s, e) => BeginInvoke((MethodInvoker)ListRecordings);
                     fp_Recordings.Controls.Add(uc);
                 }
-                lb_PenStatus.Text += "  (" + m_PenFiles.Count + " activities with recordings)";
+                lb_PenStatus.Text += "  (" + m_PenFiles.Values.Count(l => l.Count > 0) + " activities with recordings)";
             }
             fp_Recordings.ResumeLayout();
         }
@@ -182,8 +184,16 @@ namespace ShareLINK
         {
             using (SaveFileDialog dlg = new SaveFileDialog { Filter = "ShareLINK back-up (*.xml)|*.xml", FileName = tb_ProjectName.Text })
             {
-                if (dlg.ShowDialog(this) == DialogResult.OK)
+                if (dlg.ShowDialog(this) != DialogResult.OK)
+                    return;
+                try
+                {
                     BackupPen(dlg.FileName, tb_ProjectName.Text, tb_ProjectNotes.Text);
+                }
+                catch (Exception ex)
+                {
+                    XtraMessageBox.Show("The back-up failed: " + ex.Message, "Back up", MessageBoxButtons.OK);
+                }
             }
         }
 
@@ -191,8 +201,16 @@ namespace ShareLINK
         {
             using (OpenFileDialog dlg = new OpenFileDialog { Filter = "ShareLINK back-up (*.xml)|*.xml" })
             {
-                if (dlg.ShowDialog(this) == DialogResult.OK)
+                if (dlg.ShowDialog(this) != DialogResult.OK)
+                    return;
+                try
+                {
                     RestorePen(dlg.FileName);
+                }
+                catch (Exception ex)
+                {
+                    XtraMessageBox.Show("The back-up could not be restored: " + ex.Message, "Restore", MessageBoxButtons.OK);
+                }
             }
         }
     }
