@@ -104,6 +104,8 @@ namespace Tests
             {
                 File.WriteAllText(path, "not an image");
                 Assert.Throws<ArgumentException>(() => new PEImage(path));
+                File.WriteAllBytes(path, new byte[0]);
+                Assert.Throws<ArgumentException>(() => new PEImage(path));
 
                 // A native PE32+ image: every data directory but the CLI header (14) is set.
                 byte[] image = new byte[0x400];

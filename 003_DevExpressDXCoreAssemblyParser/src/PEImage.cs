@@ -15,12 +15,19 @@ namespace DevExpress.DXCore.AssemblyParser
         /// <summary>
         /// Opens the image stored in the file <paramref name="fileName"/>.
         /// </summary>
-        /// <exception cref="System.ArgumentException">The file is not a PE image.</exception>
+        /// <exception cref="System.ArgumentException">The file is not a PE image, or is too short for its headers.</exception>
         internal PEImage(String fileName)
         {
             using (FileStream stream = File.OpenRead(fileName))
                 this.m_Reader = ByteReader.FromStream(stream);
-            ReadHeaders();
+            try
+            {
+                ReadHeaders();
+            }
+            catch (InvalidOperationException e)
+            {
+                throw new ArgumentException("Image is too short for its headers.", e);
+            }
         }
 
         private void ReadHeaders()
