@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using DevExpress.SolriNex.StructuralParser;
@@ -148,5 +149,51 @@ public class ElementFilterTests
 		{
 			ParserServices.LanguageService = old;
 		}
+	}
+
+	/// <summary>
+	/// Runs the test with the caller's language and source model services registered, as the
+	/// resolver needs them.
+	/// </summary>
+	static void WithCallerServices(Action<SourceTreeResolver> test)
+	{
+		ILanguageService oldLanguage = ParserServices.LanguageService;
+		ISourceModelService oldModel = ParserServices.SourceModelService;
+		try
+		{
+			CSharpLanguageService language = new CSharpLanguageService();
+			TreeSourceModelService model = new TreeSourceModelService();
+			ParserServices.LanguageService = language;
+			ParserServices.SourceModelService = model;
+			test(new SourceTreeResolver(SourceTreeResolverOptions.Default, model, language));
+		}
+		finally
+		{
+			ParserServices.LanguageService = oldLanguage;
+			ParserServices.SourceModelService = oldModel;
+		}
+	}
+
+	[Fact]
+	public void ConstStaticFilterPassesTheCoreLibrarysConstantsAndEnumMembers()
+	{
+		ProjectElement project = new ProjectElement("N", "N.csproj");
+		AssemblyReferenceManager references = AssemblyReferenceManager.Instance;
+		project.AddReference(references.GetAssemblyReference(references.GetCoreAssemblyPath()), null);
+		SourceFile file = new SourceFile("N.cs");
+		project.AddFile(file);
+		file.AddNode(_N);
+		ElementReferenceExpression maxValue = new ElementReferenceExpression(new ElementReferenceExpression(new ElementReferenceExpression("System"), "Int32"), "MaxValue");
+		ElementReferenceExpression monday = new ElementReferenceExpression(new ElementReferenceExpression(new ElementReferenceExpression("System"), "DayOfWeek"), "Monday");
+		_Add.AddNode(maxValue);
+		_Add.AddNode(monday);
+		WithCallerServices(resolver =>
+		{
+			// A constant and an enum member as the resolver finds them in mscorlib; the enum member's type is its enum.
+			ConstStaticMembersOrTypesFilter filter = new ConstStaticMembersOrTypesFilter();
+			Assert.True(filter.Apply(resolver.FindFirstDeclaration(maxValue)));
+			Assert.True(filter.Apply(resolver.FindFirstDeclaration(monday)));
+			Assert.Equal("System.DayOfWeek", resolver.ResolveExpression(monday).FullName);
+		});
 	}
 }

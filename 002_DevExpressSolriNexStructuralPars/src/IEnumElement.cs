@@ -1,5 +1,5 @@
 namespace DevExpress.SolriNex.StructuralParser {
-	public interface IEnumElement : IEnumerationElement {
+	public interface IEnumElement : IMemberElement {
 
 	}
 }

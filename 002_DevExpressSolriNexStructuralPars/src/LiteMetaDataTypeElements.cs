@@ -147,7 +147,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// An enumeration type; its values are LiteMetaDataEnumElement children.
 	/// </summary>
 	[Serializable]
-	class LiteMetaDataEnumerationElement : LiteMetaDataTypeElement
+	class LiteMetaDataEnumerationElement : LiteMetaDataTypeElement, IEnumerationElement
 	{
 		public override LanguageElementType ElementType
 		{

@@ -60,7 +60,7 @@ namespace DevExpress.SolriNex.StructuralParser
 
 	#region LiteMetaDataFieldConstElement
 	[Serializable]
-	class LiteMetaDataFieldConstElement : LiteMetaDataFieldElement
+	class LiteMetaDataFieldConstElement : LiteMetaDataFieldElement, IFieldElement
 	{
 		public override LanguageElementType ElementType
 		{
@@ -72,6 +72,21 @@ namespace DevExpress.SolriNex.StructuralParser
 			get { return true; }
 			set { }
 		}
+
+		public bool IsTypeDef
+		{
+			get { return false; }
+		}
+
+		public IElement NodeLink
+		{
+			get { return null; }
+		}
+
+		public bool IsFixedSizeBuffer
+		{
+			get { return false; }
+		}
 	}
 	#endregion
 
@@ -80,7 +95,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// A value of an enumeration.
 	/// </summary>
 	[Serializable]
-	class LiteMetaDataEnumElement : LiteMetaDataFieldElement
+	class LiteMetaDataEnumElement : LiteMetaDataFieldElement, IEnumElement
 	{
 		public override LanguageElementType ElementType
 		{
