@@ -196,4 +196,19 @@ public class ElementFilterTests
 			Assert.Equal("System.DayOfWeek", resolver.ResolveExpression(monday).FullName);
 		});
 	}
+
+	[Fact]
+	public void TypeElementsFilterWithBaseClassesPassesTheBaseClassMembers()
+	{
+		// class D : C { void Own() {} } beside C.
+		Class d = new Class("D");
+		d.AddSecondaryAncestor(new TypeReferenceExpression("C"));
+		d.AddNode(new Method("void", "Own"));
+		_N.AddNode(d);
+		WithCallerServices(_ =>
+		{
+			Assert.Equal("_f,P,Run,Helper,Add,Nested,Own", Names(new TypeElementsFilter(d, true).Apply(_Roots)));
+			Assert.Equal("Own", Names(new TypeElementsFilter(d, false).Apply(_Roots)));
+		});
+	}
 }

@@ -4,12 +4,13 @@ namespace DevExpress.SolriNex.StructuralParser {
 		}
 
 		/// <summary>
-		/// True when the element is declared directly in this type. Base classes are named in the
-		/// tree by type references only; finding their declarations needs the resolver, so
-		/// searchBaseClasses adds nothing yet.
+		/// True when the element is declared directly in this type or, with searchBaseClasses, in
+		/// one of the base types the resolver finds.
 		/// </summary>
 		public bool Declares(IElement element, bool searchBaseClasses) {
-			return element != null && element.Parent == this;
+			if (element == null)
+				return false;
+			return element.Parent == this || (searchBaseClasses && TypeElementHelper.DescendsFrom(this, element.Parent as ITypeElement));
 		}
 
 		public override bool IsTypeDeclaration {
