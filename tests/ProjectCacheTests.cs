@@ -5,6 +5,22 @@ using System.Linq;
 using DevExpress.SolriNex.StructuralParser;
 using Xunit;
 
+/// <summary>
+/// The caller's parser element for an assembly-level attribute: [assembly: Name(arguments)].
+/// </summary>
+class AssemblyAttribute : LanguageElement, IAttributeElement
+{
+	readonly ExpressionCollection _Arguments = new ExpressionCollection();
+	public AssemblyAttribute(string name, params Expression[] arguments) : base(name)
+	{
+		foreach (Expression argument in arguments)
+			_Arguments.Add(argument);
+	}
+	public override LanguageElementType ElementType { get { return LanguageElementType.Attribute; } }
+	public IExpressionCollection Arguments { get { return _Arguments; } }
+	public IExpression Qualifier { get { return null; } }
+}
+
 // The caller's project Shop.csproj, two files parsed by the caller:
 //   Customer.cs: namespace Shop.Models { public class Customer { string name; public void Save(int times) {} } }
 //   Order.cs:    namespace Shop.Models { public class Order : Customer { public int Count { get; } } }
@@ -153,5 +169,24 @@ public class ProjectCacheTests : IDisposable
 		ProjectSourceModelCache reloaded = CreateProject(false, null).SourceModel;
 		reloaded.BuildProjectSymbols();
 		Assert.NotNull(reloaded.ProjectSymbols["Shop.Models.Invoice"]);
+	}
+
+	[Fact]
+	public void AnInternalsVisibleToAttributeShowsTheInternalsToTheFriendProjectOnly()
+	{
+		// Customer.cs also holds [assembly: InternalsVisibleTo("Friend")] and internal class Secret.
+		ProjectElement shop = CreateProject(true, null);
+		SourceFile customerFile = shop.FindDiskFile(_CustomerPath);
+		customerFile.AddNode(new AssemblyAttribute("InternalsVisibleTo", new PrimitiveExpression("Friend")));
+		Class secret = new Class("Secret") { Visibility = MemberVisibility.Internal };
+		customerFile.AddNode(secret);
+		shop.SourceModel.BuildProjectSymbols();
+
+		Assert.True(SourceTreeResolver.IsVisibleFromImports(new ProjectElement("Friend", "Friend.csproj"), secret));
+		Assert.False(SourceTreeResolver.IsVisibleFromImports(new ProjectElement("Stranger", "Stranger.csproj"), secret));
+		// The friend is kept in the file's cache: the project loaded from it still has it.
+		ProjectElement loaded = CreateProject(false, null);
+		loaded.SourceModel.BuildProjectSymbols();
+		Assert.Equal(new[] { "Friend" }, loaded.FriendAssemblyNames);
 	}
 }

@@ -14,6 +14,12 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 		}
 
+		public LiteAttributeElement(string name, IExpressionCollection arguments)
+			: base(name)
+		{
+			_Arguments.AddRange(arguments);
+		}
+
 		public override LanguageElementType ElementType
 		{
 			get { return LanguageElementType.Attribute; }

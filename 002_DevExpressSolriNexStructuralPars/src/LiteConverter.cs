@@ -3,8 +3,8 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// <summary>
 	/// Converts a parsed source tree into the lite elements of the project symbol cache: namespaces,
 	/// classes and structs with their ancestors, type parameters and members (methods with their
-	/// parameters, properties, fields). Each element keeps its location in the project's file;
-	/// statements, locals and expressions are left out.
+	/// parameters, properties, fields), and attributes with their arguments. Each element keeps its
+	/// location in the project's file; statements, locals and expressions are left out.
 	/// </summary>
 	class LiteConverter
 	{
@@ -44,6 +44,8 @@ namespace DevExpress.SolriNex.StructuralParser
 				return new LiteClassElement(element.Name);
 			if (element.ElementType == LanguageElementType.Struct)
 				return new LiteStructElement(element.Name);
+			if (element is IAttributeElement)
+				return new LiteAttributeElement(element.Name, ((IAttributeElement)element).Arguments);
 			return null;
 		}
 

@@ -27,7 +27,8 @@ namespace DevExpress.SolriNex.StructuralParser
 			{ typeof(LiteMethodElement), LiteElementType.MethodElement },
 			{ typeof(LiteFieldElement), LiteElementType.FieldElement },
 			{ typeof(LiteParameterElement), LiteElementType.ParameterElement },
-			{ typeof(LiteTypeParameterElement), LiteElementType.TypeParameterElement }
+			{ typeof(LiteTypeParameterElement), LiteElementType.TypeParameterElement },
+			{ typeof(LiteAttributeElement), LiteElementType.AttributeElement }
 		};
 
 		string _Name;
@@ -76,6 +77,8 @@ namespace DevExpress.SolriNex.StructuralParser
 					return new LiteParameterElement();
 				case LiteElementType.TypeParameterElement:
 					return new LiteTypeParameterElement();
+				case LiteElementType.AttributeElement:
+					return new LiteAttributeElement();
 			}
 			return null;
 		}

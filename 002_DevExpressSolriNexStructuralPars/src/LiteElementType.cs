@@ -16,6 +16,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		MethodElement,
 		FieldElement,
 		ParameterElement,
-		TypeParameterElement
+		TypeParameterElement,
+		AttributeElement
 	}
 }

@@ -92,7 +92,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			get { return _AssemblyName; }
 		}
 		public string[] FriendAssemblyNames {
-			get { return new string[0]; }
+			get { return SourceModel.FriendAssemblyNames; }
 		}
 		public bool CanUseAspImportedNamespaces {
 			get { return false; }
