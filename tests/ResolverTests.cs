@@ -220,6 +220,18 @@ public class ResolverTests : IDisposable
 	}
 
 	[Fact]
+	public void AnArrayLocalIsAnArrayOfItsElementTypeWithTheMembersOfSystemArray()
+	{
+		_Run.AddNode(new Variable("int[]", "a") { Visibility = MemberVisibility.Local });
+		ITypeReferenceExpression type = Assert.IsAssignableFrom<ITypeReferenceExpression>(_Resolver.ResolveExpression(InRun(new ElementReferenceExpression("a"))));
+		Assert.True(type.IsArrayType);
+		Assert.Equal(1, type.Rank);
+		Assert.Equal("System.Int32", _Resolver.ResolveType(type.GetElementType()).FullName);
+		IElement length = _Resolver.FindFirstDeclaration(InRun(new ElementReferenceExpression(new ElementReferenceExpression("a"), "Length")));
+		Assert.Equal("System.Array", length.Parent.FullName);
+	}
+
+	[Fact]
 	public void AnUnknownNameResolvesToNothing()
 	{
 		ElementReferenceExpression reference = InRun(new ElementReferenceExpression("missing"));

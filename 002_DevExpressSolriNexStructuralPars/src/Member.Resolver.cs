@@ -17,19 +17,61 @@ namespace DevExpress.SolriNex.StructuralParser {
 		}
 		/// <summary>
 		/// The declared type as a reference standing under the member, so it resolves in the
-		/// member's scope; a dotted name becomes a chain of qualified references.
+		/// member's scope; a dotted name becomes a chain of qualified references, type arguments
+		/// ("Dictionary&lt;string, int[]&gt;") its child references, and "[]", "[,]", "?" or "*"
+		/// an array, nullable or pointer of the type before it.
 		/// </summary>
 		public ITypeReferenceExpression Type {
 			get {
 				if (_Type == null && !string.IsNullOrEmpty(_MemberType)) {
-					TypeReferenceExpression reference = null;
-					foreach (string part in _MemberType.Split('.'))
-						reference = new TypeReferenceExpression(reference, part);
+					int position = 0;
+					TypeReferenceExpression reference = ReadType(_MemberType, ref position);
 					reference.SetParent(this);
 					_Type = reference;
 				}
 				return _Type;
 			}
+		}
+		static TypeReferenceExpression ReadType(string name, ref int position) {
+			TypeReferenceExpression reference = null;
+			do {
+				int start = position;
+				while (position < name.Length && "<>,[]?*.".IndexOf(name[position]) < 0)
+					position++;
+				reference = new TypeReferenceExpression(reference, name.Substring(start, position - start).Trim());
+				if (Skip(name, ref position, '<')) {
+					do
+						reference.AddTypeArgument(ReadType(name, ref position));
+					while (Skip(name, ref position, ','));
+					Skip(name, ref position, '>');
+				}
+			} while (Skip(name, ref position, '.'));
+			while (true) {
+				if (Skip(name, ref position, '[')) {
+					int rank = 1;
+					while (Skip(name, ref position, ','))
+						rank++;
+					Skip(name, ref position, ']');
+					reference = new TypeReferenceExpression(reference, TypeReferenceType.Array, rank);
+				}
+				else if (Skip(name, ref position, '?'))
+					reference = new TypeReferenceExpression(reference, TypeReferenceType.Nullable, 0);
+				else if (Skip(name, ref position, '*'))
+					reference = new TypeReferenceExpression(reference, TypeReferenceType.Pointer, 0);
+				else
+					return reference;
+			}
+		}
+		/// <summary>
+		/// Passes the spaces and then the symbol when it comes next.
+		/// </summary>
+		static bool Skip(string name, ref int position, char symbol) {
+			while (position < name.Length && name[position] == ' ')
+				position++;
+			if (position == name.Length || name[position] != symbol)
+				return false;
+			position++;
+			return true;
 		}
 		public IExpression NameQualifier {
 			get { return _NameQualifier; }

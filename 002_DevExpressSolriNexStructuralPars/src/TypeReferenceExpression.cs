@@ -1,10 +1,13 @@
 namespace DevExpress.SolriNex.StructuralParser {
 	/// <summary>
 	/// A type named in code ("int", "Base", "System.Text.StringBuilder", "List&lt;T&gt;"); a
-	/// qualified name keeps its qualifier as the source, type arguments are child nodes.
+	/// qualified name keeps its qualifier as the source, type arguments are child nodes. An array
+	/// ("int[,]"), nullable ("int?") or pointer ("int*") keeps its element type as the source.
 	/// </summary>
 	public class TypeReferenceExpression : ReferenceExpression, ITypeReferenceExpression {
 		ITypeReferenceExpressionCollectionImpl _TypeArguments = new ITypeReferenceExpressionCollectionImpl();
+		TypeReferenceType _TypeReferenceType;
+		int _Rank;
 
 		public TypeReferenceExpression(string name) : this(null, name) {
 		}
@@ -12,6 +15,11 @@ namespace DevExpress.SolriNex.StructuralParser {
 			SetRange(range);
 		}
 		public TypeReferenceExpression(Expression source, string name) : base(source, name) {
+		}
+		public TypeReferenceExpression(TypeReferenceExpression elementType, TypeReferenceType kind, int rank)
+			: base(elementType, elementType.Name + (kind == TypeReferenceType.Array ? "[" + new string(',', rank - 1) + "]" : kind == TypeReferenceType.Nullable ? "?" : "*")) {
+			_TypeReferenceType = kind;
+			_Rank = rank;
 		}
 		public void AddTypeArgument(TypeReferenceExpression typeArgument) {
 			_TypeArguments.Add(typeArgument);
@@ -24,31 +32,31 @@ namespace DevExpress.SolriNex.StructuralParser {
 			get { return Source as ITypeReferenceExpression; }
 		}
 		public bool HasElementType {
-			get { return false; }
+			get { return _TypeReferenceType != TypeReferenceType.Simple; }
 		}
 		public bool IsNullable {
-			get { return false; }
+			get { return _TypeReferenceType == TypeReferenceType.Nullable; }
 		}
 		public ITypeReferenceExpressionCollection TypeArguments {
 			get { return _TypeArguments; }
 		}
 		public bool IsArrayType {
-			get { return false; }
+			get { return _TypeReferenceType == TypeReferenceType.Array; }
 		}
 		public TypeReferenceType TypeReferenceType {
-			get { return TypeReferenceType.Simple; }
+			get { return _TypeReferenceType; }
 		}
 		public bool IsGeneric {
 			get { return _TypeArguments.Count > 0; }
 		}
 		public ITypeReferenceExpression GetElementType() {
-			return null;
+			return HasElementType ? BaseType : null;
 		}
 		public int Rank {
-			get { return 0; }
+			get { return _Rank; }
 		}
 		public bool IsPointerType {
-			get { return false; }
+			get { return _TypeReferenceType == TypeReferenceType.Pointer; }
 		}
 		public bool IsTypeParameter(IGenericElement generic) {
 			return ArgumentsHelper.IsTypeParameter(this, generic);
