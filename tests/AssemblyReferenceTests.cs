@@ -15,6 +15,7 @@ public class AssemblyReferenceTests : IDisposable
 	{
 		public class Inner { }
 		protected int[,] Grid;
+		public Dictionary<string, int[]> Map;
 		public const long Max = 5;
 		public string this[int index] { get { return null; } }
 		public static bool TryTake(ref T item, out string text, params object[] rest) { text = null; return false; }
@@ -100,6 +101,18 @@ public class AssemblyReferenceTests : IDisposable
 		Assert.Equal(new[] { "T", "System.String" }, parameters.Take(2).Select(p => TypeOf(p)));
 		Assert.Equal("System.Object", ((LiteMetaDataArrayTypeReferenceExpression)((LiteMetaDataTypedMemberElement)parameters[2]).MemberType).BaseType.Name);
 		Assert.True(((IMethodElement)members["Sample`1"]).IsConstructor);
+	}
+
+	[Fact]
+	public void AGenericInstanceInASignatureKeepsItsTypeArguments()
+	{
+		IElement sample = _Manager.FindElementByFullName(TestsDll, "AssemblyReferenceTests.Sample`1", true);
+		ITypeReferenceExpression map = ((LiteMetaDataTypedMemberElement)sample.Children.GetEnumerable().Single(m => m.Name == "Map")).Type;
+		Assert.Equal("System.Collections.Generic.Dictionary`2", map.Name);
+		Assert.Equal(2, map.TypeArguments.Count);
+		Assert.Equal("System.String", map.TypeArguments[0].Name);
+		Assert.True(map.TypeArguments[1].IsArrayType);
+		Assert.Equal("System.Int32", map.TypeArguments[1].GetElementType().Name);
 	}
 
 	[Fact]

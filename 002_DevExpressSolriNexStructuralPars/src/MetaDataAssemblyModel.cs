@@ -12,7 +12,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 	/// MetaDataScope) into lite metadata elements: the namespaces and types when it loads, the
 	/// fields, properties, methods and constructors that code outside the assembly can reach when
 	/// a type is completed. Types are named as the metadata names them ("List`1", nested types by
-	/// "Outer.Inner"); a generic type argument stands for its definition.
+	/// "Outer.Inner"); a generic instance in a signature keeps its type arguments.
 	/// </summary>
 	public class MetaDataAssemblyModel : AssemblyModelBase {
 		const uint TypeInterface = 0x20, TypeAbstract = 0x80, TypeSealed = 0x100;
@@ -290,10 +290,11 @@ namespace DevExpress.SolriNex.StructuralParser {
 					return new LiteMetaDataArrayTypeReferenceExpression(ReadType(reader, typeRow, methodRow), 1);
 				case 0x15: {
 					reader.ReadByte();
-					LiteMetaDataTypeReferenceExpression definition = CreateTypeReference(GetTypeName((uint)ReadCompressed(reader)));
+					LiteMetaDataGenericTypeReferenceExpression instance = new LiteMetaDataSimpleGenericTypeReferenceExpression();
+					instance.Name = GetTypeName((uint)ReadCompressed(reader));
 					for (int arguments = ReadCompressed(reader); arguments > 0; arguments--)
-						ReadType(reader, typeRow, methodRow);
-					return definition;
+						instance.AddTypeArgument(ReadType(reader, typeRow, methodRow));
+					return instance;
 				}
 				case 0x1F:
 				case 0x20:
