@@ -161,10 +161,11 @@ public class ResolverTests : IDisposable
 		withString.AddArgument(new PrimitiveExpression("text"));
 		Assert.Same(_MInt, _Resolver.FindFirstDeclaration(withInt));
 		Assert.Same(_MString, _Resolver.FindFirstDeclaration(withString));
-		// A parameter typed by the method's type parameter takes the argument.
+		// A parameter typed by the method's type parameter takes the argument; the method comes
+		// back activated by it.
 		MethodCallExpression generic = InRun(new MethodCallExpression(new MethodReferenceExpression(null, "Echo")));
 		generic.AddArgument(new PrimitiveExpression(5));
-		Assert.Same(_Echo, _Resolver.FindFirstDeclaration(generic));
+		Assert.Same(_Echo, ((IGenericElement)_Resolver.FindFirstDeclaration(generic)).GenericTemplate);
 	}
 
 	[Fact]
@@ -229,6 +230,40 @@ public class ResolverTests : IDisposable
 		Assert.Equal("System.Int32", _Resolver.ResolveType(type.GetElementType()).FullName);
 		IElement length = _Resolver.FindFirstDeclaration(InRun(new ElementReferenceExpression(new ElementReferenceExpression("a"), "Length")));
 		Assert.Equal("System.Array", length.Parent.FullName);
+	}
+
+	[Fact]
+	public void MembersOfAGenericTypeReachedThroughAnInstanceHaveItsTypeArgument()
+	{
+		// class Box<T> { T Value; T Get(); } and a local Box<int> b: b.Get() and b.Value are int.
+		Class box = new Class("Box");
+		box.AddNode(new TypeParameter("T"));
+		box.AddNode(new Variable("T", "Value") { Visibility = MemberVisibility.Public });
+		box.AddNode(new Method("T", "Get") { Visibility = MemberVisibility.Public });
+		_Base.Parent.AddNode(box);
+		_Run.AddNode(new Variable("Box<int>", "b") { Visibility = MemberVisibility.Local });
+		MethodCallExpression get = InRun(new MethodCallExpression(new MethodReferenceExpression(new ElementReferenceExpression("b"), "Get")));
+		ElementReferenceExpression value = InRun(new ElementReferenceExpression(new ElementReferenceExpression("b"), "Value"));
+		Assert.Equal("System.Int32", _Resolver.ResolveExpression(get).FullName);
+		Assert.Equal("System.Int32", _Resolver.ResolveExpression(value).FullName);
+	}
+
+	[Fact]
+	public void AGenericMethodCallHasTheTypeItsArgumentBinds()
+	{
+		MethodCallExpression echo = InRun(new MethodCallExpression(new MethodReferenceExpression(null, "Echo")));
+		echo.AddArgument(new PrimitiveExpression(5));
+		Assert.Equal("System.Int32", _Resolver.ResolveExpression(echo).FullName);
+	}
+
+	[Fact]
+	public void AMethodOfAGenericCoreTypeReturnsAnArrayOfItsTypeArgument()
+	{
+		_Run.AddNode(new Variable("System.Collections.Generic.List<string>", "names") { Visibility = MemberVisibility.Local });
+		MethodCallExpression toArray = InRun(new MethodCallExpression(new MethodReferenceExpression(new ElementReferenceExpression("names"), "ToArray")));
+		ITypeReferenceExpression type = Assert.IsAssignableFrom<ITypeReferenceExpression>(_Resolver.ResolveExpression(toArray));
+		Assert.True(type.IsArrayType);
+		Assert.Equal("System.String", _Resolver.ResolveType(type.GetElementType()).FullName);
 	}
 
 	[Fact]

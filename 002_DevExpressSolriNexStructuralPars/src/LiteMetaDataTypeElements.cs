@@ -169,11 +169,21 @@ namespace DevExpress.SolriNex.StructuralParser
 
 	#region LiteMetaDataTypeParameterElement
 	[Serializable]
-	class LiteMetaDataTypeParameterElement : LiteMetaDataElement
+	class LiteMetaDataTypeParameterElement : LiteMetaDataElement, ITypeParameter
 	{
 		public override LanguageElementType ElementType
 		{
 			get { return LanguageElementType.TypeParameter; }
+		}
+
+		public ITypeParameterConstraintCollection Constraints
+		{
+			get { return new TypeParameterConstraintCollection(); }
+		}
+
+		public ITypeReferenceExpression ActivatedType
+		{
+			get { return GenericElementActivator.GetActivatedType(this); }
 		}
 	}
 	#endregion

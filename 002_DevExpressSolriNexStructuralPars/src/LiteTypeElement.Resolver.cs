@@ -40,11 +40,14 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public bool IsActivatedGeneric
 		{
-			get { return false; }
+			get { return GenericTemplate != null; }
 		}
+		/// <summary>
+		/// The declaration an activated generic was made from; null for the declaration.
+		/// </summary>
 		public IGenericElement GenericTemplate
 		{
-			get { return null; }
+			get { return GenericElementActivator.GetGenericTemplate(this); }
 		}
 		bool _IsTypeParameter;
 

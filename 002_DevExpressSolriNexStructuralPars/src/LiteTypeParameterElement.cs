@@ -29,7 +29,7 @@ namespace DevExpress.SolriNex.StructuralParser
 
 		public ITypeReferenceExpression ActivatedType
 		{
-			get { return null; }
+			get { return GenericElementActivator.GetActivatedType(this); }
 		}
 	}
 }

@@ -73,6 +73,16 @@ namespace DevExpress.SolriNex.StructuralParser {
 			position++;
 			return true;
 		}
+		/// <summary>
+		/// A copy that reads its declared type reference again from the type name, so the
+		/// reference stands under the copy and resolves in its scope.
+		/// </summary>
+		public override LanguageElement Clone() {
+			Member result = (Member)base.Clone();
+			if (!string.IsNullOrEmpty(_MemberType))
+				result._Type = null;
+			return result;
+		}
 		public IExpression NameQualifier {
 			get { return _NameQualifier; }
 			set { _NameQualifier = value; }

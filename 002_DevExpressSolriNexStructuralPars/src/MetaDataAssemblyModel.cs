@@ -132,6 +132,10 @@ namespace DevExpress.SolriNex.StructuralParser {
 				GetType(enclosing).AddChild(result);
 			else
 				AddTo(ns.Length == 0 ? null : GetNamespace(ns), result);
+			List<string> typeParameters;
+			if (_GenericParams.TryGetValue(row << 1, out typeParameters))
+				foreach (string name in typeParameters)
+					result.AddChild(new LiteMetaDataTypeParameterElement { Name = Intern(name) });
 			if (baseName != null)
 				result.SetPrimaryAncestor(CreateTypeReference(_Scope.TypeExtends[row - 1], row));
 			List<uint> interfaces;

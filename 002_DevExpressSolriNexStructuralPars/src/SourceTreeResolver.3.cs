@@ -386,6 +386,9 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if (param == null)
 				return null;
+			// A parameter of an activated generic stands for the type argument bound to it.
+			if (param.ActivatedType != null)
+				return ResolveType(param.ActivatedType);
 			LiteTypeElement newClass = null;
 			ITypeParameterConstraintCollection constraints = param.Constraints;
 			int paramCount = constraints.Count;

@@ -37,10 +37,13 @@ namespace DevExpress.SolriNex.StructuralParser {
 			get { return TypeParameters.Count > 0; }
 		}
 		public bool IsActivatedGeneric {
-			get { return false; }
+			get { return GenericTemplate != null; }
 		}
+		/// <summary>
+		/// The declaration an activated generic was made from; null for the declaration.
+		/// </summary>
 		public IGenericElement GenericTemplate {
-			get { return null; }
+			get { return GenericElementActivator.GetGenericTemplate(this); }
 		}
 		public bool IsTypeParameter {
 			get { return false; }

@@ -14,10 +14,11 @@ namespace DevExpress.SolriNex.StructuralParser {
 			get { return _Constraints; }
 		}
 		/// <summary>
-		/// The type argument bound to the parameter; a declaration's own parameter has none.
+		/// The type argument bound to the parameter of an activated generic; a declaration's own
+		/// parameter has none.
 		/// </summary>
 		public ITypeReferenceExpression ActivatedType {
-			get { return null; }
+			get { return GenericElementActivator.GetActivatedType(this); }
 		}
 	}
 }
