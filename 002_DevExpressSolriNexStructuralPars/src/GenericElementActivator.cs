@@ -55,8 +55,8 @@ namespace DevExpress.SolriNex.StructuralParser {
 			return result;
 		}
 		/// <summary>
-		/// The members of an activated delegate that do not stand under it are copied beside its
-		/// own, so their types resolve to its bound type arguments.
+		/// The members of an activated delegate that do not stand under it are copied under it,
+		/// so their types resolve to its bound type arguments.
 		/// </summary>
 		public static IElementCollection ActivateDelegateMembersIfNeeded(IDelegateElement delegateElement, IElementCollection members) {
 			if (delegateElement == null || members == null || !delegateElement.IsActivatedGeneric)
