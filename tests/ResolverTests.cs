@@ -221,15 +221,17 @@ public class ResolverTests : IDisposable
 	}
 
 	[Fact]
-	public void AnArrayLocalIsAnArrayOfItsElementTypeWithTheMembersOfSystemArray()
+	public void ArrayAndNullableLocalsHaveTheMembersOfSystemArrayAndOfTheActivatedSystemNullable()
 	{
 		_Run.AddNode(new Variable("int[]", "a") { Visibility = MemberVisibility.Local });
+		_Run.AddNode(new Variable("int?", "n") { Visibility = MemberVisibility.Local });
 		ITypeReferenceExpression type = Assert.IsAssignableFrom<ITypeReferenceExpression>(_Resolver.ResolveExpression(InRun(new ElementReferenceExpression("a"))));
 		Assert.True(type.IsArrayType);
 		Assert.Equal(1, type.Rank);
 		Assert.Equal("System.Int32", _Resolver.ResolveType(type.GetElementType()).FullName);
 		IElement length = _Resolver.FindFirstDeclaration(InRun(new ElementReferenceExpression(new ElementReferenceExpression("a"), "Length")));
 		Assert.Equal("System.Array", length.Parent.FullName);
+		Assert.Equal("System.Int32", _Resolver.ResolveExpression(InRun(new ElementReferenceExpression(new ElementReferenceExpression("n"), "Value"))).FullName);
 	}
 
 	[Fact]

@@ -2,7 +2,8 @@ namespace DevExpress.SolriNex.StructuralParser {
 	/// <summary>
 	/// A type named in code ("int", "Base", "System.Text.StringBuilder", "List&lt;T&gt;"); a
 	/// qualified name keeps its qualifier as the source, type arguments are child nodes. An array
-	/// ("int[,]"), nullable ("int?") or pointer ("int*") keeps its element type as the source.
+	/// ("int[,]") or pointer ("int*") keeps its element type as the source, a nullable ("int?") its
+	/// underlying type, which is not an element type.
 	/// </summary>
 	public class TypeReferenceExpression : ReferenceExpression, ITypeReferenceExpression {
 		ITypeReferenceExpressionCollectionImpl _TypeArguments = new ITypeReferenceExpressionCollectionImpl();
@@ -32,7 +33,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			get { return Source as ITypeReferenceExpression; }
 		}
 		public bool HasElementType {
-			get { return _TypeReferenceType != TypeReferenceType.Simple; }
+			get { return IsArrayType || IsPointerType; }
 		}
 		public bool IsNullable {
 			get { return _TypeReferenceType == TypeReferenceType.Nullable; }
