@@ -261,7 +261,9 @@ public class ResolverTests : IDisposable
 	[Fact]
 	public void AMethodOfAGenericCoreTypeReturnsAnArrayOfItsTypeArgument()
 	{
-		_Run.AddNode(new Variable("System.Collections.Generic.List<string>", "names") { Visibility = MemberVisibility.Local });
+		// As a user writes it: the short name, with the namespace among the file's imports.
+		((SourceFile)_Run.Files[0]).UsingList.Add("System.Collections.Generic", "System.Collections.Generic");
+		_Run.AddNode(new Variable("List<string>", "names") { Visibility = MemberVisibility.Local });
 		MethodCallExpression toArray = InRun(new MethodCallExpression(new MethodReferenceExpression(new ElementReferenceExpression("names"), "ToArray")));
 		ITypeReferenceExpression type = Assert.IsAssignableFrom<ITypeReferenceExpression>(_Resolver.ResolveExpression(toArray));
 		Assert.True(type.IsArrayType);

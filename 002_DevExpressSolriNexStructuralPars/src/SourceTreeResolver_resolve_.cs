@@ -1149,8 +1149,11 @@ namespace DevExpress.SolriNex.StructuralParser {
       IExpression qualifierReference = expression.Source;
       if (qualifierReference == null) {
         // An unqualified name is first resolved as a type from the resolve point, then by a
-        // general declaration search.
+        // general declaration search. A generic type of an assembly is found by its full name
+        // only with its arity ("List`1"), so a generic name the plain lookup misses is tried so.
         IElement refType = ResolveType(qualifier, LiteModelUtils.GetSignaturePart(expression));
+        if (refType == null && expression.IsGeneric)
+          refType = ResolveType(qualifier, LiteModelUtils.GetSignaturePart(expression) + "`" + expression.TypeArguments.Count);
         if (refType == null)
           refType = FindFirstElementDeclaration(expression);
         // A typedef field is replaced by the type it names. Any other non-type, non-namespace
