@@ -271,6 +271,22 @@ public class ResolverTests : IDisposable
 	}
 
 	[Fact]
+	public void ACallOfADelegateFromAnAssemblyHasTheReturnTypeOfItsInvoke()
+	{
+		// System.EventHandler h; object a; System.EventArgs b; System.Func<int> f; h(a, b); f();
+		_Run.AddNode(new Variable("System.EventHandler", "h") { Visibility = MemberVisibility.Local });
+		_Run.AddNode(new Variable("object", "a") { Visibility = MemberVisibility.Local });
+		_Run.AddNode(new Variable("System.EventArgs", "b") { Visibility = MemberVisibility.Local });
+		_Run.AddNode(new Variable("System.Func<int>", "f") { Visibility = MemberVisibility.Local });
+		MethodCallExpression handler = InRun(new MethodCallExpression(new MethodReferenceExpression(null, "h")));
+		handler.AddArgument(new ElementReferenceExpression("a"));
+		handler.AddArgument(new ElementReferenceExpression("b"));
+		MethodCallExpression function = InRun(new MethodCallExpression(new MethodReferenceExpression(null, "f")));
+		Assert.Equal("System.Void", _Resolver.ResolveExpression(handler).FullName);
+		Assert.Equal("System.Int32", _Resolver.ResolveExpression(function).FullName);
+	}
+
+	[Fact]
 	public void AnUnknownNameResolvesToNothing()
 	{
 		ElementReferenceExpression reference = InRun(new ElementReferenceExpression("missing"));

@@ -157,12 +157,42 @@ namespace DevExpress.SolriNex.StructuralParser
 	#endregion
 
 	#region LiteMetaDataDelegateElement
+	/// <summary>
+	/// A delegate type; its return type and parameters are those of its Invoke method.
+	/// </summary>
 	[Serializable]
-	class LiteMetaDataDelegateElement : LiteMetaDataTypeElement
+	class LiteMetaDataDelegateElement : LiteMetaDataTypeElement, IDelegateElement
 	{
 		public override LanguageElementType ElementType
 		{
 			get { return LanguageElementType.Delegate; }
+		}
+
+		LiteMetaDataWithParametersElement Invoke
+		{
+			get { return FindMember("Invoke", null, false) as LiteMetaDataWithParametersElement; }
+		}
+
+		public ITypeReferenceExpression Type
+		{
+			get { return Invoke == null ? null : Invoke.Type; }
+		}
+
+		public IParameterElementCollection Parameters
+		{
+			get { return Invoke == null ? new ParameterElementCollection() : Invoke.Parameters; }
+		}
+
+		public IElementCollection DelegateMethods
+		{
+			get
+			{
+				IElementCollection methods = new IElementCollection();
+				foreach (IMemberElement member in Members)
+					if (member is IMethodElement)
+						methods.Add(member);
+				return methods;
+			}
 		}
 	}
 	#endregion

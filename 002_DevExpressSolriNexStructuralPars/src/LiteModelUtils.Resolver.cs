@@ -392,6 +392,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			IParameterElement parameter = element as IParameterElement;
 			if (parameter != null)
 				return parameter.Type;
+			// A delegate's type is the return type of its Invoke.
+			IDelegateElement delegateElement = element as IDelegateElement;
+			if (delegateElement != null)
+				return delegateElement.Type;
 			IPropertyElement property = element as IPropertyElement;
 			if (property != null)
 				return property.Type;
