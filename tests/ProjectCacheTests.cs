@@ -178,15 +178,17 @@ public class ProjectCacheTests : IDisposable
 		ProjectElement shop = CreateProject(true, null);
 		SourceFile customerFile = shop.FindDiskFile(_CustomerPath);
 		customerFile.AddNode(new AssemblyAttribute("InternalsVisibleTo", new PrimitiveExpression("Friend")));
+		customerFile.AddNode(new AssemblyAttribute("InternalsVisibleTo", new PrimitiveExpression("Signed, PublicKey=0024000004800000")));
 		Class secret = new Class("Secret") { Visibility = MemberVisibility.Internal };
 		customerFile.AddNode(secret);
 		shop.SourceModel.BuildProjectSymbols();
 
 		Assert.True(SourceTreeResolver.IsVisibleFromImports(new ProjectElement("Friend", "Friend.csproj"), secret));
+		Assert.True(SourceTreeResolver.IsVisibleFromImports(new ProjectElement("Signed", "Signed.csproj"), secret));
 		Assert.False(SourceTreeResolver.IsVisibleFromImports(new ProjectElement("Stranger", "Stranger.csproj"), secret));
 		// The friend is kept in the file's cache: the project loaded from it still has it.
 		ProjectElement loaded = CreateProject(false, null);
 		loaded.SourceModel.BuildProjectSymbols();
-		Assert.Equal(new[] { "Friend" }, loaded.FriendAssemblyNames);
+		Assert.Equal(new[] { "Friend", "Signed" }, loaded.FriendAssemblyNames);
 	}
 }

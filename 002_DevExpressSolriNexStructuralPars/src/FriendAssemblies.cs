@@ -11,6 +11,8 @@ namespace DevExpress.SolriNex.StructuralParser {
 		ArrayList _UnresolvedExpressions = new ArrayList();
 
 		public void Add(string name) {
+			// "Name, PublicKey=..." names the assembly before the first comma.
+			name = name.Split(',')[0].Trim();
 			if (!_FriendAssembliesNames.Contains(name))
 				_FriendAssembliesNames.Add(name);
 		}
