@@ -287,6 +287,16 @@ public class ResolverTests : IDisposable
 	}
 
 	[Fact]
+	public void AGenericNameFindsTheGenericTypeBesideItsNonGenericTwin()
+	{
+		SourceFile file = (SourceFile)_Run.Files[0];
+		file.UsingList.Add("System.Collections", "System.Collections");
+		file.UsingList.Add("System.Collections.Generic", "System.Collections.Generic");
+		_Run.AddNode(new Variable("IEnumerable<int>", "en") { Visibility = MemberVisibility.Local });
+		Assert.Equal("System.Collections.Generic.IEnumerable`1", _Resolver.ResolveExpression(InRun(new ElementReferenceExpression("en"))).FullName);
+	}
+
+	[Fact]
 	public void AnUnknownNameResolvesToNothing()
 	{
 		ElementReferenceExpression reference = InRun(new ElementReferenceExpression("missing"));

@@ -1150,10 +1150,13 @@ namespace DevExpress.SolriNex.StructuralParser {
       if (qualifierReference == null) {
         // An unqualified name is first resolved as a type from the resolve point, then by a
         // general declaration search. A generic type of an assembly is found by its full name
-        // only with its arity ("List`1"), so a generic name the plain lookup misses is tried so.
-        IElement refType = ResolveType(qualifier, LiteModelUtils.GetSignaturePart(expression));
-        if (refType == null && expression.IsGeneric)
+        // only with its arity ("List`1"), so a generic name tries that first, before its plain
+        // name, which may be a non-generic twin (IEnumerable) or a source type (Box).
+        IElement refType = null;
+        if (expression.IsGeneric)
           refType = ResolveType(qualifier, LiteModelUtils.GetSignaturePart(expression) + "`" + expression.TypeArguments.Count);
+        if (refType == null)
+          refType = ResolveType(qualifier, LiteModelUtils.GetSignaturePart(expression));
         if (refType == null)
           refType = FindFirstElementDeclaration(expression);
         // A typedef field is replaced by the type it names. Any other non-type, non-namespace
