@@ -258,9 +258,7 @@ namespace DevExpress.DXCore.AssemblyParser
 
         internal bool AtStartOfStream
         { 
-            // Compares the absolute position with 0, not with m_Start, so it is true only when the
-            // reader starts at the beginning of the array.
-            get { return m_Position == 0; } 
+            get { return m_Position == m_Start; } 
         }
 
         internal bool AtEndOfStream
