@@ -28,6 +28,7 @@ public class StringServicesTests
 		string csv = S.ConvertToCSV(new[] { "a", "b,c", "" });
 		Assert.Equal("a,\"b,c\",", csv);
 		Assert.Equal(new[] { "a", "\"b,c\"", "" }, S.ParseCSV(csv));
+		Assert.Equal("\"a;b\";c", S.SeparateValues(new[] { "a;b", "c" }, ";", true));
 		// Text commands protect their commas only when asked to.
 		Assert.Equal(new[] { "«F(a,b)»", "c" }, S.ParseCSV("«F(a,b)»,c", true));
 		Assert.Equal(3, S.ParseCSV("«F(a,b)»,c", false).Length);

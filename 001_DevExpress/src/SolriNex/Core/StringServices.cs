@@ -1171,10 +1171,10 @@ namespace DevExpress.SolriNex.Core
 				return string.Empty;
 
 			SharedStringBuilder Results = GetSharedStringBuilder();
-			Results.Append(strings[0]);
-			for (int Index = 1; Index < strings.Length; Index++)
+			for (int Index = 0; Index < strings.Length; Index++)
 			{
-				Results.Append(separator);
+				if (Index > 0)
+					Results.Append(separator);
 				if (addQuotes && strings[Index].IndexOf(separator) >= 0)
                     Results.Append("\"" + strings[Index] + "\"");
 				else
@@ -1207,10 +1207,10 @@ namespace DevExpress.SolriNex.Core
 				return string.Empty;
 
 			SharedStringBuilder result = GetSharedStringBuilder();
-			result.Append(strings[0]);
-			for (int Index = 1; Index < strings.Count; Index++)
+			for (int Index = 0; Index < strings.Count; Index++)
 			{
-				result.Append(separator);
+				if (Index > 0)
+					result.Append(separator);
 				if (addQuotes && strings[Index].IndexOf(separator) >= 0)
 					result.Append("\"" + strings[Index] + "\"");
 				else
