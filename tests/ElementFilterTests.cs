@@ -134,6 +134,17 @@ public class ElementFilterTests
 		Assert.True(new ParamsDirectionFilter(byRef).Apply(_Add));
 		Assert.False(new ParamsDirectionFilter(byValue).Apply(_Add));
 
+		// M<T, U>(Pair<T, T> p) takes fewer distinct type parameters than M<T, U>(Pair<T, U> p), so it is kept.
+		Method specific = MethodWith(new Parameter("Pair<T, T>", "p")), general = MethodWith(new Parameter("Pair<T, U>", "p"));
+		IElementCollection overloads = new IElementCollection();
+		foreach (Method generic in new[] { general, specific })
+		{
+			generic.AddNode(new TypeParameter("T"));
+			generic.AddNode(new TypeParameter("U"));
+			overloads.Add(generic);
+		}
+		WithCallerServices(resolver => Assert.Same(specific, new MemberWithParametersFilter(resolver, Args(x)).Apply(overloads).Cast<IElement>().Single()));
+
 		ILanguageService old = ParserServices.LanguageService;
 		try
 		{

@@ -356,7 +356,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 
 		/// <summary>
 		/// The side that uses fewer distinct type parameters ranks as more specific, e.g. counts 1
-		/// and 2 give 1.
+		/// and 2 give -1.
 		/// </summary>
 		int CompareTypeParametersCount(Hashtable firstTypeParameterCount, Hashtable secondTypeParameterCount) {
 			int firstCount = firstTypeParameterCount.Count;
@@ -364,8 +364,8 @@ namespace DevExpress.SolriNex.StructuralParser {
 			if(firstCount == secondCount)
 				return 0;
 			if(firstCount < secondCount)
-				return 1;
-			return -1;
+				return -1;
+			return 1;
 		}
 
 		int CompareGenericParam(IGenericElement firstGeneric, IGenericElement secondGeneric, IParameterElement firstParam, IParameterElement secondParam) {
