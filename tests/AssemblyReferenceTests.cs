@@ -56,8 +56,9 @@ public class AssemblyReferenceTests : IDisposable
 	{
 		AssemblyReference parser = _Manager.AddAssemblyReference(_Project, new AssemblyReference(ParserDll));
 		AssemblyReference tests = _Manager.AddAssemblyReference(_Project, new AssemblyReference(System.Reflection.AssemblyName.GetAssemblyName(TestsDll)));
-		// The same file again gives the registered reference.
+		// The same file again, also as a file URI, gives the registered reference.
 		Assert.Same(parser, _Manager.AddAssemblyReference(_Project, new AssemblyReference(ParserDll)));
+		Assert.Same(parser, _Manager.GetAssemblyReference(new Uri(ParserDll).AbsoluteUri));
 		Assert.Same(_Solution, parser.Parent);
 		Assert.Equal(new[] { parser, tests }.OrderBy(r => r.Name), _Manager.Assemblies.ToArray().OrderBy(r => r.Name));
 

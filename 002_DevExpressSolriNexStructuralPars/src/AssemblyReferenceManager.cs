@@ -393,9 +393,10 @@ namespace DevExpress.SolriNex.StructuralParser {
           return reference;
 
         // An unknown path is registered with no project, so no RemoveAssemblyReference call will
-        // ever unregister it; only Clear removes it.
+        // ever unregister it; only Clear removes it. A path equal to a registered reference (the
+        // same file written another way) gives that reference.
         reference = new AssemblyReference(path);
-        AddAssemblyReference(null, reference);
+        reference = AddAssemblyReference(null, reference);
         return reference;
       }
     }
