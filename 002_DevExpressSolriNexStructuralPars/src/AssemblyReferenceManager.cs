@@ -240,13 +240,13 @@ namespace DevExpress.SolriNex.StructuralParser {
 
     /// <summary>
     /// The cookie is a case-insensitive invariant hash of the name, so "System" and "system" get
-    /// the same cookie. Null gives -1, but a real hash can also be negative.
+    /// the same cookie. Null gives -1; a real hash is masked to be non-negative.
     /// </summary>
     internal int GetAssemblyModelCookie(string name) {
       if (name == null)
         return -1;
 
-      return System.Collections.CaseInsensitiveHashCodeProvider.DefaultInvariant.GetHashCode(name);
+      return System.Collections.CaseInsensitiveHashCodeProvider.DefaultInvariant.GetHashCode(name) & 0x7FFFFFFF;
     }
 
     internal AssemblyModelBase GetAssemblyModel(int code) {
@@ -263,8 +263,8 @@ namespace DevExpress.SolriNex.StructuralParser {
     }
 
     /// <summary>
-    /// Every model goes into _AssemblyModels so CloseFileSystem can close its cache, even when its
-    /// cookie is negative and it is not indexed.
+    /// Every model goes into _AssemblyModels so CloseFileSystem can close its cache, even when it
+    /// has no cookie (no name) and it is not indexed.
     /// </summary>
     public AssemblyModelBase CreateAssemblyModel(AssemblyReference reference) {
      if (reference == null)
