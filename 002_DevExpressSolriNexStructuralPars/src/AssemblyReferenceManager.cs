@@ -135,7 +135,7 @@ namespace DevExpress.SolriNex.StructuralParser {
     /// Clear all core assemblies cache
     /// </summary>
     void ClearSystemCache() {
-      string folder = GetSystemCacheFolder();
+      string folder = Path.Combine(GetSystemCacheFolder(), STR_AssemblyCache);
       DeleteFolder(folder);
     }
 
