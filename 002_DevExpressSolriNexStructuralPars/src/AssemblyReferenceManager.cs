@@ -150,10 +150,10 @@ namespace DevExpress.SolriNex.StructuralParser {
       if (!Directory.Exists(folder))
         return;
 
-      // Directory.Delete without recursion fails on a folder that is not empty; the failure is
-      // swallowed, so clearing is best effort.
+      // The folder goes with its cache files; a failure (a file in use) is swallowed, so clearing
+      // is best effort.
       try {
-        Directory.Delete(folder);
+        Directory.Delete(folder, true);
       }
       catch {
       }
