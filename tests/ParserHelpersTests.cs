@@ -29,7 +29,7 @@ public class ParserHelpersTests
 		Assert.Equal("HtmlGenericControl", HtmlControlHelper.GetSimpleTypeName("span", null));
 		Assert.Equal("HtmlInputPassword", HtmlControlHelper.GetSimpleTypeName("input", "Password"));
 		Assert.Equal("HtmlInputControl", HtmlControlHelper.GetSimpleTypeName("input", "color"));
-		Assert.Equal("", HtmlControlHelper.GetSimpleTypeName("input", null));
+		Assert.Equal("HtmlInputText", HtmlControlHelper.GetSimpleTypeName("input", null));
 		Assert.Equal("", HtmlControlHelper.GetSimpleTypeName(null, "text"));
 		Assert.True(HtmlControlHelper.IsInputControl(new HtmlElement("INPUT")));
 		Assert.False(HtmlControlHelper.IsInputControl(new HtmlElement("select")));

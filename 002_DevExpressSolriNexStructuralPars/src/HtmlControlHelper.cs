@@ -3,13 +3,13 @@ using System;
 namespace DevExpress.SolriNex.StructuralParser {
   internal class HtmlControlHelper {
     static string GetHtmlInputControlSimpleTypeName(string type) {
-      string result = string.Empty;
+      string result = "HtmlInputText";
 
       if (string.IsNullOrEmpty(type))
         return result;
 
-      // Type values are matched without regard to case; an unknown type gives the generic input
-      // control.
+      // No type is a text input. Type values are matched without regard to case; an unknown type
+      // gives the generic input control.
       type = type.ToLower();
       //from the list of controls in Visual Studio 8 Web.css class library
       switch (type) {
