@@ -58,6 +58,11 @@ public class ParserHelpersTests
 			Assert.Null(newRanges);
 			ChangeFileHelper.ChangeFileOnDisk(path, new[] { new SourceRange(1, 1, 3, 1) }, "");
 			Assert.Equal("int value;\r\nint value;\r\n", File.ReadAllText(path));
+
+			// A UTF-8 file without a byte-order mark is written back without one.
+			File.WriteAllText(path, "int a;", new UTF8Encoding(false));
+			ChangeFileHelper.ChangeFileOnDisk(path, new[] { new SourceRange(1, 5, 1, 6) }, "b");
+			Assert.Equal(Encoding.ASCII.GetBytes("int b;"), File.ReadAllBytes(path));
 		}
 		finally
 		{

@@ -33,8 +33,9 @@ namespace DevExpress.SolriNex.StructuralParser
 
 			string text = string.Empty;
 
-			// StreamReader detectes encoding for Unicode and UTF-8
-			using (StreamReader sr = new StreamReader(path, true))
+			// StreamReader detectes encoding for Unicode and UTF-8; a file with no mark is UTF-8
+			// without one
+			using (StreamReader sr = new StreamReader(path, new UTF8Encoding(false), true))
 			{
 				text = sr.ReadToEnd();
 				encoding = sr.CurrentEncoding;
