@@ -36,8 +36,8 @@ namespace DevExpress.SolriNex.StructuralParser {
 		/// <summary>
 		/// An empty parameter list fits only an empty or null argument list. A params array needs
 		/// at least count minus one arguments; optional parameters allow from required count up to
-		/// total; otherwise counts must be equal. E.g. three parameters with one optional accept
-		/// two or three arguments.
+		/// total (with no upper bound before a params array); otherwise counts must be equal. E.g.
+		/// three parameters with one optional accept two or three arguments.
 		/// </summary>
 		bool CompareParametersCount(IParameterElementCollection parameters, IExpressionCollection arguments) {
 			if (SignatureHelper.IsParameterListEmpty(parameters))
@@ -50,7 +50,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			int optionalParamsCount;
 			if ((HasParamsArray(parameters) && arguments.Count < parameters.Count - 1)
 				|| (HasOptionalParameters(parameters, out optionalParamsCount) && arguments.Count < (parameters.Count - optionalParamsCount))
-				|| (HasOptionalParameters(parameters, out optionalParamsCount) && arguments.Count > parameters.Count)
+				|| (!HasParamsArray(parameters) && HasOptionalParameters(parameters, out optionalParamsCount) && arguments.Count > parameters.Count)
 				|| (!HasParamsArray(parameters) && !HasOptionalParameters(parameters, out optionalParamsCount) && parameters.Count != arguments.Count))
 				return false;
 			return true;
