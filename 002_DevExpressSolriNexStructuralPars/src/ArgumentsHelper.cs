@@ -274,7 +274,7 @@ namespace DevExpress.SolriNex.StructuralParser
 
                 case BinaryOperatorType.Divide:
                     if (valueIsDecimal)
-                        return leftDecimalValue / rightDecimalValue;
+                        return decimal.Truncate(leftDecimalValue / rightDecimalValue);
                     else
                         return leftDoubleValue / rightDoubleValue;
 
