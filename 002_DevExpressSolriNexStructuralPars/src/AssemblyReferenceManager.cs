@@ -135,7 +135,7 @@ namespace DevExpress.SolriNex.StructuralParser {
     /// Clear all core assemblies cache
     /// </summary>
     void ClearSystemCache() {
-      string folder = GetSystemCacheFolder();
+      string folder = Path.Combine(GetSystemCacheFolder(), STR_AssemblyCache);
       DeleteFolder(folder);
     }
 
@@ -150,10 +150,10 @@ namespace DevExpress.SolriNex.StructuralParser {
       if (!Directory.Exists(folder))
         return;
 
-      // Directory.Delete without recursion fails on a folder that is not empty; the failure is
-      // swallowed, so clearing is best effort.
+      // The folder goes with its cache files; a failure (a file in use) is swallowed, so clearing
+      // is best effort.
       try {
-        Directory.Delete(folder);
+        Directory.Delete(folder, true);
       }
       catch {
       }
@@ -240,13 +240,13 @@ namespace DevExpress.SolriNex.StructuralParser {
 
     /// <summary>
     /// The cookie is a case-insensitive invariant hash of the name, so "System" and "system" get
-    /// the same cookie. Null gives -1, but a real hash can also be negative.
+    /// the same cookie. Null gives -1; a real hash is masked to be non-negative.
     /// </summary>
     internal int GetAssemblyModelCookie(string name) {
       if (name == null)
         return -1;
 
-      return System.Collections.CaseInsensitiveHashCodeProvider.DefaultInvariant.GetHashCode(name);
+      return System.Collections.CaseInsensitiveHashCodeProvider.DefaultInvariant.GetHashCode(name) & 0x7FFFFFFF;
     }
 
     internal AssemblyModelBase GetAssemblyModel(int code) {
@@ -263,8 +263,8 @@ namespace DevExpress.SolriNex.StructuralParser {
     }
 
     /// <summary>
-    /// Every model goes into _AssemblyModels so CloseFileSystem can close its cache, even when its
-    /// cookie is negative and it is not indexed.
+    /// Every model goes into _AssemblyModels so CloseFileSystem can close its cache, even when it
+    /// has no cookie (no name) and it is not indexed.
     /// </summary>
     public AssemblyModelBase CreateAssemblyModel(AssemblyReference reference) {
      if (reference == null)
@@ -393,9 +393,10 @@ namespace DevExpress.SolriNex.StructuralParser {
           return reference;
 
         // An unknown path is registered with no project, so no RemoveAssemblyReference call will
-        // ever unregister it; only Clear removes it.
+        // ever unregister it; only Clear removes it. A path equal to a registered reference (the
+        // same file written another way) gives that reference.
         reference = new AssemblyReference(path);
-        AddAssemblyReference(null, reference);
+        reference = AddAssemblyReference(null, reference);
         return reference;
       }
     }
