@@ -190,6 +190,19 @@ public class ResolverTests : IDisposable
 	{
 		TypeReferenceExpression reference = InRun(new TypeReferenceExpression("Base"));
 		Assert.Same(_Base, _Resolver.ResolveType(reference));
+		// Outside any namespace, a name is looked up in the root namespace Shapes.Core before the
+		// unrelated top-level Core: namespace Core { class Circle } namespace Shapes.Core { class Circle } Circle
+		((ProjectElement)_Run.Project).RootNamespace = "Shapes.Core";
+		SourceFile file = (SourceFile)_Run.Files[0];
+		Namespace core = new Namespace("Core"), shapesCore = new Namespace("Shapes.Core");
+		Class circle = new Class("Circle");
+		file.AddNode(core);
+		core.AddNode(new Class("Circle"));
+		file.AddNode(shapesCore);
+		shapesCore.AddNode(circle);
+		TypeReferenceExpression outside = new TypeReferenceExpression("Circle");
+		file.AddNode(outside);
+		Assert.Same(circle, _Resolver.ResolveType(outside));
 	}
 
 	[Fact]

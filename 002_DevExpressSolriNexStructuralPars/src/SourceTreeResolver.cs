@@ -890,11 +890,11 @@ namespace DevExpress.SolriNex.StructuralParser {
 			if(rootNamespace == null)
 				return null;
 			bool isCaseSensitive = IsLanguageCaseSensitive(start);
-			// Each segment of the root namespace is tried on its own as a prefix, for example for
-			// "A.B" it tries A.name and then B.name, and not A.B.name.
+			// The root namespace and then each of its parents is tried as a prefix, for example for
+			// "A.B" it tries A.B.name and then A.name.
 			string[] ancestors = rootNamespace.Split(CHAR_Dot); 
-			for(int i = 0; i < ancestors.Length; i++) {
-				string ancestor = ancestors[i];
+			for(int i = ancestors.Length; i > 0; i--) {
+				string ancestor = String.Join(STR_Dot, ancestors, 0, i);
 				if(ancestor == null || ancestor.Length == 0)
 					continue;
 				string fullName = GetFullName(ancestor, name);
