@@ -92,10 +92,11 @@ namespace DevExpress.SolriNex.StructuralParser
 				return null;
 
 			IExpression commonExpression = ConvertExpression(file, expression);
+			if (commonExpression == null)
+				return null;
 
 			// The reduced expression can be a different object from the input, so its own parent
-			// is saved and restored here. A null result from the conversion would make this line
-			// throw.
+			// is saved and restored here.
 			IElement oldParent = commonExpression.Parent;
 
 			IElementModifier expressionModifier = commonExpression as IElementModifier;
