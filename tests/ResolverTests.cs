@@ -61,6 +61,14 @@ class TreeSourceModelService : ISourceModelService
 	public System.Collections.Specialized.StringCollection GetAspImportedNamespaces(ProjectElement project) { return null; }
 }
 
+/// <summary>
+/// The caller's parser element for a Basic module, whose members are seen without qualification.
+/// </summary>
+class BasicModule : Class, IModuleElement
+{
+	public BasicModule(string name) : base(name) { }
+}
+
 // namespace Shapes {
 //   class Base { protected int count; public void M(int value) {} public void M(string text) {} public virtual string Describe() {} }
 //   class Derived : Base { string name; public Derived(int start) {} public T Echo<T>(T value) {} public override string Describe() {}
@@ -315,5 +323,17 @@ public class ResolverTests : IDisposable
 		ElementReferenceExpression reference = InRun(new ElementReferenceExpression("missing"));
 		Assert.Null(_Resolver.FindFirstDeclaration(reference));
 		Assert.Null(_Resolver.ResolveExpression(reference));
+		// A module's member is seen unqualified only within the module's namespace:
+		// namespace ShapesTools { module Helpers { void Log() } } leaves Log unknown in Shapes and outside any namespace.
+		SourceFile file = (SourceFile)_Run.Files[0];
+		Namespace tools = new Namespace("ShapesTools");
+		BasicModule helpers = new BasicModule("Helpers");
+		file.AddNode(tools);
+		tools.AddNode(helpers);
+		helpers.AddNode(new Method("void", "Log"));
+		Assert.Null(_Resolver.FindFirstDeclaration(InRun(new ElementReferenceExpression("Log"))));
+		ElementReferenceExpression outside = new ElementReferenceExpression("Log");
+		file.AddNode(outside);
+		Assert.Null(_Resolver.FindFirstDeclaration(outside));
 	}
 }

@@ -1070,7 +1070,7 @@ namespace DevExpress.SolriNex.StructuralParser {
             // Skipping search for module element which are located in non-default namespaces if start is located in the default namespace
             if (parentIsNull && IsInDefaultNamespace(element))
               result.Add(element);
-            else if (element.FullName.StartsWith(scope))
+            else if (!parentIsNull && element.FullName.StartsWith(scope + STR_Dot))
               result.Add(element);
           }
         }
