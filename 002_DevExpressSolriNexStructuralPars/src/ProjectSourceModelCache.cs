@@ -3403,7 +3403,7 @@ namespace DevExpress.SolriNex.StructuralParser
         return;
       if (file.SymbolsInvalidated)
         return;
-      lock (InvalidatedFiles)
+      lock (this)
       {
         if (!InvalidatedFiles.Contains(file))
         {
