@@ -3119,11 +3119,11 @@ namespace DevExpress.SolriNex.StructuralParser
     /// </summary>
     private bool TryLoadFileSymbols(SourceFile proxy)
     {
+      BinaryReader reader = null;
       try {
         if (proxy == null || proxy.IsFakeNode || CacheManager == null || proxy.NeedReload)
           return false;
         LoadMembersOnDemand = true;
-        BinaryReader reader = null;
         if (!CanLoadFromCache(proxy, out reader))
           return false;
         bool storeStrings;
@@ -3144,6 +3144,8 @@ namespace DevExpress.SolriNex.StructuralParser
       }
       catch(Exception e) {
         Log.SendException(e);
+        if (reader != null)
+          reader.Close();
         return false;
       }
     }
