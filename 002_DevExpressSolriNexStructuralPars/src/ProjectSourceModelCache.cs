@@ -2681,7 +2681,7 @@ namespace DevExpress.SolriNex.StructuralParser
         _XmlNamespacesCache = new XmlNamespaces();
         foreach (object o in _XmlNamespacesList.Values) {
           XmlNamespaces nsList = o as XmlNamespaces;
-          if (xmlns == null)
+          if (nsList == null)
             continue;
           ResolveUnresolvedXmlNamespaces(nsList);
           _XmlNamespacesCache.Add(nsList);
