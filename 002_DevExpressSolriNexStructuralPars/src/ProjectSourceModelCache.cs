@@ -1582,8 +1582,8 @@ namespace DevExpress.SolriNex.StructuralParser
     }
     /// <summary>
     /// Builds a placeholder partial class for an ASP.NET page whose code-behind exists but is not a
-    /// designer-backed web application file. Its name is the declared base type, with the root
-    /// namespace's length cut from the front.
+    /// designer-backed web application file. Its name is the declared base type, without the root
+    /// namespace and its dot when it starts with them.
     /// </summary>
     private Class GetAspxPageBaseClass(SourceFile fileNode)
     {
@@ -1606,8 +1606,8 @@ namespace DevExpress.SolriNex.StructuralParser
       if (baseTypeName == null || baseTypeName.Length == 0)
         return null;
       string rootNamespace = GetRootNamespaceName();
-      if (!String.IsNullOrEmpty(rootNamespace))
-        baseTypeName = baseTypeName.Remove(0, rootNamespace.Length);
+      if (!String.IsNullOrEmpty(rootNamespace) && baseTypeName.StartsWith(rootNamespace + STR_NameSeparator))
+        baseTypeName = baseTypeName.Remove(0, rootNamespace.Length + STR_NameSeparator.Length);
 
       SourceRange range = fileNode.Range;
 
