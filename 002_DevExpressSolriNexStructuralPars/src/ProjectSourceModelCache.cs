@@ -831,9 +831,9 @@ namespace DevExpress.SolriNex.StructuralParser
         case MemberVisibility.Local: return 0;
         case MemberVisibility.Param: return 0;
         case MemberVisibility.Private: return 1;
-        case MemberVisibility.ProtectedInternal: return 2;
-        case MemberVisibility.Protected: return 3;
-        case MemberVisibility.Internal: return 4;
+        case MemberVisibility.ProtectedInternal: return 4;
+        case MemberVisibility.Protected: return 2;
+        case MemberVisibility.Internal: return 3;
         case MemberVisibility.Public: return 5;
         case MemberVisibility.Published: return 6;
         default: return -1;
@@ -848,9 +848,9 @@ namespace DevExpress.SolriNex.StructuralParser
         case -1: return MemberVisibility.Illegal;
         case 0: return MemberVisibility.Local;
         case 1: return MemberVisibility.Private;
-        case 2: return MemberVisibility.ProtectedInternal;
-        case 3: return MemberVisibility.Protected;
-        case 4: return MemberVisibility.Internal;
+        case 2: return MemberVisibility.Protected;
+        case 3: return MemberVisibility.Internal;
+        case 4: return MemberVisibility.ProtectedInternal;
         case 5: return MemberVisibility.Public;
         case 6: return MemberVisibility.Published;
         default: return MemberVisibility.Illegal;
