@@ -517,12 +517,13 @@ namespace DevExpress.SolriNex.StructuralParser {
               results.Add(element);
             else {
               // In Basic, a call on a member whose type has a fitting indexer is kept, because the
-              // arguments may index the result. The same element can then be added a second time
-              // if the parameter filter also accepts it.
+              // arguments may index the result; the parameter filter is then not asked again.
               if (ParserServices.LanguageService.IsBasic) { // check for indexed properties
                 IElement indexer = FindIndexer(type, expressions);
-                if (indexer != null)
+                if (indexer != null) {
                   results.Add(element);
+                  continue;
+                }
               }
               if (filter.Apply(element))
                 results.Add(element);
