@@ -689,9 +689,7 @@ namespace DevExpress.SolriNex.StructuralParser {
         IElement typeElement = typeElements[i];
 
         bool useTypeArguments = LiteModelUtils.HasGenericNameSeparator(name);
-        // Members are gathered from the element passed in, not from typeElement. Every pass of the
-        // loop therefore searches the same members.
-        IElementCollection members = GetVisibleMembers(element, filter);
+        IElementCollection members = GetVisibleMembers(typeElement, filter);
 
         IElementCollection result = LiteModelUtils.FindElements(members, name, isCaseSensitive, useTypeArguments);
         if (result != null && result.Count > 0) {
