@@ -61,6 +61,14 @@ class TreeSourceModelService : ISourceModelService
 	public System.Collections.Specialized.StringCollection GetAspImportedNamespaces(ProjectElement project) { return null; }
 }
 
+/// <summary>
+/// The caller's parser element for a Basic module, whose members are seen without qualification.
+/// </summary>
+class BasicModule : Class, IModuleElement
+{
+	public BasicModule(string name) : base(name) { }
+}
+
 // namespace Shapes {
 //   class Base { protected int count; public void M(int value) {} public void M(string text) {} public virtual string Describe() {} }
 //   class Derived : Base { string name; public Derived(int start) {} public T Echo<T>(T value) {} public override string Describe() {}
@@ -190,6 +198,19 @@ public class ResolverTests : IDisposable
 	{
 		TypeReferenceExpression reference = InRun(new TypeReferenceExpression("Base"));
 		Assert.Same(_Base, _Resolver.ResolveType(reference));
+		// Outside any namespace, a name is looked up in the root namespace Shapes.Core before the
+		// unrelated top-level Core: namespace Core { class Circle } namespace Shapes.Core { class Circle } Circle
+		((ProjectElement)_Run.Project).RootNamespace = "Shapes.Core";
+		SourceFile file = (SourceFile)_Run.Files[0];
+		Namespace core = new Namespace("Core"), shapesCore = new Namespace("Shapes.Core");
+		Class circle = new Class("Circle");
+		file.AddNode(core);
+		core.AddNode(new Class("Circle"));
+		file.AddNode(shapesCore);
+		shapesCore.AddNode(circle);
+		TypeReferenceExpression outside = new TypeReferenceExpression("Circle");
+		file.AddNode(outside);
+		Assert.Same(circle, _Resolver.ResolveType(outside));
 	}
 
 	[Fact]
@@ -302,5 +323,17 @@ public class ResolverTests : IDisposable
 		ElementReferenceExpression reference = InRun(new ElementReferenceExpression("missing"));
 		Assert.Null(_Resolver.FindFirstDeclaration(reference));
 		Assert.Null(_Resolver.ResolveExpression(reference));
+		// A module's member is seen unqualified only within the module's namespace:
+		// namespace ShapesTools { module Helpers { void Log() } } leaves Log unknown in Shapes and outside any namespace.
+		SourceFile file = (SourceFile)_Run.Files[0];
+		Namespace tools = new Namespace("ShapesTools");
+		BasicModule helpers = new BasicModule("Helpers");
+		file.AddNode(tools);
+		tools.AddNode(helpers);
+		helpers.AddNode(new Method("void", "Log"));
+		Assert.Null(_Resolver.FindFirstDeclaration(InRun(new ElementReferenceExpression("Log"))));
+		ElementReferenceExpression outside = new ElementReferenceExpression("Log");
+		file.AddNode(outside);
+		Assert.Null(_Resolver.FindFirstDeclaration(outside));
 	}
 }

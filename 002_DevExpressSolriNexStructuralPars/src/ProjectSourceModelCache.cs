@@ -831,9 +831,9 @@ namespace DevExpress.SolriNex.StructuralParser
         case MemberVisibility.Local: return 0;
         case MemberVisibility.Param: return 0;
         case MemberVisibility.Private: return 1;
-        case MemberVisibility.ProtectedInternal: return 2;
-        case MemberVisibility.Protected: return 3;
-        case MemberVisibility.Internal: return 4;
+        case MemberVisibility.ProtectedInternal: return 4;
+        case MemberVisibility.Protected: return 2;
+        case MemberVisibility.Internal: return 3;
         case MemberVisibility.Public: return 5;
         case MemberVisibility.Published: return 6;
         default: return -1;
@@ -848,9 +848,9 @@ namespace DevExpress.SolriNex.StructuralParser
         case -1: return MemberVisibility.Illegal;
         case 0: return MemberVisibility.Local;
         case 1: return MemberVisibility.Private;
-        case 2: return MemberVisibility.ProtectedInternal;
-        case 3: return MemberVisibility.Protected;
-        case 4: return MemberVisibility.Internal;
+        case 2: return MemberVisibility.Protected;
+        case 3: return MemberVisibility.Internal;
+        case 4: return MemberVisibility.ProtectedInternal;
         case 5: return MemberVisibility.Public;
         case 6: return MemberVisibility.Published;
         default: return MemberVisibility.Illegal;
@@ -1582,8 +1582,8 @@ namespace DevExpress.SolriNex.StructuralParser
     }
     /// <summary>
     /// Builds a placeholder partial class for an ASP.NET page whose code-behind exists but is not a
-    /// designer-backed web application file. Its name is the declared base type, with the root
-    /// namespace's length cut from the front.
+    /// designer-backed web application file. Its name is the declared base type, without the root
+    /// namespace and its dot when it starts with them.
     /// </summary>
     private Class GetAspxPageBaseClass(SourceFile fileNode)
     {
@@ -1606,8 +1606,8 @@ namespace DevExpress.SolriNex.StructuralParser
       if (baseTypeName == null || baseTypeName.Length == 0)
         return null;
       string rootNamespace = GetRootNamespaceName();
-      if (!String.IsNullOrEmpty(rootNamespace))
-        baseTypeName = baseTypeName.Remove(0, rootNamespace.Length);
+      if (!String.IsNullOrEmpty(rootNamespace) && baseTypeName.StartsWith(rootNamespace + STR_NameSeparator))
+        baseTypeName = baseTypeName.Remove(0, rootNamespace.Length + STR_NameSeparator.Length);
 
       SourceRange range = fileNode.Range;
 
@@ -2681,7 +2681,7 @@ namespace DevExpress.SolriNex.StructuralParser
         _XmlNamespacesCache = new XmlNamespaces();
         foreach (object o in _XmlNamespacesList.Values) {
           XmlNamespaces nsList = o as XmlNamespaces;
-          if (xmlns == null)
+          if (nsList == null)
             continue;
           ResolveUnresolvedXmlNamespaces(nsList);
           _XmlNamespacesCache.Add(nsList);
@@ -3119,11 +3119,11 @@ namespace DevExpress.SolriNex.StructuralParser
     /// </summary>
     private bool TryLoadFileSymbols(SourceFile proxy)
     {
+      BinaryReader reader = null;
       try {
         if (proxy == null || proxy.IsFakeNode || CacheManager == null || proxy.NeedReload)
           return false;
         LoadMembersOnDemand = true;
-        BinaryReader reader = null;
         if (!CanLoadFromCache(proxy, out reader))
           return false;
         bool storeStrings;
@@ -3144,6 +3144,8 @@ namespace DevExpress.SolriNex.StructuralParser
       }
       catch(Exception e) {
         Log.SendException(e);
+        if (reader != null)
+          reader.Close();
         return false;
       }
     }
@@ -3403,7 +3405,7 @@ namespace DevExpress.SolriNex.StructuralParser
         return;
       if (file.SymbolsInvalidated)
         return;
-      lock (InvalidatedFiles)
+      lock (this)
       {
         if (!InvalidatedFiles.Contains(file))
         {

@@ -517,12 +517,13 @@ namespace DevExpress.SolriNex.StructuralParser {
               results.Add(element);
             else {
               // In Basic, a call on a member whose type has a fitting indexer is kept, because the
-              // arguments may index the result. The same element can then be added a second time
-              // if the parameter filter also accepts it.
+              // arguments may index the result; the parameter filter is then not asked again.
               if (ParserServices.LanguageService.IsBasic) { // check for indexed properties
                 IElement indexer = FindIndexer(type, expressions);
-                if (indexer != null)
+                if (indexer != null) {
                   results.Add(element);
+                  continue;
+                }
               }
               if (filter.Apply(element))
                 results.Add(element);
@@ -688,9 +689,7 @@ namespace DevExpress.SolriNex.StructuralParser {
         IElement typeElement = typeElements[i];
 
         bool useTypeArguments = LiteModelUtils.HasGenericNameSeparator(name);
-        // Members are gathered from the element passed in, not from typeElement. Every pass of the
-        // loop therefore searches the same members.
-        IElementCollection members = GetVisibleMembers(element, filter);
+        IElementCollection members = GetVisibleMembers(typeElement, filter);
 
         IElementCollection result = LiteModelUtils.FindElements(members, name, isCaseSensitive, useTypeArguments);
         if (result != null && result.Count > 0) {
@@ -1070,7 +1069,7 @@ namespace DevExpress.SolriNex.StructuralParser {
             // Skipping search for module element which are located in non-default namespaces if start is located in the default namespace
             if (parentIsNull && IsInDefaultNamespace(element))
               result.Add(element);
-            else if (element.FullName.StartsWith(scope))
+            else if (!parentIsNull && element.FullName.StartsWith(scope + STR_Dot))
               result.Add(element);
           }
         }
