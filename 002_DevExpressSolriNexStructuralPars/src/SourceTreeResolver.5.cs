@@ -225,6 +225,10 @@ namespace DevExpress.SolriNex.StructuralParser {
                 ILanguageService service = ParserServices.LanguageService;
                 if (service != null)
                     type = service.GetBinaryOperatorType(leftExpr.PrimitiveType, rightExpr.PrimitiveType);
+                // Whatever the language service gives for two integer literals, a signed byte
+                // result is reported as Byte.
+                if (type == PrimitiveType.SByte)
+                    type = PrimitiveType.Byte;
                 return Resolve(expression, type);
             }
             return null;
