@@ -111,7 +111,7 @@ namespace ShareLINK
     /// <summary>
     /// Holds every present disk interface, keyed by the driver key of its parent (bus) device, so a
     /// disk can be looked up from the device it hangs off. Only disks whose parent properties can
-    /// be read get an entry.
+    /// be read get an entry, and of several disks on one parent only the first.
     /// </summary>
     class DiskDeviceDriverKeys : Dictionary<string, DiskDeviceDriverKeys.DiskDevice>
     {
@@ -211,9 +211,12 @@ namespace ShareLINK
                                     {
                                         throw new Exception("DiskDeviceDriverKeys: BusDriverKey is null");
                                     }
-                                    // Add throws ArgumentException if two disks report the same
-                                    // bus driver key.
-                                    this.Add(d.BusDriverKey, d);
+                                    // Two disks on one bus device report the same bus driver
+                                    // key, and the first disk seen keeps it.
+                                    if (!ContainsKey(d.BusDriverKey))
+                                    {
+                                        this.Add(d.BusDriverKey, d);
+                                    }
                                 }
                             }
                         }
