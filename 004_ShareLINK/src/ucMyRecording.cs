@@ -271,6 +271,8 @@ namespace ShareLINK
             {
                 if (DevExpress.XtraEditors.XtraMessageBox.Show("Are you sure you want to delete this file? This process cannot be undone ! ", "Delele Confirmation!", MessageBoxButtons.YesNo) == DialogResult.Yes)
                 {
+                    // The player lets go of the file it plays before the file is deleted.
+                    axWindowsMediaPlayer1.URL = "";
                     File.Delete(value.ToString());
                     // RefreshTitles must be assigned before a delete is confirmed. This control
                     // never removes the row from l_FilesFound, so the owner has to rebuild the
