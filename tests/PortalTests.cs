@@ -88,7 +88,7 @@ public class PortalTests : IDisposable
         cHelper helper = Helper("maria", "pen123");
         Assert.True(helper.ZipFiles(zip, pair));
         Assert.True(helper.UploadToSite(2, zip, "weather_up.zip", "Monday", "Portuguese"));
-        helper.SendMail(new Dictionary<cActivityPreview, List<cTitleFile>> { { pair.Key, pair.Value } });
+        Assert.True(helper.SendMail(new Dictionary<cActivityPreview, List<cTitleFile>> { { pair.Key, pair.Value } }));
 
         cFile uploaded = Helper(null, null).LoadActivty(2).DFiles["weather_up.zip"];
         Assert.Equal(new[] { "Maria Lopes", "Escola Nova", "Monday LguSeperatr Portuguese" }, new[] { uploaded.SUserName, uploaded.Instituition1, uploaded.SFileDescription });

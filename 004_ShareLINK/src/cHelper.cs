@@ -851,6 +851,7 @@ namespace ShareLINK
                 XmlRpc.XmlRpcStruct headers = new XmlRpc.XmlRpcStruct();
                 headers.Add("CC", "support@portal.example");
                 drupal.SendMail(hash, domain, time_stamp, nonce, user.sessid, uid, from, subject, message, to, headers);
+                b = true;
             }
             catch (Exception ex)
             {
