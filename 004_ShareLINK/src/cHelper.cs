@@ -709,6 +709,7 @@ namespace ShareLINK
             catch(Exception)
             {
                 DevExpress.XtraEditors.XtraMessageBox.Show("You are not allowed to upload material at this moment. Please contact us for more details", "Error", System.Windows.Forms.MessageBoxButtons.OK);
+                throw;
             }
         }
 
