@@ -155,7 +155,7 @@ namespace ShareLINK
         {
             Guid gDisk = new Guid("53F56307-B6BF-11D0-94F2-00A0C91EFB8B"); // GUID_DEVINTERFACE_DISK from ntddisk.h
             IntPtr hDevInfoSet = Win32.SetupDiGetClassDevs(ref gDisk, 0, IntPtr.Zero, Win32.DIGCF_DEVICEINTERFACE | Win32.DIGCF_PRESENT);
-            if (hDevInfoSet.ToInt32() != Win32.INVALID_HANDLE_VALUE)
+            if (hDevInfoSet.ToInt64() != Win32.INVALID_HANDLE_VALUE)
             {
                 // One 2048-byte buffer serves every registry read in the loop and is freed once,
                 // after the loop.
@@ -238,7 +238,7 @@ namespace ShareLINK
             string sRet = "";
             Guid gDisk = new Guid("53F56307-B6BF-11D0-94F2-00A0C91EFB8B"); // GUID_DEVINTERFACE_DISK in ntddisk.h
             IntPtr hDevInfoSet = Win32.SetupDiGetClassDevs(ref gDisk, 0, IntPtr.Zero, Win32.DIGCF_DEVICEINTERFACE | Win32.DIGCF_PRESENT);
-            if (hDevInfoSet.ToInt32() != Win32.INVALID_HANDLE_VALUE)
+            if (hDevInfoSet.ToInt64() != Win32.INVALID_HANDLE_VALUE)
             {
                 IntPtr pBuff = Marshal.AllocHGlobal(2048);
                 bool Success = true;

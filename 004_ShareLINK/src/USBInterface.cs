@@ -22,7 +22,7 @@ namespace ShareLINK
 
             IntPtr hDevInfoSet = Win32.SetupDiGetClassDevs(ref DeviceInterfaceClass, 0, IntPtr.Zero,
                 Win32.DIGCF_DEVICEINTERFACE | Win32.DIGCF_PRESENT);
-            if (hDevInfoSet.ToInt32() != Win32.INVALID_HANDLE_VALUE)
+            if (hDevInfoSet.ToInt64() != Win32.INVALID_HANDLE_VALUE)
             {
                 IntPtr pBuff = Marshal.AllocHGlobal(2048);
                 bool bSuccess = true;
