@@ -728,13 +728,16 @@ namespace ShareLINK
                 XmlRpc.XmlRpcStruct fields2 = new XmlRpc.XmlRpcStruct();
 
                 //Gets the file to load.
-                System.IO.FileStream File = new System.IO.FileStream(sPath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-                int length = (int)File.Length;
-                byte[] buffer = new byte[length];
-                int read, sum = 0;
-                while ((read = File.Read(buffer, sum, length - sum)) > 0)
+                byte[] buffer;
+                using (System.IO.FileStream File = new System.IO.FileStream(sPath, System.IO.FileMode.Open, System.IO.FileAccess.Read))
                 {
-                    sum += read;
+                    int length = (int)File.Length;
+                    buffer = new byte[length];
+                    int read, sum = 0;
+                    while ((read = File.Read(buffer, sum, length - sum)) > 0)
+                    {
+                        sum += read;
+                    }
                 }
                 string contents = System.Convert.ToBase64String(buffer);
                 fields2.Add("file", contents);
