@@ -793,21 +793,23 @@ namespace ShareLINK
             string iii = GetTempDirectory(sExtractPath);
             try
             {
-                Ionic.Zip.ZipFile zip = Ionic.Zip.ZipFile.Read(sFinalPath);
-                string baseDir = Path.GetFullPath(iii);
-                if (!baseDir.EndsWith(Path.DirectorySeparatorChar.ToString()))
+                using (Ionic.Zip.ZipFile zip = Ionic.Zip.ZipFile.Read(sFinalPath))
                 {
-                    baseDir += Path.DirectorySeparatorChar;
-                }
-                foreach (Ionic.Zip.ZipEntry entry in zip)
-                {
-                    string target = Path.GetFullPath(Path.Combine(baseDir, entry.FileName));
-                    if (!target.StartsWith(baseDir, StringComparison.OrdinalIgnoreCase))
+                    string baseDir = Path.GetFullPath(iii);
+                    if (!baseDir.EndsWith(Path.DirectorySeparatorChar.ToString()))
                     {
-                        throw new IOException("Archive entry lies outside the extraction folder: " + entry.FileName);
+                        baseDir += Path.DirectorySeparatorChar;
                     }
+                    foreach (Ionic.Zip.ZipEntry entry in zip)
+                    {
+                        string target = Path.GetFullPath(Path.Combine(baseDir, entry.FileName));
+                        if (!target.StartsWith(baseDir, StringComparison.OrdinalIgnoreCase))
+                        {
+                            throw new IOException("Archive entry lies outside the extraction folder: " + entry.FileName);
+                        }
+                    }
+                    zip.ExtractAll(iii);
                 }
-                zip.ExtractAll(iii);
             }
             catch (Exception e)
             {
