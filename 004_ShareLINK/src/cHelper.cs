@@ -851,7 +851,7 @@ namespace ShareLINK
                 {
                     string sname = "Activity--" + ap.Key.SName;
                     string scategory = "Category--" + ap.Key.SCategory;
-                    providedDetails = scategory + sname;
+                    providedDetails += scategory + sname;
                 }
                 string message = "A New Upload has been done by a  user " + user.user.name + " in Activities , Details :" + providedDetails;
                 XmlRpc.XmlRpcStruct headers = new XmlRpc.XmlRpcStruct();
