@@ -144,6 +144,7 @@ namespace ShareLINK
             catch (XmlException ex)
             {
                 System.Console.WriteLine(ex.Message);
+                throw;
             }
             StringWriter sw = new StringWriter();
             XmlTextWriter xw = new XmlTextWriter(sw);
