@@ -304,8 +304,10 @@ namespace ShareLINK
             if (m_RegisterDeviceNotificationHandle == IntPtr.Zero)
             {
                 // Throws with the Win32 error number as the message, leaving the watcher
-                // unregistered.
-                throw new Exception(Marshal.GetLastWin32Error().ToString());
+                // unregistered. The filter buffer is freed first.
+                int iError = Marshal.GetLastWin32Error();
+                Marshal.FreeHGlobal(pHTemp);
+                throw new Exception(iError.ToString());
             }
             else
             {
