@@ -25,44 +25,50 @@ namespace ShareLINK
             if (hDevInfoSet.ToInt64() != Win32.INVALID_HANDLE_VALUE)
             {
                 IntPtr pBuff = Marshal.AllocHGlobal(2048);
-                bool bSuccess = true;
-                int nDev = 0;
-                do
+                try
                 {
-                    Win32.Device d = new Win32.Device();
-                    // Works on local copies and writes them back into d only after both calls
-                    // succeed.
-                    Win32.SP_DEVINFO_DATA da = d.da;
-                    Win32.SP_DEVICE_INTERFACE_DATA dia = d.dia;
-                    Win32.SP_DEVICE_INTERFACE_DETAIL_DATA didd = d.didd;
-                    bSuccess = Win32.SetupDiEnumDeviceInterfaces(hDevInfoSet, IntPtr.Zero,
-                        ref DeviceInterfaceClass,
-                        nDev, ref dia);
-                    if (bSuccess)
+                    bool bSuccess = true;
+                    int nDev = 0;
+                    do
                     {
-                        int iRequiredSize = 0;
-                        bSuccess = Win32.SetupDiGetDeviceInterfaceDetail(hDevInfoSet, ref dia, ref didd, 2048,
-                            ref iRequiredSize, ref da);
+                        Win32.Device d = new Win32.Device();
+                        // Works on local copies and writes them back into d only after both calls
+                        // succeed.
+                        Win32.SP_DEVINFO_DATA da = d.da;
+                        Win32.SP_DEVICE_INTERFACE_DATA dia = d.dia;
+                        Win32.SP_DEVICE_INTERFACE_DETAIL_DATA didd = d.didd;
+                        bSuccess = Win32.SetupDiEnumDeviceInterfaces(hDevInfoSet, IntPtr.Zero,
+                            ref DeviceInterfaceClass,
+                            nDev, ref dia);
                         if (bSuccess)
                         {
-                            StringBuilder sbDevInstID = new StringBuilder(2048);
-                            Win32.SetupDiGetDeviceInstanceId(hDevInfoSet, ref da, sbDevInstID, 2048,
-                                out iRequiredSize);
-                            d.InstanceID = sbDevInstID.ToString();
-                            d.da = da;
-                            d.dia = dia;
-                            d.didd = didd;
+                            int iRequiredSize = 0;
+                            bSuccess = Win32.SetupDiGetDeviceInterfaceDetail(hDevInfoSet, ref dia, ref didd, 2048,
+                                ref iRequiredSize, ref da);
+                            if (bSuccess)
+                            {
+                                StringBuilder sbDevInstID = new StringBuilder(2048);
+                                Win32.SetupDiGetDeviceInstanceId(hDevInfoSet, ref da, sbDevInstID, 2048,
+                                    out iRequiredSize);
+                                d.InstanceID = sbDevInstID.ToString();
+                                d.da = da;
+                                d.dia = dia;
+                                d.didd = didd;
 
-                            // Add throws if two interfaces report the same instance id.
-                            this.Add(d.InstanceID, d);
+                                // Add throws if two interfaces report the same instance id.
+                                this.Add(d.InstanceID, d);
+                            }
+                            else
+                                throw new Exception(Marshal.GetLastWin32Error().ToString());
                         }
-                        else
-                            throw new Exception(Marshal.GetLastWin32Error().ToString());
-                    }
-                    ++nDev;
-                } while (bSuccess);
-                Marshal.FreeHGlobal(pBuff);
-                Win32.SetupDiDestroyDeviceInfoList(hDevInfoSet);
+                        ++nDev;
+                    } while (bSuccess);
+                }
+                finally
+                {
+                    Marshal.FreeHGlobal(pBuff);
+                    Win32.SetupDiDestroyDeviceInfoList(hDevInfoSet);
+                }
             }
         }
     }
