@@ -158,73 +158,79 @@ namespace ShareLINK
             if (hDevInfoSet.ToInt64() != Win32.INVALID_HANDLE_VALUE)
             {
                 // One 2048-byte buffer serves every registry read in the loop and is freed once,
-                // after the loop.
+                // with the set destroyed, after the loop or when the loop throws.
                 IntPtr pBuff = Marshal.AllocHGlobal(2048);
-                bool Success = true;
-                int iDev = 0;
-                // The index advances even when a detail or property call fails, so one unreadable
-                // disk does not end the scan. The loop stops only when SetupDiEnumDeviceInterfaces
-                // finds no interface at the index.
-                do
+                try
                 {
-                    DiskDevice d = new DiskDevice();
-                    Success = Win32.SetupDiEnumDeviceInterfaces(hDevInfoSet, IntPtr.Zero, ref gDisk, iDev, ref d.dia);
-                    if (Success)
+                    bool Success = true;
+                    int iDev = 0;
+                    // The index advances even when a detail or property call fails, so one unreadable
+                    // disk does not end the scan. The loop stops only when SetupDiEnumDeviceInterfaces
+                    // finds no interface at the index.
+                    do
                     {
-                        int iRequiredSize = 0;
-                        if (Win32.SetupDiGetDeviceInterfaceDetail(hDevInfoSet, ref d.dia, ref d.didd, 2048,
-                            ref iRequiredSize, ref d.da))
+                        DiskDevice d = new DiskDevice();
+                        Success = Win32.SetupDiEnumDeviceInterfaces(hDevInfoSet, IntPtr.Zero, ref gDisk, iDev, ref d.dia);
+                        if (Success)
                         {
-                            d._sDevNumId = Win32.GetDeviceNumberId(d.didd.DevicePath);
-                            int iRegDataType = 0;
-                            int nRequiredSize2 = 1;
-                            // If the driver property cannot be read, DriverKey keeps the "" set by
-                            // the constructor.
-                            if (Win32.SetupDiGetDeviceRegistryProperty(hDevInfoSet, ref d.da, Win32.SPDRP_DRIVER,
-                                ref nRequiredSize2, pBuff, 2048, ref iRegDataType))
+                            int iRequiredSize = 0;
+                            if (Win32.SetupDiGetDeviceInterfaceDetail(hDevInfoSet, ref d.dia, ref d.didd, 2048,
+                                ref iRequiredSize, ref d.da))
                             {
-                                d.DriverKey = Marshal.PtrToStringAuto(pBuff);
-                            }
-                            StringBuilder sbDevInstID = new StringBuilder(2048);
-                            Win32.SetupDiGetDeviceInstanceId(hDevInfoSet, ref d.da, sbDevInstID, 2048, out iRequiredSize);
-                            d.InstanceID = sbDevInstID.ToString();
-
-                            IntPtr hParent; // get the bus device
-                            // The parent devnode's instance id is fetched into its own buffer. It
-                            // is then opened in the same set, so its properties can be read
-                            // through hDevInfoSet.
-                            Win32.CM_Get_Parent(out hParent, d.da.DevInst, 0);
-                            IntPtr pBusID = Marshal.AllocHGlobal(2048);
-                            Win32.CM_Get_Device_ID(hParent, pBusID, 2048, 0);
-                            d.BusInstanceID = Marshal.PtrToStringAuto(pBusID);
-                            Marshal.FreeHGlobal(pBusID);
-
-                            if (Win32.SetupDiOpenDeviceInfo(hDevInfoSet, d.BusInstanceID, IntPtr.Zero, 0, ref d.bus_da))
-                            {
-                                if (Win32.SetupDiGetDeviceRegistryProperty(hDevInfoSet, ref d.bus_da, 9,
+                                d._sDevNumId = Win32.GetDeviceNumberId(d.didd.DevicePath);
+                                int iRegDataType = 0;
+                                int nRequiredSize2 = 1;
+                                // If the driver property cannot be read, DriverKey keeps the "" set by
+                                // the constructor.
+                                if (Win32.SetupDiGetDeviceRegistryProperty(hDevInfoSet, ref d.da, Win32.SPDRP_DRIVER,
                                     ref nRequiredSize2, pBuff, 2048, ref iRegDataType))
                                 {
-                                    d.BusDriverKey = Marshal.PtrToStringAuto(pBuff);
-                                    // A null key is refused here. Dictionary.Add would throw
-                                    // ArgumentNullException for it anyway.
-                                    if (d.BusDriverKey == null)
+                                    d.DriverKey = Marshal.PtrToStringAuto(pBuff);
+                                }
+                                StringBuilder sbDevInstID = new StringBuilder(2048);
+                                Win32.SetupDiGetDeviceInstanceId(hDevInfoSet, ref d.da, sbDevInstID, 2048, out iRequiredSize);
+                                d.InstanceID = sbDevInstID.ToString();
+
+                                IntPtr hParent; // get the bus device
+                                // The parent devnode's instance id is fetched into its own buffer. It
+                                // is then opened in the same set, so its properties can be read
+                                // through hDevInfoSet.
+                                Win32.CM_Get_Parent(out hParent, d.da.DevInst, 0);
+                                IntPtr pBusID = Marshal.AllocHGlobal(2048);
+                                Win32.CM_Get_Device_ID(hParent, pBusID, 2048, 0);
+                                d.BusInstanceID = Marshal.PtrToStringAuto(pBusID);
+                                Marshal.FreeHGlobal(pBusID);
+
+                                if (Win32.SetupDiOpenDeviceInfo(hDevInfoSet, d.BusInstanceID, IntPtr.Zero, 0, ref d.bus_da))
+                                {
+                                    if (Win32.SetupDiGetDeviceRegistryProperty(hDevInfoSet, ref d.bus_da, 9,
+                                        ref nRequiredSize2, pBuff, 2048, ref iRegDataType))
                                     {
-                                        throw new Exception("DiskDeviceDriverKeys: BusDriverKey is null");
-                                    }
-                                    // Two disks on one bus device report the same bus driver
-                                    // key, and the first disk seen keeps it.
-                                    if (!ContainsKey(d.BusDriverKey))
-                                    {
-                                        this.Add(d.BusDriverKey, d);
+                                        d.BusDriverKey = Marshal.PtrToStringAuto(pBuff);
+                                        // A null key is refused here. Dictionary.Add would throw
+                                        // ArgumentNullException for it anyway.
+                                        if (d.BusDriverKey == null)
+                                        {
+                                            throw new Exception("DiskDeviceDriverKeys: BusDriverKey is null");
+                                        }
+                                        // Two disks on one bus device report the same bus driver
+                                        // key, and the first disk seen keeps it.
+                                        if (!ContainsKey(d.BusDriverKey))
+                                        {
+                                            this.Add(d.BusDriverKey, d);
+                                        }
                                     }
                                 }
                             }
                         }
-                    }
-                    iDev++;
-                } while (Success);
-                Marshal.FreeHGlobal(pBuff);
-                Win32.SetupDiDestroyDeviceInfoList(hDevInfoSet);
+                        iDev++;
+                    } while (Success);
+                }
+                finally
+                {
+                    Marshal.FreeHGlobal(pBuff);
+                    Win32.SetupDiDestroyDeviceInfoList(hDevInfoSet);
+                }
             }
         }
 
