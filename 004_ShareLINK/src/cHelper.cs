@@ -144,6 +144,7 @@ namespace ShareLINK
             catch (XmlException ex)
             {
                 System.Console.WriteLine(ex.Message);
+                throw;
             }
             StringWriter sw = new StringWriter();
             XmlTextWriter xw = new XmlTextWriter(sw);
@@ -709,6 +710,7 @@ namespace ShareLINK
             catch(Exception)
             {
                 DevExpress.XtraEditors.XtraMessageBox.Show("You are not allowed to upload material at this moment. Please contact us for more details", "Error", System.Windows.Forms.MessageBoxButtons.OK);
+                throw;
             }
         }
 
@@ -727,13 +729,16 @@ namespace ShareLINK
                 XmlRpc.XmlRpcStruct fields2 = new XmlRpc.XmlRpcStruct();
 
                 //Gets the file to load.
-                System.IO.FileStream File = new System.IO.FileStream(sPath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-                int length = (int)File.Length;
-                byte[] buffer = new byte[length];
-                int read, sum = 0;
-                while ((read = File.Read(buffer, sum, length - sum)) > 0)
+                byte[] buffer;
+                using (System.IO.FileStream File = new System.IO.FileStream(sPath, System.IO.FileMode.Open, System.IO.FileAccess.Read))
                 {
-                    sum += read;
+                    int length = (int)File.Length;
+                    buffer = new byte[length];
+                    int read, sum = 0;
+                    while ((read = File.Read(buffer, sum, length - sum)) > 0)
+                    {
+                        sum += read;
+                    }
                 }
                 string contents = System.Convert.ToBase64String(buffer);
                 fields2.Add("file", contents);
@@ -789,21 +794,23 @@ namespace ShareLINK
             string iii = GetTempDirectory(sExtractPath);
             try
             {
-                Ionic.Zip.ZipFile zip = Ionic.Zip.ZipFile.Read(sFinalPath);
-                string baseDir = Path.GetFullPath(iii);
-                if (!baseDir.EndsWith(Path.DirectorySeparatorChar.ToString()))
+                using (Ionic.Zip.ZipFile zip = Ionic.Zip.ZipFile.Read(sFinalPath))
                 {
-                    baseDir += Path.DirectorySeparatorChar;
-                }
-                foreach (Ionic.Zip.ZipEntry entry in zip)
-                {
-                    string target = Path.GetFullPath(Path.Combine(baseDir, entry.FileName));
-                    if (!target.StartsWith(baseDir, StringComparison.OrdinalIgnoreCase))
+                    string baseDir = Path.GetFullPath(iii);
+                    if (!baseDir.EndsWith(Path.DirectorySeparatorChar.ToString()))
                     {
-                        throw new IOException("Archive entry lies outside the extraction folder: " + entry.FileName);
+                        baseDir += Path.DirectorySeparatorChar;
                     }
+                    foreach (Ionic.Zip.ZipEntry entry in zip)
+                    {
+                        string target = Path.GetFullPath(Path.Combine(baseDir, entry.FileName));
+                        if (!target.StartsWith(baseDir, StringComparison.OrdinalIgnoreCase))
+                        {
+                            throw new IOException("Archive entry lies outside the extraction folder: " + entry.FileName);
+                        }
+                    }
+                    zip.ExtractAll(iii);
                 }
-                zip.ExtractAll(iii);
             }
             catch (Exception e)
             {
@@ -845,12 +852,13 @@ namespace ShareLINK
                 {
                     string sname = "Activity--" + ap.Key.SName;
                     string scategory = "Category--" + ap.Key.SCategory;
-                    providedDetails = scategory + sname;
+                    providedDetails += scategory + sname;
                 }
                 string message = "A New Upload has been done by a  user " + user.user.name + " in Activities , Details :" + providedDetails;
                 XmlRpc.XmlRpcStruct headers = new XmlRpc.XmlRpcStruct();
                 headers.Add("CC", "support@portal.example");
                 drupal.SendMail(hash, domain, time_stamp, nonce, user.sessid, uid, from, subject, message, to, headers);
+                b = true;
             }
             catch (Exception ex)
             {
