@@ -9,7 +9,7 @@ using CookComputing.XmlRpc;
 using ShareLINK;
 using Xunit;
 
-// Issue 5: view an activity, register, log in and upload through cHelper against a portal stand-in started here.
+// View an activity, register, log in and upload through cHelper against a portal stand-in started here.
 public class PortalTests : IDisposable
 {
     readonly string m_Data = Path.Combine(Path.GetTempPath(), "portal-" + Guid.NewGuid().ToString("N"));

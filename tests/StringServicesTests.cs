@@ -5,7 +5,7 @@ using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.Text;
 using Xunit;
 
-// Part 001: StringServices as callers reach it, through SolriNex.StrUtil and ParserServices.StringService.
+// StringServices as callers reach it, through SolriNex.StrUtil and ParserServices.StringService.
 public class StringServicesTests
 {
 	static StringServices S { get { return SolriNex.StrUtil; } }
