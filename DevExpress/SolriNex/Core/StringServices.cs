@@ -55,10 +55,10 @@ namespace DevExpress.SolriNex.Core
 		/// <group>String</group>
 		public string AddQuotes(string text)
 		{
-			string dSharpText = text;
-			if (dSharpText == null)
-				dSharpText = string.Empty;
-			return STR_Quote + dSharpText + STR_Quote;
+			string content = text;
+			if (content == null)
+				content = string.Empty;
+			return STR_Quote + content + STR_Quote;
 		}
 
 		public string RemoveQuotes(string text)
@@ -511,16 +511,16 @@ namespace DevExpress.SolriNex.Core
 			while (true)
 			{
 				result = baseName + Iterator.ToString();
-				bool Clipped = false;
+				bool Taken = false;
 				for (int i = 0; i < list.Count; i++)
 				{
 					if (list[i].ToString() == result)
 					{
-						Clipped = true;
+						Taken = true;
 						break;
 					}
 				}
-				if (!Clipped)
+				if (!Taken)
 					break;
 				Iterator++;
 			}
@@ -579,8 +579,7 @@ namespace DevExpress.SolriNex.Core
 		public bool IsNumber(string text)
 		{
 			// Both branches sit inside the anchored group, so the whole text must be the number.
-			bool result = SolriNex.RegEx.IsMatch(text, "^((%HexNumber%)|(%FloatOrIntNumber%))$");
-			return result;
+			return SolriNex.RegEx.IsMatch(text, "^((%HexNumber%)|(%FloatOrIntNumber%))$");
 		}
 
 		/// <summary>
