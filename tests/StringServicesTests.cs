@@ -51,7 +51,7 @@ public class StringServicesTests
 		Assert.Equal(5, S.CountLines(text));
 		Assert.Equal(LineTerminator.Unix, S.GuessLineTerminator("x\ny"));
 		Assert.Equal("a\nb\n", S.JoinLines(new[] { "a\n", "b" }, LineTerminator.Unix, true));
-		Assert.Equal("a\r\n", S.AddLineTerminatorIfNecessery("a"));
+		Assert.Equal("a\r\n", S.AddLineTerminatorIfNecessary("a"));
 		Assert.True(S.StartsWithLineTerminator(" \r\nx"));
 	}
 

@@ -1339,7 +1339,7 @@ namespace DevExpress.SolriNex.Core
 		/// <param name="s">The string to examine.</param>
 		/// <returns>The string with added LineTerminator, if needed; otherwise the original string.</returns>
 		/// <group>String</group>
-		public string AddLineTerminatorIfNecessery(string s)
+		public string AddLineTerminatorIfNecessary(string s)
 		{
 			if (s == null)
 				s = string.Empty;
