@@ -3575,14 +3575,14 @@ namespace DevExpress.SolriNex.Core
 				newTexts == null || newTexts.Length == 0 || ranges.Length != newTexts.Length)
 				return null;
 			string result = SetText(text, ranges, newTexts);
-			int[] diffs = new int[newTexts.Length];
-			for (int i = 0; i < diffs.Length; i++)
-				diffs[i] = newTexts[i].Length;
+			int[] newLengths = new int[newTexts.Length];
+			for (int i = 0; i < newLengths.Length; i++)
+				newLengths[i] = newTexts[i].Length;
 
 			DocumentHistory history = new DocumentHistory();
 			// Each range's new length comes from the length of its replacement text and is used to
 			// recompute where the edited ranges now lie.
-			newRanges = history.UpdateRanges(ranges, diffs);
+			newRanges = history.UpdateRanges(ranges, newLengths);
 			return result;
 		}
 
