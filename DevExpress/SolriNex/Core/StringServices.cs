@@ -2309,13 +2309,13 @@ namespace DevExpress.SolriNex.Core
 				return 1;
 			int LinesFound = 0;
 			int endIndex = text.Length;
-			string Terminator = GetLineTerminatorText(terminator);
+			string TerminatorText = GetLineTerminatorText(terminator);
 			for (; endIndex >= 0; endIndex--)
 			{
 				// This scans backward from the end. When a match is found, the loop decrement
 				// moves the next search start one before the match. Once nothing is found,
 				// endIndex becomes -1 and the loop ends.
-				endIndex = text.LastIndexOf(Terminator, endIndex);
+				endIndex = text.LastIndexOf(TerminatorText, endIndex);
 				if (endIndex >= 0)
 					LinesFound++;
 			}
