@@ -55,10 +55,10 @@ namespace DevExpress.SolriNex.Core
 		/// <group>String</group>
 		public string AddQuotes(string text)
 		{
-			string dSharpText = text;
-			if (dSharpText == null)
-				dSharpText = string.Empty;
-			return STR_Quote + dSharpText + STR_Quote;
+			string content = text;
+			if (content == null)
+				content = string.Empty;
+			return STR_Quote + content + STR_Quote;
 		}
 
 		public string RemoveQuotes(string text)
@@ -511,16 +511,16 @@ namespace DevExpress.SolriNex.Core
 			while (true)
 			{
 				result = baseName + Iterator.ToString();
-				bool Clipped = false;
+				bool Taken = false;
 				for (int i = 0; i < list.Count; i++)
 				{
 					if (list[i].ToString() == result)
 					{
-						Clipped = true;
+						Taken = true;
 						break;
 					}
 				}
-				if (!Clipped)
+				if (!Taken)
 					break;
 				Iterator++;
 			}
@@ -579,8 +579,7 @@ namespace DevExpress.SolriNex.Core
 		public bool IsNumber(string text)
 		{
 			// Both branches sit inside the anchored group, so the whole text must be the number.
-			bool result = SolriNex.RegEx.IsMatch(text, "^((%HexNumber%)|(%FloatOrIntNumber%))$");
-			return result;
+			return SolriNex.RegEx.IsMatch(text, "^((%HexNumber%)|(%FloatOrIntNumber%))$");
 		}
 
 		/// <summary>
@@ -1340,7 +1339,7 @@ namespace DevExpress.SolriNex.Core
 		/// <param name="s">The string to examine.</param>
 		/// <returns>The string with added LineTerminator, if needed; otherwise the original string.</returns>
 		/// <group>String</group>
-		public string AddLineTerminatorIfNecessery(string s)
+		public string AddLineTerminatorIfNecessary(string s)
 		{
 			if (s == null)
 				s = string.Empty;
@@ -2310,13 +2309,13 @@ namespace DevExpress.SolriNex.Core
 				return 1;
 			int LinesFound = 0;
 			int endIndex = text.Length;
-			string Terminator = GetLineTerminatorText(terminator);
+			string TerminatorText = GetLineTerminatorText(terminator);
 			for (; endIndex >= 0; endIndex--)
 			{
 				// This scans backward from the end. When a match is found, the loop decrement
 				// moves the next search start one before the match. Once nothing is found,
 				// endIndex becomes -1 and the loop ends.
-				endIndex = text.LastIndexOf(Terminator, endIndex);
+				endIndex = text.LastIndexOf(TerminatorText, endIndex);
 				if (endIndex >= 0)
 					LinesFound++;
 			}
@@ -3576,14 +3575,14 @@ namespace DevExpress.SolriNex.Core
 				newTexts == null || newTexts.Length == 0 || ranges.Length != newTexts.Length)
 				return null;
 			string result = SetText(text, ranges, newTexts);
-			int[] diffs = new int[newTexts.Length];
-			for (int i = 0; i < diffs.Length; i++)
-				diffs[i] = newTexts[i].Length;
+			int[] newLengths = new int[newTexts.Length];
+			for (int i = 0; i < newLengths.Length; i++)
+				newLengths[i] = newTexts[i].Length;
 
 			DocumentHistory history = new DocumentHistory();
 			// Each range's new length comes from the length of its replacement text and is used to
 			// recompute where the edited ranges now lie.
-			newRanges = history.UpdateRanges(ranges, diffs);
+			newRanges = history.UpdateRanges(ranges, newLengths);
 			return result;
 		}
 
