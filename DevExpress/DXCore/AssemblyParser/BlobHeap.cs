@@ -40,7 +40,7 @@ namespace DevExpress.DXCore.AssemblyParser
         private Byte[] ReadBlob()
         {
             Byte firstByte = this.m_Reader.ReadByte();
-            Int32 length = ByteReader.DecodeLenghtByte(this.m_Reader, firstByte);
+            Int32 length = ByteReader.DecodeLengthByte(this.m_Reader, firstByte);
             // A zero-length blob, such as the one at offset 0, is stored as its single length byte
             // instead of as an empty array.
             if (length == 0)

@@ -235,7 +235,7 @@ namespace DevExpress.DXCore.AssemblyParser
         /// Compressed length: 0xxxxxxx is one byte, 10xxxxxx uses 2 bytes, anything else uses 4
         /// bytes. For example 0x81 0x00 gives 256.
         /// </summary>
-        internal static int DecodeLenghtByte(ByteReader reader, byte encodedByte)
+        internal static int DecodeLengthByte(ByteReader reader, byte encodedByte)
         {
             if ((encodedByte & 0x80) == 0)
                 return encodedByte;

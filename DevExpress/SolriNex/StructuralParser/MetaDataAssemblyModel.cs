@@ -243,7 +243,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			return false;
 		}
 		static int ReadCompressed(ByteReader reader) {
-			return ByteReader.DecodeLenghtByte(reader, reader.ReadByte());
+			return ByteReader.DecodeLengthByte(reader, reader.ReadByte());
 		}
 		static LiteMetaDataTypeReferenceExpression CreateTypeReference(string fullName) {
 			LiteMetaDataSimpleTypeReferenceExpression result = new LiteMetaDataSimpleTypeReferenceExpression();

@@ -340,7 +340,7 @@ namespace DevExpress.DXCore.MetaData.Internal
         internal ByteReader GetBlob(UInt32 index)
         {
             this.m_Blobs.Position = (int)index;
-            int length = ByteReader.DecodeLenghtByte(this.m_Blobs, this.m_Blobs.ReadByte());
+            int length = ByteReader.DecodeLengthByte(this.m_Blobs, this.m_Blobs.ReadByte());
             return new ByteReader(length == 0 ? new Byte[0] : this.m_Blobs.Read(length));
         }
 
