@@ -11,9 +11,9 @@ namespace DevExpress.DXCore.AssemblyParser
             Boolean[] result = new Boolean[64];
             for (Byte i = 0; i < 64; i++)
             {
-                UInt64 a = 1UL << i;
-                UInt64 b = (value & a) >> i;
-                result[i] = b == 1U;
+                UInt64 mask = 1UL << i;
+                UInt64 bit = (value & mask) >> i;
+                result[i] = bit == 1U;
             }
             return result;
         }
