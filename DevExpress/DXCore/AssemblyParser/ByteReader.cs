@@ -360,8 +360,7 @@ namespace DevExpress.DXCore.AssemblyParser
         internal uint ReadIndexForStringHeap(byte heapSize)
         {
             ReadMode mode = GetModeByIndexSizeForStringHeap(heapSize);
-            uint value = ReadByMode(mode);
-            return value;
+            return ReadByMode(mode);
         }
 
         internal void SkipIndexForGuidHeap(byte heapSize)
@@ -373,8 +372,7 @@ namespace DevExpress.DXCore.AssemblyParser
         internal uint ReadIndexForGuidHeap(byte heapSize)
         {
             ReadMode mode = GetModeByIndexSizeForGuidHeap(heapSize);
-            uint value = ReadByMode(mode);
-            return value;
+            return ReadByMode(mode);
         }
 
         internal uint GetIndexForBlobHeapSize(byte heapSize)
@@ -386,8 +384,7 @@ namespace DevExpress.DXCore.AssemblyParser
         internal uint ReadIndexForBlobHeap(byte heapSize)
         {
             ReadMode mode = GetModeByIndexSizeForBlobHeap(heapSize);
-            uint value = ReadByMode(mode);
-            return value;
+            return ReadByMode(mode);
         }
 
         internal uint ReadHasSemantic(TableRowsInfo rowsNumbers)
