@@ -387,7 +387,7 @@ namespace DevExpress.DXCore.AssemblyParser
             return ReadByMode(mode);
         }
 
-        internal uint ReadHasSemantic(TableRowsInfo rowsNumbers)
+        internal uint ReadHasSemantics(TableRowsInfo rowsNumbers)
         {
             ReadMode mode = GetReadCodeTokenMode(rowsNumbers, new TableType[] { TableType.Event, TableType.Property });
             return ReadByMode(mode);
@@ -488,7 +488,7 @@ namespace DevExpress.DXCore.AssemblyParser
             SkipByMode(mode);
         }
 
-        internal uint HasDeclSecurity(TableRowsInfo rowsNumbers)
+        internal uint ReadHasDeclSecurity(TableRowsInfo rowsNumbers)
         {
             ReadMode mode = GetReadCodeTokenMode(rowsNumbers, new TableType[] { TableType.TypeDef, TableType.MethodDef, TableType.Assembly });
             return ReadByMode(mode);

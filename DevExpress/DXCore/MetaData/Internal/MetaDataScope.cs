@@ -167,7 +167,7 @@ namespace DevExpress.DXCore.MetaData.Internal
             for (uint i = 0; i < rows[TableType.DeclSecurity].RowsCount; i++)
             {
                 reader.ReadUInt16();
-                reader.HasDeclSecurity(rows);
+                reader.ReadHasDeclSecurity(rows);
                 reader.ReadIndexForBlobHeap(heapSizes);
             }
             for (uint i = 0; i < rows[TableType.ClassLayout].RowsCount; i++)
@@ -217,7 +217,7 @@ namespace DevExpress.DXCore.MetaData.Internal
             {
                 UInt16 semantics = reader.ReadUInt16();
                 UInt32 method = reader.ReadTableIndex(TableType.MethodDef, rows);
-                UInt32 association = reader.ReadHasSemantic(rows);
+                UInt32 association = reader.ReadHasSemantics(rows);
                 // HasSemantics: tag bit 1 is a Property; semantics 1 is its setter, 2 its getter.
                 if ((association & 1) == 0)
                     continue;
