@@ -14,9 +14,9 @@ namespace DevExpress.DXCore.AssemblyParser
             this._EventsOrProperties.Add(eventOrProperty);
         }
 
-        internal void AddSemantics(UInt32 association)
+        internal void AddSemantics(UInt32 semantics)
         {
-            this._Semantics.Add(association);
+            this._Semantics.Add(semantics);
         }
 
         internal void GetMethodSemanticsValues(out List<UInt32> semanticsFlag, out List<UInt32> eventsOrProperties)
