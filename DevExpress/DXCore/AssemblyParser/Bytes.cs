@@ -40,12 +40,12 @@ namespace DevExpress.DXCore.AssemblyParser
                 {
                     // A full buffer is probed with one more byte to tell end of stream from more
                     // data before doubling.
-                    int read2 = stream.ReadByte();
-                    if (read2 == -1)
+                    int nextByte = stream.ReadByte();
+                    if (nextByte == -1)
                         return result;
 
                     Array.Resize(ref result, result.Length * 2);
-                    result[position] = (byte)read2;
+                    result[position] = (byte)nextByte;
                     position++;
                 }
             }
