@@ -17,8 +17,8 @@ namespace DevExpress.DXCore.AssemblyParser
             : base(peImage)
         {
             this.m_Magic = ReadUInt16();
-            // The standard and Windows fields before NumberOfRvaAndSizes take 94 bytes after the
-            // magic in PE32 and 110 in PE32+ (no BaseOfData, 8-byte ImageBase and stack/heap sizes).
+            // The standard and Windows fields before NumberOfRvaAndSizes take 90 bytes after the
+            // magic in PE32 and 106 in PE32+ (no BaseOfData, 8-byte ImageBase and stack/heap sizes).
             if (this.m_Magic == PE32Magic)
                 ReadBytes(90);
             else if (this.m_Magic == PE32PlusMagic)
