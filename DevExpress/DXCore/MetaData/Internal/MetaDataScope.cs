@@ -46,7 +46,7 @@ namespace DevExpress.DXCore.MetaData.Internal
         internal String[] GenericParamName;
 
         /// <summary>
-        /// Reads the MethodDef flags of <paramref name="metaData"/>.
+        /// Reads the #~ tables of <paramref name="metaData"/>.
         /// </summary>
         internal MetaDataScope(AssemblyParser.MetaData metaData)
         {
