@@ -235,7 +235,7 @@ namespace DevExpress.DXCore.AssemblyParser
         /// Compressed length: 0xxxxxxx is one byte, 10xxxxxx uses 2 bytes, anything else uses 4
         /// bytes. For example 0x81 0x00 gives 256.
         /// </summary>
-        internal static int DecodeLenghtByte(ByteReader reader, byte encodedByte)
+        internal static int DecodeLengthByte(ByteReader reader, byte encodedByte)
         {
             if ((encodedByte & 0x80) == 0)
                 return encodedByte;
@@ -360,8 +360,7 @@ namespace DevExpress.DXCore.AssemblyParser
         internal uint ReadIndexForStringHeap(byte heapSize)
         {
             ReadMode mode = GetModeByIndexSizeForStringHeap(heapSize);
-            uint value = ReadByMode(mode);
-            return value;
+            return ReadByMode(mode);
         }
 
         internal void SkipIndexForGuidHeap(byte heapSize)
@@ -373,8 +372,7 @@ namespace DevExpress.DXCore.AssemblyParser
         internal uint ReadIndexForGuidHeap(byte heapSize)
         {
             ReadMode mode = GetModeByIndexSizeForGuidHeap(heapSize);
-            uint value = ReadByMode(mode);
-            return value;
+            return ReadByMode(mode);
         }
 
         internal uint GetIndexForBlobHeapSize(byte heapSize)
@@ -386,11 +384,10 @@ namespace DevExpress.DXCore.AssemblyParser
         internal uint ReadIndexForBlobHeap(byte heapSize)
         {
             ReadMode mode = GetModeByIndexSizeForBlobHeap(heapSize);
-            uint value = ReadByMode(mode);
-            return value;
+            return ReadByMode(mode);
         }
 
-        internal uint ReadHasSemantic(TableRowsInfo rowsNumbers)
+        internal uint ReadHasSemantics(TableRowsInfo rowsNumbers)
         {
             ReadMode mode = GetReadCodeTokenMode(rowsNumbers, new TableType[] { TableType.Event, TableType.Property });
             return ReadByMode(mode);
@@ -491,7 +488,7 @@ namespace DevExpress.DXCore.AssemblyParser
             SkipByMode(mode);
         }
 
-        internal uint HasDeclSecurity(TableRowsInfo rowsNumbers)
+        internal uint ReadHasDeclSecurity(TableRowsInfo rowsNumbers)
         {
             ReadMode mode = GetReadCodeTokenMode(rowsNumbers, new TableType[] { TableType.TypeDef, TableType.MethodDef, TableType.Assembly });
             return ReadByMode(mode);
