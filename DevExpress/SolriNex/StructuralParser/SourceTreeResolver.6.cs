@@ -452,10 +452,10 @@ namespace DevExpress.SolriNex.StructuralParser {
         }
         [EditorBrowsable(EditorBrowsableState.Never)]
         internal static string FormAttributeName(IAttributeElement element) {
-            return FormAttributeName(element, AttributeSyffixAppendOptions.AppendIfAbsent);
+            return FormAttributeName(element, AttributeSuffixAppendOptions.AppendIfAbsent);
         }
         [EditorBrowsable(EditorBrowsableState.Never)]
-        internal static string FormAttributeName(IAttributeElement element, AttributeSyffixAppendOptions options) {
+        internal static string FormAttributeName(IAttributeElement element, AttributeSuffixAppendOptions options) {
             // A null element yields an empty string, but an element with a null or empty name
             // yields null.
             if (element == null)
@@ -470,15 +470,15 @@ namespace DevExpress.SolriNex.StructuralParser {
             }
             else {
                 switch (options) {
-                    case AttributeSyffixAppendOptions.DoNotAppend:
+                    case AttributeSuffixAppendOptions.DoNotAppend:
                         break;
-                    case AttributeSyffixAppendOptions.AppendIfAbsent:
+                    case AttributeSuffixAppendOptions.AppendIfAbsent:
                         // The check ignores case: "Obsolete" becomes "ObsoleteAttribute", while
                         // "ObsoleteAttribute" and "Obsoleteattribute" stay unchanged.
                         if (!result.ToLower().EndsWith("attribute"))
                             result += "Attribute";
                         break;
-                    case AttributeSyffixAppendOptions.Always:
+                    case AttributeSuffixAppendOptions.Always:
                         // The suffix is added even when present: "FooAttribute" becomes
                         // "FooAttributeAttribute".
                         result += "Attribute";

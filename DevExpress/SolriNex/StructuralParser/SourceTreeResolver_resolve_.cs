@@ -663,11 +663,11 @@ namespace DevExpress.SolriNex.StructuralParser {
       // even if they're not attributes at all! VB style resolution is not
       // done here, since it doesn't make sense that the keen
       // non-Attribute could override the declared Attribute.
-      string name = FormAttributeName(attribute, AttributeSyffixAppendOptions.DoNotAppend);
+      string name = FormAttributeName(attribute, AttributeSuffixAppendOptions.DoNotAppend);
       ITypeElement result = FindAttributeDeclaration(attribute, name);
       if (result != null)
         return result;
-      string name2 = FormAttributeName(attribute, AttributeSyffixAppendOptions.AppendIfAbsent);
+      string name2 = FormAttributeName(attribute, AttributeSuffixAppendOptions.AppendIfAbsent);
       // The retry is skipped when appending the suffix did not change the name.
       if (name2 != name) {
         result = FindAttributeDeclaration(attribute, name2);
@@ -682,7 +682,7 @@ namespace DevExpress.SolriNex.StructuralParser {
       // 2. Instead of appending Suffix, strip it.
       // This reflects object oriented parsing a bit better, albeit differently
       // than the other languages.
-      string name3 = FormAttributeName(attribute, AttributeSyffixAppendOptions.Always);
+      string name3 = FormAttributeName(attribute, AttributeSuffixAppendOptions.Always);
       if (name3 == name)
         return null;
       return FindAttributeDeclaration(attribute, name3);

@@ -1,5 +1,5 @@
 namespace DevExpress.SolriNex.StructuralParser {
-	public enum AttributeSyffixAppendOptions {
+	public enum AttributeSuffixAppendOptions {
 		DoNotAppend,
 		AppendIfAbsent,
 		Always
