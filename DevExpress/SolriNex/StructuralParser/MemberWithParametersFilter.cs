@@ -279,7 +279,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 		/// <summary>
 		/// A type reference with an element type ranks before one without.
 		/// </summary>
-		int ComapreModifiers(ITypeReferenceExpression first, ITypeReferenceExpression second) {
+		int CompareModifiers(ITypeReferenceExpression first, ITypeReferenceExpression second) {
 			bool firstModifierExists = first.HasElementType;
 			bool secondModifierExists = second.HasElementType;
 			if(firstModifierExists == secondModifierExists)
@@ -292,7 +292,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			return 0;
 		}
 
-		int ComapreGenerics(IGenericElement firstGeneric, IGenericElement secondGeneric, 
+		int CompareGenerics(IGenericElement firstGeneric, IGenericElement secondGeneric, 
 			ITypeReferenceExpression first, ITypeReferenceExpression second, 
 			Hashtable firstTypeParameterCount, Hashtable secondTypeParameterCount) {
 			int firstCount = first.TypeArguments.Count;
@@ -301,10 +301,10 @@ namespace DevExpress.SolriNex.StructuralParser {
 				if(firstCount == 0)
 					return 0;
 				for(int i = 0; i < firstCount; i++) {
-					int generatArgCompare = CompareTypes(firstGeneric, secondGeneric, first.TypeArguments[i], 
+					int genericArgCompare = CompareTypes(firstGeneric, secondGeneric, first.TypeArguments[i], 
 						second.TypeArguments[i], firstTypeParameterCount, secondTypeParameterCount);
-					if(generatArgCompare != 0)
-						return generatArgCompare;
+					if(genericArgCompare != 0)
+						return genericArgCompare;
 				}
 				return 0;
 			}
@@ -345,10 +345,10 @@ namespace DevExpress.SolriNex.StructuralParser {
 			int result = CompareTypeParameters(firstGeneric, secondGeneric, first, second, firstTypeParameterCount, secondTypeParameterCount);
 			if(result != 0)
 				return result;
-			result = ComapreModifiers(first, second);
+			result = CompareModifiers(first, second);
 			if(result != 0)
 				return result;
-			result = ComapreGenerics(firstGeneric, secondGeneric, first, second, firstTypeParameterCount, secondTypeParameterCount);
+			result = CompareGenerics(firstGeneric, secondGeneric, first, second, firstTypeParameterCount, secondTypeParameterCount);
 			if(result != 0)
 				return result;
 			return CompareTypes(firstGeneric, secondGeneric, first.BaseType, second.BaseType, firstTypeParameterCount, secondTypeParameterCount);
@@ -369,11 +369,11 @@ namespace DevExpress.SolriNex.StructuralParser {
 		}
 
 		int CompareGenericParam(IGenericElement firstGeneric, IGenericElement secondGeneric, IParameterElement firstParam, IParameterElement secondParam) {
-			ITypeReferenceExpression firstPararmType = firstParam.Type;
+			ITypeReferenceExpression firstParamType = firstParam.Type;
 			ITypeReferenceExpression secondParamType = secondParam.Type;
 			Hashtable firstTypeParameterCount = new Hashtable();
 			Hashtable secondTypeParameterCount = new Hashtable();
-			int result = CompareTypes(firstGeneric, secondGeneric, firstPararmType, secondParamType, firstTypeParameterCount, secondTypeParameterCount);
+			int result = CompareTypes(firstGeneric, secondGeneric, firstParamType, secondParamType, firstTypeParameterCount, secondTypeParameterCount);
 			if(result != 0)
 				return result;
 			return CompareTypeParametersCount(firstTypeParameterCount, secondTypeParameterCount);
@@ -466,7 +466,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 		/// Pairwise elimination: a negative comparison drops the later member, a positive one drops
 		/// the current member and restarts from the same index, since the list shifted.
 		/// </summary>
-		IElementCollection LeaveLeassGenericMembers(IElementCollection elements) {
+		IElementCollection LeaveLessGenericMembers(IElementCollection elements) {
 			IElementCollection result = new IElementCollection();
 			if(elements == null)
 				return result;
@@ -659,10 +659,10 @@ namespace DevExpress.SolriNex.StructuralParser {
 				if(fullMatches.Count == 1)
 					return fullMatches;
 				else
-					return LeaveLeassGenericMembers(fullMatches);
+					return LeaveLessGenericMembers(fullMatches);
 			}
 				
-			resultN = LeaveLeassGenericMembers(resultN);
+			resultN = LeaveLessGenericMembers(resultN);
 			if(resultN == null || resultN.Count <= 1)
 				return resultN;
 			return resultN;
