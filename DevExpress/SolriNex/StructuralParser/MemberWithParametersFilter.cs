@@ -192,19 +192,19 @@ namespace DevExpress.SolriNex.StructuralParser {
 		bool MemberIsCovered(IWithParameters firstMember, IWithParameters secondMember) {
 			if(firstMember == null || secondMember == null)
 				return false;
-			IParameterElementCollection firstElement = firstMember.Parameters;
-			IParameterElementCollection secondElement = secondMember.Parameters;
-			if(firstElement == null || secondElement == null)
+			IParameterElementCollection firstParameters = firstMember.Parameters;
+			IParameterElementCollection secondParameters = secondMember.Parameters;
+			if(firstParameters == null || secondParameters == null)
 				return false;
 			bool hasConversion = false;
 			IParameterElement firstParam = null;
 			IParameterElement secondParam = null;
-			int parameterCount = Math.Max(firstElement.Count, secondElement.Count);
+			int parameterCount = Math.Max(firstParameters.Count, secondParameters.Count);
 			for(int i = 0; i < parameterCount; i++) {
-				if(i <= firstElement.Count - 1)
-					firstParam = firstElement[i];
-				if(i <= secondElement.Count - 1)
-					secondParam = secondElement[i];
+				if(i <= firstParameters.Count - 1)
+					firstParam = firstParameters[i];
+				if(i <= secondParameters.Count - 1)
+					secondParam = secondParameters[i];
 
 				if(firstParam == null || secondParam == null)
 					return false;
