@@ -34,7 +34,7 @@ namespace DevExpress.SolriNex.StructuralParser
 
         public override IElementCollection Apply(IElementCollection elements)
         {
-            return ElementCollector.CollectElements((IElementCollection)elements, (IElementFilter)this);
+            return ElementCollector.CollectElements(elements, this);
         }
     }
 }
