@@ -11,8 +11,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 		ComplexAndFilter BuildFilter() {
 			MemberVisibilityFilter visibilityFilter = new MemberVisibilityFilter(MemberVisibility.Public);
 			ParameterLessMethodFilter methodFilter = new ParameterLessMethodFilter();
-			ComplexAndFilter filter = new ComplexAndFilter(visibilityFilter, methodFilter);
-			return filter;
+			return new ComplexAndFilter(visibilityFilter, methodFilter);
 		}
 
 		public override bool Apply(IElement element) {
