@@ -767,11 +767,11 @@ namespace DevExpress.SolriNex.StructuralParser
             return TypeComparer.HasConversion(resolver, firstType, secondType, mode);
         }
 
-        public static bool HasConversion(ISourceTreeResolver resolver, IParameterElement aParam, IExpression expr, TypeConversionMode mode)
+        public static bool HasConversion(ISourceTreeResolver resolver, IParameterElement parameter, IExpression expr, TypeConversionMode mode)
         {
-            if (resolver == null || aParam == null || expr == null) return false;
+            if (resolver == null || parameter == null || expr == null) return false;
 
-            IElement paramType = ResolveElementType(resolver, aParam);
+            IElement paramType = ResolveElementType(resolver, parameter);
             IElement exprType = ResolveExpression(resolver, expr);
 
             return TypeComparer.HasConversion(resolver, exprType, paramType, mode);
