@@ -27,20 +27,20 @@ namespace DevExpress.SolriNex.StructuralParser {
 			if (count != (secondParameters == null ? 0 : secondParameters.Count))
 				return false;
 			for (int i = 0; i < count; i++) {
-				IParameterElement a = firstParameters[i];
-				IParameterElement b = secondParameters[i];
-				if (a.Direction != b.Direction)
+				IParameterElement firstParameter = firstParameters[i];
+				IParameterElement secondParameter = secondParameters[i];
+				if (firstParameter.Direction != secondParameter.Direction)
 					return false;
 				if (resolver != null) {
-					IElement aType = resolver.ResolveElementType(a);
-					IElement bType = resolver.ResolveElementType(b);
-					if (aType != null && bType != null) {
-						if (!CodeAnalysis.TypeComparer.TypesAreEqual(resolver, aType, bType))
+					IElement firstType = resolver.ResolveElementType(firstParameter);
+					IElement secondType = resolver.ResolveElementType(secondParameter);
+					if (firstType != null && secondType != null) {
+						if (!CodeAnalysis.TypeComparer.TypesAreEqual(resolver, firstType, secondType))
 							return false;
 						continue;
 					}
 				}
-				if (LiteModelUtils.GetSimpleElementTypeName(a) != LiteModelUtils.GetSimpleElementTypeName(b))
+				if (LiteModelUtils.GetSimpleElementTypeName(firstParameter) != LiteModelUtils.GetSimpleElementTypeName(secondParameter))
 					return false;
 			}
 			return true;
