@@ -254,7 +254,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if (resolver == null)
 				return null;
-			return resolver.Resolve((IPrimitiveExpression)this);
+			return resolver.Resolve(this);
 		}
 
 		#region Clone

@@ -15,7 +15,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if (resolver == null)
 				return null;
-			return resolver.Resolve((ITypeReferenceExpression)this);
+			return resolver.Resolve(this);
 		}
 
 		public override LanguageElementType ElementType
