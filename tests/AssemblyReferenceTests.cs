@@ -72,8 +72,8 @@ public class AssemblyReferenceTests : IDisposable
 		Assert.IsAssignableFrom<INamespaceElement>(_Manager.FindElementByFullName(ParserDll, "DevExpress.SolriNex", true));
 		// By full name the reference reaches its file through the code base; nested types by "Outer.Inner".
 		Assert.True(tests.HasFullName);
-		Assert.Equal(tests.LocaPath, _Manager.GetAssemblyPath(tests));
-		Assert.True(File.Exists(tests.LocaPath));
+		Assert.Equal(tests.LocalPath, _Manager.GetAssemblyPath(tests));
+		Assert.True(File.Exists(tests.LocalPath));
 		Assert.NotNull(tests.FindElementByFullName("AssemblyReferenceTests.Sample`1.Inner", true, true));
 	}
 

@@ -30,7 +30,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 		public string FilePath {
 			get { return _FilePath; }
 		}
-		public string LocaPath {
+		public string LocalPath {
 			get { return PathUtils.GetLocalPath(_FilePath); }
 		}
 		public bool HasFullName {
@@ -58,7 +58,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 				return false;
 			if (HasFullName && reference.HasFullName)
 				return string.Compare(_FullName, reference._FullName, true) == 0;
-			return !string.IsNullOrEmpty(_FilePath) && string.Compare(LocaPath, reference.LocaPath, true) == 0;
+			return !string.IsNullOrEmpty(_FilePath) && string.Compare(LocalPath, reference.LocalPath, true) == 0;
 		}
 		/// <summary>
 		/// The model reads the assembly again the next time it is asked.

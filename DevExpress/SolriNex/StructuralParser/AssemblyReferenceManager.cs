@@ -331,7 +331,7 @@ namespace DevExpress.SolriNex.StructuralParser {
           try {
             // Reading the local path may throw for some references; the exception is logged and
             // the search goes on with the next entry.
-            string localPath = reference.LocaPath;
+            string localPath = reference.LocalPath;
             if (string.Compare(localPath, path, true) == 0)
               return reference;
           }
@@ -547,7 +547,7 @@ namespace DevExpress.SolriNex.StructuralParser {
       }
     }
 
-    public GlobalStringStorage Stings {
+    public GlobalStringStorage Strings {
       get {
         return _Strings;
       }

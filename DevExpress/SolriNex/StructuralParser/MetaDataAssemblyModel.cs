@@ -79,7 +79,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			return list;
 		}
 		string Intern(string name) {
-			return AssemblyReferenceManager.Instance.Stings.Get(name);
+			return AssemblyReferenceManager.Instance.Strings.Get(name);
 		}
 		void Register(string fullName, LiteElement element) {
 			if (!_Elements.ContainsKey(fullName))

@@ -41,7 +41,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 		public static string GetAssemblyPath(string fullName) {
 			foreach (AssemblyReference reference in AssemblyReferenceManager.Instance.Assemblies)
 				if (string.Compare(reference.FullName, fullName, true) == 0 && !string.IsNullOrEmpty(reference.FilePath))
-					return reference.LocaPath;
+					return reference.LocalPath;
 			return FrameworkHelper.GetAssemblyPath(new AssemblyName(fullName).Name);
 		}
 	}
