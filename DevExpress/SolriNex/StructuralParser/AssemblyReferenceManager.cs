@@ -182,10 +182,10 @@ namespace DevExpress.SolriNex.StructuralParser {
       if (string.IsNullOrEmpty(folderName))
         return null;
 
-      string[] filesName = Directory.GetFiles(folderName);
-      string[] hashedFileNames = new string[filesName.Length];
-      for (int i = 0; i < filesName.Length; i++) {
-        hashedFileNames[i] = Path.GetFileNameWithoutExtension(filesName[i]);
+      string[] filePaths = Directory.GetFiles(folderName);
+      string[] hashedFileNames = new string[filePaths.Length];
+      for (int i = 0; i < filePaths.Length; i++) {
+        hashedFileNames[i] = Path.GetFileNameWithoutExtension(filePaths[i]);
       }
       return hashedFileNames;
     }
@@ -198,8 +198,7 @@ namespace DevExpress.SolriNex.StructuralParser {
       string hashName = GetFileNameByHash(fileNames, fileName);
       // With no hash match, hashName is empty and the result is a file named ".cache" in the
       // folder; callers must check that it exists.
-      string acualName = hashName + "." + STR_Cache;
-      return Path.Combine(folderName, acualName);
+      return Path.Combine(folderName, hashName + "." + STR_Cache);
     }
 
     /// <summary>
@@ -223,8 +222,7 @@ namespace DevExpress.SolriNex.StructuralParser {
       string parentPath = Path.Combine(baseFolderPath, STR_AssemblyCache);
       string hashName = CacheUtils.GetHashedFileName(assemblyPath);
 
-      string fileName = Path.Combine(parentPath, hashName);
-      return fileName;
+      return Path.Combine(parentPath, hashName);
     }
 
     internal int GetAssemblyModelCookie(AssemblyModelBase model) {
@@ -249,14 +247,14 @@ namespace DevExpress.SolriNex.StructuralParser {
       return System.Collections.CaseInsensitiveHashCodeProvider.DefaultInvariant.GetHashCode(name) & 0x7FFFFFFF;
     }
 
-    internal AssemblyModelBase GetAssemblyModel(int code) {
+    internal AssemblyModelBase GetAssemblyModel(int cookie) {
       if (_AssemblyModelsCache == null)
         return null;
 
       MetaDataAssemblyModel model;
       // The cookie is a hash, so two different names that collide return the model registered
       // first.
-      if (_AssemblyModelsCache.TryGetValue(code, out model))
+      if (_AssemblyModelsCache.TryGetValue(cookie, out model))
         return model;
 
       return null;
@@ -358,31 +356,31 @@ namespace DevExpress.SolriNex.StructuralParser {
 
         // Only the first time an assembly is registered does it get queued for parsing; later
         // calls only attach the project.
-        AssemblyReference findReference = FindAssemblyReference(assembly);
-        if (findReference == null) {
-          findReference = assembly;
-          _AssemblyReferences.Add(findReference, new Hashtable());
+        AssemblyReference registered = FindAssemblyReference(assembly);
+        if (registered == null) {
+          registered = assembly;
+          _AssemblyReferences.Add(registered, new Hashtable());
           // First parented to the manager's solution, then moved to the project's own solution
           // below when there is one.
-          findReference.SetParent(_Solution);
-          ParseWorkerThread.Instance.AddReference(findReference, options);
+          registered.SetParent(_Solution);
+          ParseWorkerThread.Instance.AddReference(registered, options);
         }
 
         if (project != null && project.Solution != null) {
           SolutionElement solution = project.Solution;
-          findReference.SetParent(solution);
+          registered.SetParent(solution);
         }
 
         // A null project registers the reference without linking it to any project.
-        AddProject(findReference, project);
-        return findReference;
+        AddProject(registered, project);
+        return registered;
       }
     }
 
     public void RemoveAssemblyReference(ProjectElement project, AssemblyReference assembly) {
       lock (this) {
-        AssemblyReference findReference = FindAssemblyReference(assembly);
-        RemoveProject(findReference, project);
+        AssemblyReference registered = FindAssemblyReference(assembly);
+        RemoveProject(registered, project);
       }
     }
 
