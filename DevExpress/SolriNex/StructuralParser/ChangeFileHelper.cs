@@ -160,9 +160,9 @@ namespace DevExpress.SolriNex.StructuralParser
 		public static void ChangeFileOnDisk(string path, SourceRange[] ranges, string text, out SourceRange[] newRanges)
 		{
 			Encoding encoding;
-			string str = ReadFile(path, out encoding);
-			str = ParserServices.StringService.SetText(str, ranges, text, out newRanges);
-			SaveFile(path, str, encoding);
+			string fileText = ReadFile(path, out encoding);
+			fileText = ParserServices.StringService.SetText(fileText, ranges, text, out newRanges);
+			SaveFile(path, fileText, encoding);
 		}
 
         #endregion ChangeFileOnDisk
