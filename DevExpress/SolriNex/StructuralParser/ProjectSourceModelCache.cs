@@ -703,9 +703,9 @@ namespace DevExpress.SolriNex.StructuralParser
         return;
       for (int i = 0; i < typeCount; i++)
       {
-        ITypeParameter version = type.TypeParameters[i];
-        LiteTypeParameterElement liteVersion = liteType.TypeParameters[i] as LiteTypeParameterElement;
-        AddLocation(liteVersion, version);
+        ITypeParameter typeParameter = type.TypeParameters[i];
+        LiteTypeParameterElement liteTypeParameter = liteType.TypeParameters[i] as LiteTypeParameterElement;
+        AddLocation(liteTypeParameter, typeParameter);
       }
     }
 
@@ -1809,17 +1809,17 @@ namespace DevExpress.SolriNex.StructuralParser
       if ((controlType == null) || (controlType.Length == 0))
         return null;
       
-      // Despite its name, webSite is true for projects that are not web sites.
-      bool webSite = (Project != null) && !Project.IsWebSite;
+      // True for projects that are not web sites.
+      bool webApplication = (Project != null) && !Project.IsWebSite;
       SourceFile file = control.FileNode;
-      string fieldName = webSite ? "" : id;
+      string fieldName = webApplication ? "" : id;
       Variable field = new Variable(controlType, fieldName);
       if (file != null)
         field.SetParent(file);
       field.SetRange(control.Range);
       field.NameRange = idLocation;
       AddAspxFieldExpresionsOrScriptCode(field, control);
-      if (webSite)
+      if (webApplication)
       {
         ElementReferenceExpression idDefinition = new ElementReferenceExpression(id);
         idDefinition.SetRange(idLocation);
@@ -3209,7 +3209,7 @@ namespace DevExpress.SolriNex.StructuralParser
           if (WebConfigInfo.IsWebConfigFile(file))
             _WebConfigInfo = null;
 
-          bool addRootNamespace;
+          bool addAsRoot;
 
           // An empty cache gets the root namespace and default symbols first, so that later files
           // can attach to them.
@@ -3226,11 +3226,11 @@ namespace DevExpress.SolriNex.StructuralParser
             SourceFile parsedFile = GetParsedFile(file);
             if (parsedFile != null)
             {
-              IElementCollection cachedSymbols = GetSymbols(parsedFile, out addRootNamespace);
+              IElementCollection cachedSymbols = GetSymbols(parsedFile, out addAsRoot);
               IElementCollection liteElements = ConvertToLiteElement(cachedSymbols, parsedFile);
               OnProjectItemParsed(parsedFile.Name);
               AddToProjectSymbols(liteElements);
-              AddToFileReferencesCache(file, parsedFile, liteElements, addRootNamespace);
+              AddToFileReferencesCache(file, parsedFile, liteElements, addAsRoot);
               RemoveFilePathsForMacroCalls(macrosCalls, file.Name);
               AddMacros(parsedFile);
               ProcessGlobalAttributes(file, liteElements);
