@@ -128,23 +128,23 @@ namespace DevExpress.SolriNex.StructuralParser
     private void LogSymbolAdding(IElement element, bool addNew)
     {
       ISourceFile firstFile = element.FirstFile;
-      string @string = string.Empty;
+      string message = string.Empty;
       string method = "new";
       if (!addNew)
         method = "existing";
-      @string = string.Format("Adding {0} element - Name = {1}, ElementType = {2}, ChildrenCount = {3}",
+      message = string.Format("Adding {0} element - Name = {1}, ElementType = {2}, ChildrenCount = {3}",
         method, element.Name, element.ElementType.ToString(), element.Children.Count.ToString());
-      DiskLogManager.SendLine("MyLog1", @string);
+      DiskLogManager.SendLine("MyLog1", message);
       DiskLogManager.Flush("MyLog1");
     }
 
     private void LogLocationCount(IElement element)
     {
       ISourceFile firstFile = element.FirstFile;
-      string @string = string.Empty;
-      @string = string.Format("element - Name = {0}, FileCount = {1}",
+      string message = string.Empty;
+      message = string.Format("element - Name = {0}, FileCount = {1}",
         element.Name, element.Files.Count.ToString());
-      DiskLogManager.SendLine("MyLog1", @string);
+      DiskLogManager.SendLine("MyLog1", message);
       DiskLogManager.Flush("MyLog1");
     }
     private void LogFileProcessing(ISourceFile file, string action)
@@ -212,10 +212,10 @@ namespace DevExpress.SolriNex.StructuralParser
         IElementCollection childElements = current.Children;
         if ((childElements == null) || (childElements.Count == 0))
           break;
-        string crtElementFullName = GetSymbolFullName(current, addRootNamespace);
-        if (crtElementFullName == null)
+        string currentFullName = GetSymbolFullName(current, addRootNamespace);
+        if (currentFullName == null)
           break;
-        object candidate = ProjectSymbols[crtElementFullName];
+        object candidate = ProjectSymbols[currentFullName];
         if (candidate == null)
           break;
         parent = candidate as LiteElement;
@@ -677,10 +677,10 @@ namespace DevExpress.SolriNex.StructuralParser
         return false;
       for (int i = 0, count = liteType.SecondaryAncestors != null ? liteType.SecondaryAncestors.Count : 0; i < count; i++)
       {
-        LiteTypeReferenceExpression litesecondaryAncestor = liteType.SecondaryAncestors[i] as LiteTypeReferenceExpression;
-        if ((litesecondaryAncestor != null) && NamesAreEqual(litesecondaryAncestor, ancestor))
+        LiteTypeReferenceExpression liteAncestor = liteType.SecondaryAncestors[i] as LiteTypeReferenceExpression;
+        if ((liteAncestor != null) && NamesAreEqual(liteAncestor, ancestor))
         {
-          secondaryAncestor = litesecondaryAncestor;
+          secondaryAncestor = liteAncestor;
           return true;
         }
       }
@@ -786,10 +786,10 @@ namespace DevExpress.SolriNex.StructuralParser
       IAttributeElementCollection liteAttrs = member.Attributes;
       for (int i = 0, count = liteAttrs.Count; i < count; i++)
       {
-        LiteAttributeElement liteam = liteAttrs[i] as LiteAttributeElement;
-        if ((liteam != null) && NamesAreEqual(liteam, attr))
+        LiteAttributeElement liteAttribute = liteAttrs[i] as LiteAttributeElement;
+        if ((liteAttribute != null) && NamesAreEqual(liteAttribute, attr))
         {
-          liteAttr = liteam;
+          liteAttr = liteAttribute;
           return true;
         }
       }
@@ -890,15 +890,15 @@ namespace DevExpress.SolriNex.StructuralParser
     /// own name range, working backwards from the end of the full name. Example: the name ends at
     /// offset 20, so "C" gets offsets 19-20, the dot sits at 18, and "B" ends at 17.
     /// </summary>
-    private void AddQualifiedNamespaceLocations(IElement element, bool addRootNamespace, SourceFile lFile) {
+    private void AddQualifiedNamespaceLocations(IElement element, bool addRootNamespace, SourceFile file) {
       string fullName = GetSymbolFullName(element, addRootNamespace);
       fullName = SourceModelUtils.ReplaceAccessOperators(fullName);
       SourceRange nameTextRange = element.FirstNameRange;
       SourcePoint nameEnd = nameTextRange.End;
       SourcePoint nameStart = SourcePoint.Empty;
       while (fullName != null) {
-        LiteNamespaceElement pElement = ProjectSymbols[fullName] as LiteNamespaceElement;
-        if (pElement == null)
+        LiteNamespaceElement namespaceElement = ProjectSymbols[fullName] as LiteNamespaceElement;
+        if (namespaceElement == null)
           return;
         int separatorIndex = fullName.LastIndexOf('.');
         if (separatorIndex < 0) {
@@ -909,7 +909,7 @@ namespace DevExpress.SolriNex.StructuralParser
           nameStart = new SourcePoint(nameEnd.Line, nameEnd.Offset - (fullName.Length - separatorIndex) + 1);
         }
         nameTextRange = new SourceRange(nameStart, nameEnd);
-        pElement.AddLocation(lFile, element.FirstRange, nameTextRange);
+        namespaceElement.AddLocation(file, element.FirstRange, nameTextRange);
         if (separatorIndex < 0) // top namespace name
           return;
         fullName = fullName.Substring(0, separatorIndex); // name of parent namespace
@@ -932,8 +932,8 @@ namespace DevExpress.SolriNex.StructuralParser
 
       while (fullName != null)
       {
-        LiteElement pElement = ProjectSymbols[fullName] as LiteElement;
-        if (pElement == null)
+        LiteElement symbol = ProjectSymbols[fullName] as LiteElement;
+        if (symbol == null)
           return;
 
         int separatorIndex = fullName.LastIndexOf('.');
@@ -949,9 +949,9 @@ namespace DevExpress.SolriNex.StructuralParser
         }
         nameTextRange = new SourceRange(nameStart, nameEnd);
 
-        bool skipType = (first && IsTypeSymbol(pElement));
+        bool skipType = (first && IsTypeSymbol(symbol));
         if (!skipType)
-          pElement.AddLocation(fileNode, element.FirstRange, nameTextRange);
+          symbol.AddLocation(fileNode, element.FirstRange, nameTextRange);
 
         if (separatorIndex < 0)
           return;  // top namespace/type name
@@ -1144,15 +1144,15 @@ namespace DevExpress.SolriNex.StructuralParser
       if (rootNamespaceElement == null)
         return;
 
-      SourceFile lfile = element.FirstFile as SourceFile;
-      lfile = SourceModelUtils.GetSourceFileProxy(lfile);
-      if (lfile == null)
+      SourceFile file = element.FirstFile as SourceFile;
+      file = SourceModelUtils.GetSourceFileProxy(file);
+      if (file == null)
         return;
-      if (!FilesAreContain(rootNamespaceElement.Files, lfile.Name))
-        rootNamespaceElement.AddLocation(lfile, SourceRange.Empty, SourceRange.Empty);
+      if (!FilesAreContain(rootNamespaceElement.Files, file.Name))
+        rootNamespaceElement.AddLocation(file, SourceRange.Empty, SourceRange.Empty);
 
       // NOTE: Fix missed locations for parents
-      AddLocationToParents(rootNamespaceElement, lfile, SourceRange.Empty, SourceRange.Empty, true);
+      AddLocationToParents(rootNamespaceElement, file, SourceRange.Empty, SourceRange.Empty, true);
     }
 
     private void AddToProjectSymbols(IElementCollection symbols)
@@ -1212,8 +1212,8 @@ namespace DevExpress.SolriNex.StructuralParser
     {
       if ((symbol == null) || (proxy == null))
         return false;
-      ISourceFileCollection lFiles = symbol.Files;
-      int index = GetFileIndex(lFiles, proxy);
+      ISourceFileCollection files = symbol.Files;
+      int index = GetFileIndex(files, proxy);
       return (index >= 0);
     }
     /// <summary>
@@ -1374,9 +1374,9 @@ namespace DevExpress.SolriNex.StructuralParser
         return null;
       IElementCollection aspSymbols = new IElementCollection();
 
-      LanguageElementCollection nodeAtts = GetAspxDirectiveReferences(file);
-      if (nodeAtts != null)
-        aspSymbols.AddRange(nodeAtts);
+      LanguageElementCollection directiveReferences = GetAspxDirectiveReferences(file);
+      if (directiveReferences != null)
+        aspSymbols.AddRange(directiveReferences);
 
       ElementTypeFilter filter = new ElementTypeFilter(typeof(HtmlScriptDefinition));
       ElementEnumerable htmlScripts = new ElementEnumerable(file, filter, true);
@@ -1472,7 +1472,7 @@ namespace DevExpress.SolriNex.StructuralParser
       if (file == null)
         return null;
 
-      TagPrefixInfoDictionary dic = new TagPrefixInfoDictionary();
+      TagPrefixInfoDictionary prefixes = new TagPrefixInfoDictionary();
       ElementEnumerable enumerate = new ElementEnumerable(file, LanguageElementType.RegisterDirective);
       foreach (RegisterDirective directive in enumerate)
       {
@@ -1483,7 +1483,7 @@ namespace DevExpress.SolriNex.StructuralParser
         if ((attrNamespace == null) || (attrNamespace.Value == null))
           continue;
         HtmlAttribute attrAssembly = directive.Attributes["assembly"];
-        if (dic.ContainsKey(attrTagPrefix.Value))
+        if (prefixes.ContainsKey(attrTagPrefix.Value))
           continue;
 
         TagPrefixInfo info = new TagPrefixInfo();
@@ -1492,9 +1492,9 @@ namespace DevExpress.SolriNex.StructuralParser
         if (attrAssembly != null)
           info.Assembly = attrAssembly.Value;
 
-        dic.AddTagPrefix(info);
+        prefixes.AddTagPrefix(info);
       }
-      return dic;
+      return prefixes;
     }
 
     public Hashtable GetAspxTagPrefixHash(SourceFile file)
@@ -1535,9 +1535,9 @@ namespace DevExpress.SolriNex.StructuralParser
       string value = attr.Value;
       SourceRange attrValRange = attr.ValueRange;
 
-      ILanguageService lService = ParserServices.LanguageService;
-      string languageID = lService.GetLanguageID(file.AspPageLanguage);
-      Expression result = lService.ParseExpression(value, attrValRange.Start.Line, attrValRange.Start.Offset, languageID);
+      ILanguageService languageService = ParserServices.LanguageService;
+      string languageID = languageService.GetLanguageID(file.AspPageLanguage);
+      Expression result = languageService.ParseExpression(value, attrValRange.Start.Line, attrValRange.Start.Offset, languageID);
       if (result == null)
         return null;
       result.SetParent(file);
@@ -1592,15 +1592,15 @@ namespace DevExpress.SolriNex.StructuralParser
       if (!ParserServices.HasLanguageService)
         return null;
 
-      ILanguageService lService = ParserServices.LanguageService;
-      if (!lService.SupportsPartialClasses()) // no code behind possible
+      ILanguageService languageService = ParserServices.LanguageService;
+      if (!languageService.SupportsPartialClasses()) // no code behind possible
         return null;
 
-      if (IsWebApplicationFile(fileNode, lService)) // there is always a code behind
+      if (IsWebApplicationFile(fileNode, languageService)) // there is always a code behind
         return null;
 
-      string cbName = fileNode.CodeBehindFileName;
-      if (cbName == null || cbName.Length == 0) // no code behind
+      string codeBehindName = fileNode.CodeBehindFileName;
+      if (codeBehindName == null || codeBehindName.Length == 0) // no code behind
         return null;
       string baseTypeName = fileNode.AspPageBaseType;
       if (baseTypeName == null || baseTypeName.Length == 0)
@@ -1651,8 +1651,8 @@ namespace DevExpress.SolriNex.StructuralParser
       if (!ParserServices.HasLanguageService)
         return null;
 
-      ILanguageService lService = ParserServices.LanguageService;
-      if (!lService.SupportsPartialClasses()) // no code behind possible
+      ILanguageService languageService = ParserServices.LanguageService;
+      if (!languageService.SupportsPartialClasses()) // no code behind possible
         return null;
 
       string classValue = String.Empty;
@@ -1758,10 +1758,10 @@ namespace DevExpress.SolriNex.StructuralParser
         idLocation = attrName.ValueRange;
       }
 
-      ServerControlElement sce = node as ServerControlElement;
-      string tagName = sce == null ? node.Name : sce.TagName;
-      SourceRange nodeNameRange = sce == null ? node.NameRange : sce.TagNameRange;
-      SourceRange nodeCloseNameRange = sce == null ? node.CloseTagNameRange : sce.CloseTagNameRange;
+      ServerControlElement serverControl = node as ServerControlElement;
+      string tagName = serverControl == null ? node.Name : serverControl.TagName;
+      SourceRange nodeNameRange = serverControl == null ? node.NameRange : serverControl.TagNameRange;
+      SourceRange nodeCloseNameRange = serverControl == null ? node.CloseTagNameRange : serverControl.CloseTagNameRange;
 
       LanguageElementCollection htmlElements = new LanguageElementCollection();
       if (node.HasCloseTag && nodeCloseNameRange.IsEmpty == false)
@@ -2028,11 +2028,11 @@ namespace DevExpress.SolriNex.StructuralParser
     {
       if (string.IsNullOrEmpty(content))
         return null;
-      SourceFile pFile = SourceFile.Parse(content, language);
-      if (pFile == null)
+      SourceFile parsedFile = SourceFile.Parse(content, language);
+      if (parsedFile == null)
         return null;
       IElementCollection symbols = new IElementCollection();
-      foreach (LanguageElement element in pFile.Nodes)
+      foreach (LanguageElement element in parsedFile.Nodes)
       {
         symbols.Add(element);
         element.SetParent(file);
@@ -2418,11 +2418,11 @@ namespace DevExpress.SolriNex.StructuralParser
           if (scope is IMethodElement) {
             IMethodElement method = (IMethodElement)scope;
             if (method.ImplicitVariable != null) {
-              IBaseVariable var = method.ImplicitVariable;
-              if (var.Name == element.Name) {
+              IBaseVariable implicitVariable = method.ImplicitVariable;
+              if (implicitVariable.Name == element.Name) {
                 IElement copyParent = element.Parent;
                 if (CompareLocations(method, copyParent, locationIndex))
-                  return var;
+                  return implicitVariable;
               }
             }
           }
@@ -2568,10 +2568,10 @@ namespace DevExpress.SolriNex.StructuralParser
       string rootNamespaceName = project.RootNamespace;
       if ((rootNamespaceName == null) || (rootNamespaceName.Length == 0))
         return;
-      LanguageElementCollection temp = new LanguageElementCollection();
+      LanguageElementCollection namespaces = new LanguageElementCollection();
       Namespace ns;
 
-      ns = SourceModelUtils.RequestNamespace(temp, rootNamespaceName);
+      ns = SourceModelUtils.RequestNamespace(namespaces, rootNamespaceName);
       while (ns != null)
       {
         if (ns.Parent == null)
@@ -2609,9 +2609,9 @@ namespace DevExpress.SolriNex.StructuralParser
 
     private void AddAspxTagPrefixes(SourceFile file)
     {
-      TagPrefixInfoDictionary dic = GetTagPrefixes(file);
+      TagPrefixInfoDictionary prefixes = GetTagPrefixes(file);
       if (_TagPrefixHash != null)
-        _TagPrefixHash[file] = dic;
+        _TagPrefixHash[file] = prefixes;
     }
 
     private IEnumerable<NamespaceInfo> GetAspxNamespaces(TagPrefixInfoDictionary tagPrefixes, string tagPrefix) {
@@ -2651,8 +2651,8 @@ namespace DevExpress.SolriNex.StructuralParser
         if (_AspxDefaultNamespace != null)
           yield return _AspxDefaultNamespace;
 
-        ISourceFile pFile = GetSourceFileProxy(file);
-        IEnumerable<NamespaceInfo> fileNamespaces = GetAspxNamespacesFromFile(pFile, tagPrefix);
+        ISourceFile proxy = GetSourceFileProxy(file);
+        IEnumerable<NamespaceInfo> fileNamespaces = GetAspxNamespacesFromFile(proxy, tagPrefix);
         if (fileNamespaces != null)
           foreach (NamespaceInfo namespaceInfo in fileNamespaces)
             yield return namespaceInfo;
@@ -2792,10 +2792,10 @@ namespace DevExpress.SolriNex.StructuralParser
       ClearResolvingCache();
       if (_Assemblies == null)
         return;
-      AssemblyReference[] ars = _Assemblies.ToArray();
-      int count = ars.Length;
+      AssemblyReference[] references = _Assemblies.ToArray();
+      int count = references.Length;
       for (int i = count - 1; i >= 0; i--)
-        RemoveAssemblyReference(ars[i]);
+        RemoveAssemblyReference(references[i]);
       _Assemblies = null;
     }
 
@@ -3354,17 +3354,17 @@ namespace DevExpress.SolriNex.StructuralParser
         object[] cachedKeysCopy = new object[cachedKeys.Count];
         cachedKeys.CopyTo(cachedKeysCopy, 0);
 
-        Hashtable cachedKeysCopy2 = new Hashtable();
+        Hashtable fileSymbols = new Hashtable();
 
         for (int i = 0; i < cachedKeysCopy.Length; i++)
         {
-          object crtKey = cachedKeysCopy[i];
-          LiteElement crtSymbol = ProjectSymbols[crtKey] as LiteElement;
-          if (crtSymbol != null && IsContainedIn(crtSymbol, proxy))
-            cachedKeysCopy2.Add(crtKey, crtSymbol);
+          object key = cachedKeysCopy[i];
+          LiteElement symbol = ProjectSymbols[key] as LiteElement;
+          if (symbol != null && IsContainedIn(symbol, proxy))
+            fileSymbols.Add(key, symbol);
         }
 
-        foreach (DictionaryEntry entry in cachedKeysCopy2)
+        foreach (DictionaryEntry entry in fileSymbols)
         {
           if (RemoveSymbol(proxy, entry.Key, entry.Value as LiteElement)) {
             RemoveFromMembersManagerIfNeeded(entry.Value as ICachedMemberType);
@@ -3446,12 +3446,12 @@ namespace DevExpress.SolriNex.StructuralParser
       if (fullName == null || fullName.Length == 0)
         return null;
 
-      AssemblyReferenceCollection myAssemblies = Assemblies;
-      if (myAssemblies == null || myAssemblies.Count == 0)
+      AssemblyReferenceCollection assemblies = Assemblies;
+      if (assemblies == null || assemblies.Count == 0)
         return null;
 
-      for (int i = 0, count = myAssemblies.Count; i < count; i++) {
-        AssemblyReference assemblyReference = myAssemblies[i];
+      for (int i = 0, count = assemblies.Count; i < count; i++) {
+        AssemblyReference assemblyReference = assemblies[i];
         if (assemblyReference != null) {
           IElement result = assemblyReference.FindElementByFullName(fullName, cache, caseSensitive, complete);
           if (result != null)
@@ -3673,8 +3673,8 @@ namespace DevExpress.SolriNex.StructuralParser
         return;
       foreach (IElement element in elements)
       {
-        LiteElement lElement = element as LiteElement;
-        lElement.Write(writer);
+        LiteElement liteElement = element as LiteElement;
+        liteElement.Write(writer);
       }
     }
 
@@ -3879,7 +3879,7 @@ namespace DevExpress.SolriNex.StructuralParser
           if (_FriendAssemblyNamesList == null)
             return new string[0];
 
-          ArrayList szs = new ArrayList();
+          ArrayList names = new ArrayList();
           foreach (object o in _FriendAssemblyNamesList.Values) {
             FriendAssemblies friendAssemblies = o as FriendAssemblies;
             // Checks o, so an entry of another type gives a null friendAssemblies.
@@ -3887,9 +3887,9 @@ namespace DevExpress.SolriNex.StructuralParser
               continue;
             ResolveUnresolvedFriendAssemblies(friendAssemblies);
             if (friendAssemblies.FriendAssembliesNames != null)
-              szs.AddRange(friendAssemblies.FriendAssembliesNames);
+              names.AddRange(friendAssemblies.FriendAssembliesNames);
           }
-          _FriendAssemblyNamesCache = (string[])szs.ToArray(typeof(string));
+          _FriendAssemblyNamesCache = (string[])names.ToArray(typeof(string));
           return _FriendAssemblyNamesCache;
         }
       }
