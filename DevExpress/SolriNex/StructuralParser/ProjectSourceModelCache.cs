@@ -2694,7 +2694,7 @@ namespace DevExpress.SolriNex.StructuralParser
     }
 
     public virtual AssemblyReference AddAssemblyReference(AssemblyReference assembly) {
-      return AddAssemblyReference(assembly, 0);
+      return AddAssemblyReference(assembly, DevExpress.DXCore.MetaData.ScopeOptions.None);
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
@@ -2722,7 +2722,7 @@ namespace DevExpress.SolriNex.StructuralParser
     }
 
     public void AddAssemblyReference(string assemblyPath) {
-      AddAssemblyReference(assemblyPath, 0);
+      AddAssemblyReference(assemblyPath, DevExpress.DXCore.MetaData.ScopeOptions.None);
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
@@ -2738,7 +2738,7 @@ namespace DevExpress.SolriNex.StructuralParser
     }
 
     public void AddAssemblyReferences(StringCollection assemblyPaths) {
-      AddAssemblyReferences(assemblyPaths, 0);
+      AddAssemblyReferences(assemblyPaths, DevExpress.DXCore.MetaData.ScopeOptions.None);
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
@@ -2750,7 +2750,7 @@ namespace DevExpress.SolriNex.StructuralParser
         AddAssemblyReference(assemblyPaths[i], options);
     }
     public void AddAssemblyReferencesByName(StringCollection assemblyNames) {
-      AddAssemblyReferencesByName(assemblyNames, 0);
+      AddAssemblyReferencesByName(assemblyNames, DevExpress.DXCore.MetaData.ScopeOptions.None);
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
@@ -2763,7 +2763,7 @@ namespace DevExpress.SolriNex.StructuralParser
     }
 
     public void LoadCoreAssembly() {
-      LoadCoreAssembly(0);
+      LoadCoreAssembly(DevExpress.DXCore.MetaData.ScopeOptions.None);
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
