@@ -1768,7 +1768,7 @@ namespace DevExpress.SolriNex.StructuralParser
         htmlElements.Add(GetXamlField(String.Empty, tagName, node.Range, SourceRange.Empty, nodeCloseNameRange));
 
       Variable htmlElement = GetXamlField(id, tagName, node.Range, idLocation, nodeNameRange);
-      AddXamlFieldExpresions(htmlElement, node, nameQualifier);
+      AddXamlFieldExpressions(htmlElement, node, nameQualifier);
       htmlElements.Add(htmlElement);
       return htmlElements;
     }
@@ -1818,7 +1818,7 @@ namespace DevExpress.SolriNex.StructuralParser
         field.SetParent(file);
       field.SetRange(control.Range);
       field.NameRange = idLocation;
-      AddAspxFieldExpresionsOrScriptCode(field, control);
+      AddAspxFieldExpressionsOrScriptCode(field, control);
       if (webApplication)
       {
         ElementReferenceExpression idDefinition = new ElementReferenceExpression(id);
@@ -1862,7 +1862,7 @@ namespace DevExpress.SolriNex.StructuralParser
     /// Event handler and control-link attributes (see IsAspxFieldExpression) become references, so
     /// their values can be found by name.
     /// </summary>
-    private void AddAspxFieldExpresionsOrScriptCode(Variable field, HtmlElement control) {
+    private void AddAspxFieldExpressionsOrScriptCode(Variable field, HtmlElement control) {
       if (field == null || control == null)
         return;
       HtmlAttributeCollection attributes = control.Attributes;
@@ -1892,7 +1892,7 @@ namespace DevExpress.SolriNex.StructuralParser
     /// Every attribute except the ones listed in IsXamlFieldExpression becomes a reference. This is
     /// the opposite of the ASPX rule.
     /// </summary>
-    private void AddXamlFieldExpresions(Variable field, HtmlElement control, string nameQualifier) {
+    private void AddXamlFieldExpressions(Variable field, HtmlElement control, string nameQualifier) {
       if (field == null || control == null)
         return;
       HtmlAttributeCollection attributes = control.Attributes;
