@@ -149,10 +149,6 @@ namespace DevExpress.SolriNex.StructuralParser
 			}
 		}
 		/// <summary>
-		/// Strict semantics allow implicit conversions only when choosing overloads: true for
-		/// every language but Basic.
-		/// </summary>
-		/// <summary>
 		/// The project's own node of the element's file (the file the project lists under that
 		/// path), or the element's file when it belongs to no project.
 		/// </summary>
@@ -203,6 +199,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			return String.IsNullOrEmpty(qualifier) ? name : qualifier + ":" + name;
 		}
+		/// <summary>
+		/// Strict semantics allow implicit conversions only when choosing overloads: true for
+		/// every language but Basic.
+		/// </summary>
 		public static bool HasStrictSemantics()
 		{
 			ILanguageService languageService = ParserServices.LanguageService;
