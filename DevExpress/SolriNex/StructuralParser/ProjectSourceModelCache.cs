@@ -190,8 +190,8 @@ namespace DevExpress.SolriNex.StructuralParser
       if (element == null)
         return null;
       if (ElementFilters.IsNamespace(element))
-        return Converter.RequestNamespace(element as Namespace) as LiteElement;
-      return Converter.ConvertElement(element) as LiteElement;
+        return Converter.RequestNamespace(element as Namespace);
+      return Converter.ConvertElement(element);
     }
     /// <summary>
     /// Walks down the first-child chain of a freshly converted tree for as long as each level's
@@ -338,7 +338,7 @@ namespace DevExpress.SolriNex.StructuralParser
       TemplateModifier templateModifier = element as TemplateModifier;
       if (templateModifier != null && templateModifier.NodeCount > 0)
       {
-        IElement templatedRef = templateModifier.Nodes[0] as IElement;
+        IElement templatedRef = templateModifier.Nodes[0];
         return predicate(templatedRef);
       }
       return false;
