@@ -127,7 +127,6 @@ namespace DevExpress.SolriNex.StructuralParser
     /// </summary>
     private void LogSymbolAdding(IElement element, bool addNew)
     {
-      ISourceFile firstFile = element.FirstFile;
       string message = string.Empty;
       string method = "new";
       if (!addNew)
@@ -140,7 +139,6 @@ namespace DevExpress.SolriNex.StructuralParser
 
     private void LogLocationCount(IElement element)
     {
-      ISourceFile firstFile = element.FirstFile;
       string message = string.Empty;
       message = string.Format("element - Name = {0}, FileCount = {1}",
         element.Name, element.Files.Count.ToString());
