@@ -24,11 +24,11 @@ namespace DevExpress.SolriNex.StructuralParser {
       data = BitConverter.GetBytes(hash);
 
       // Build a string of hex from bytes
-      StringBuilder fileOut = new StringBuilder();
+      StringBuilder hex = new StringBuilder();
       for (int i = 0; i < data.Length; i++) {
-        fileOut.Append(data[i].ToString("x2"));
+        hex.Append(data[i].ToString("x2"));
       }
-      return fileOut.ToString();
+      return hex.ToString();
     }
 
     /// <summary>
