@@ -325,12 +325,12 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// tries start's own assembly model and then every known assembly. With a project, the
 		/// search is delegated to the project.
 		/// </summary>
-		private IElement FindElementByFullName(IElement start, string fullName, bool isCaseSensitive, IProjectElement lProjectElement)
+		private IElement FindElementByFullName(IElement start, string fullName, bool isCaseSensitive, IProjectElement project)
 		{
 			if (start == null)
 				return null;
 			IElement element = null;
-			if (lProjectElement == null)
+			if (project == null)
 			{
 				ISourceFile file = null;
 				if (start.Files != null && start.Files.Count > 0)
@@ -350,7 +350,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			}
 			else
 			{
-				element = FindElementByFullName(lProjectElement, fullName, isCaseSensitive);
+				element = FindElementByFullName(project, fullName, isCaseSensitive);
 				if (element != null)
 					return element;
 			}
@@ -614,10 +614,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		private IElement FindAliasOrTypeOrNamespace(IElement start, string name)
 		{
 			IElement element = null;
-			IProjectElement lProject = GetProject(start);
-			if (lProject != null && lProject.IsBuiltInType(start, name))
+			IProjectElement project = GetProject(start);
+			if (project != null && project.IsBuiltInType(start, name))
 			{
-				name = lProject.GetFullTypeName(start, name);
+				name = project.GetFullTypeName(start, name);
 				element = FindElementByFullName(start, name);
 				if (element != null)
 					return element;
@@ -646,15 +646,15 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if (start == null || name == null || name == string.Empty)
 				return null;
-			IProjectElement lProject = GetProject(start);
+			IProjectElement project = GetProject(start);
 			if (start.Files == null || start.Files.Count == 0)
 				return null;
 
 			ISourceFile file = start.Files[0];
-			if (lProject == null)
+			if (project == null)
 				return null;
 
-			StringCollection importedNamespaces = GetFileImportedNamespaces(lProject, file);
+			StringCollection importedNamespaces = GetFileImportedNamespaces(project, file);
 			if (importedNamespaces == null || importedNamespaces.Count == 0)
 				return IElementCollection.Empty;
 
@@ -663,7 +663,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			for (int i = 0; i < namespaceCount; i++)
 			{
 				string namespaceName = importedNamespaces[i];
-				IElement namespaceElement = FindElementByFullName(lProject, namespaceName, isCaseSensitive);
+				IElement namespaceElement = FindElementByFullName(project, namespaceName, isCaseSensitive);
 				if (namespaceElement is ITypeElement)
 				{
 					IElementCollection references = FindMembers(namespaceElement, expr, name);
@@ -681,15 +681,15 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if (start == null || name == null || name == string.Empty)
 				return null;
-			IProjectElement lProject = GetProject(start);
+			IProjectElement project = GetProject(start);
 			if (start.Files == null || start.Files.Count == 0)
 				return null;
 
 			ISourceFile file = start.Files[0];
-			if (lProject == null)
+			if (project == null)
 				return null;
 
-			StringCollection importedNamespaces = GetFileImportedNamespaces(lProject, file);
+			StringCollection importedNamespaces = GetFileImportedNamespaces(project, file);
 			if (importedNamespaces == null || importedNamespaces.Count == 0)
 				return IElementCollection.Empty;
 
@@ -697,7 +697,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			for (int i = importedNamespaces.Count - 1; i >= 0; i--)
 			{
 				string namespaceName = importedNamespaces[i];
-				IElement namespaceElement = FindElementByFullName(lProject, namespaceName, isCaseSensitive);
+				IElement namespaceElement = FindElementByFullName(project, namespaceName, isCaseSensitive);
 				if (namespaceElement != null)
 				{
 					IElementCollection references = null;
@@ -759,20 +759,20 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if (start == null || name == null || name == string.Empty)
 				return null;
-			IProjectElement lProject = GetProject(start);
+			IProjectElement project = GetProject(start);
 			// C++ elements without a project fall back to the active project. With no files, an
 			// empty file name is passed to the include search.
-			if (lProject == null && ParserServices.LanguageService.IsCPlusPlus)
-				lProject = ParserServices.SourceModelService.ActiveProject;
+			if (project == null && ParserServices.LanguageService.IsCPlusPlus)
+				project = ParserServices.SourceModelService.ActiveProject;
 
-			if (lProject == null)
+			if (project == null)
 				return null;
 
 			if (start.Files == null || start.Files.Count == 0)
-				return lProject.FindElementInsideIncludes(string.Empty, name);
+				return project.FindElementInsideIncludes(string.Empty, name);
 
 			ISourceFile file = start.Files[0];
-			return lProject.FindElementInsideIncludes(file.Name, name);
+			return project.FindElementInsideIncludes(file.Name, name);
 		}
 
 		private bool IsInterfaceMember(IMemberElement member)
@@ -893,11 +893,11 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (attribute == null)
 				return null;
 			string masterPath = attribute.Value;
-			ProjectElement lProject = file.Project;
-			if (lProject == null)
+			ProjectElement project = file.Project;
+			if (project == null)
 				return null;
-			masterPath = lProject.GetFullPath(masterPath);
-			IElementCollection masterFiles = lProject.SourceModel.GetFileSnapshotList(masterPath);
+			masterPath = project.GetFullPath(masterPath);
+			IElementCollection masterFiles = project.SourceModel.GetFileSnapshotList(masterPath);
 
 			bool isCaseSensitive = IsLanguageCaseSensitive(expr);
 			IElement element = LiteModelUtils.FindElement(masterFiles, name, isCaseSensitive);
