@@ -133,14 +133,14 @@ namespace DevExpress.SolriNex.StructuralParser {
         return null;
       int count = members.Count;
       for (int i = 0; i < count; i++) {
-        IMemberElement tempCS = members[i] as IMemberElement;
-        if (tempCS != null)
+        IMemberElement candidate = members[i] as IMemberElement;
+        if (candidate != null)
           if (SignatureHelper.SignaturesMatch(
             this,
-            tempCS as IWithParameters,
+            candidate as IWithParameters,
             member as IWithParameters,
             ignoreInterfaceName)) {
-            return tempCS;
+            return candidate;
           }
       }
       return null;
@@ -162,26 +162,26 @@ namespace DevExpress.SolriNex.StructuralParser {
 
       int count = members.Count;
       for (int i = 0; i < count; i++) {
-        IMemberElement tempCS = members[i] as IMemberElement;
-        if (tempCS != null) {
-          IWithParameters tempWithParameters = tempCS as IWithParameters;
+        IMemberElement candidate = members[i] as IMemberElement;
+        if (candidate != null) {
+          IWithParameters candidateWithParameters = candidate as IWithParameters;
           IWithParameters withParameters = member as IWithParameters;
           
           // Members without parameters, such as fields, are compared by their signature text. The
           // comparison ignores case when the candidate's language is case-insensitive.
-          if (tempWithParameters != null && withParameters != null) {
+          if (candidateWithParameters != null && withParameters != null) {
             if (SignatureHelper.SignaturesMatch(
                   this,
-                  tempWithParameters,
+                  candidateWithParameters,
                   withParameters,
                   ignoreInterfaceName)) {
-              result.Add(tempCS);
+              result.Add(candidate);
             }
           } else {
-            string temp = LiteModelUtils.GetSignaturePart(tempCS);
-            string value = LiteModelUtils.GetSignaturePart(member);
-            if (String.Compare(temp, value, !IsLanguageCaseSensitive(tempCS)) == 0) {
-              result.Add(tempCS);
+            string candidateSignature = LiteModelUtils.GetSignaturePart(candidate);
+            string memberSignature = LiteModelUtils.GetSignaturePart(member);
+            if (String.Compare(candidateSignature, memberSignature, !IsLanguageCaseSensitive(candidate)) == 0) {
+              result.Add(candidate);
             }
           }
         }
@@ -377,8 +377,8 @@ namespace DevExpress.SolriNex.StructuralParser {
           return false;
         if (parentReferenceName == null || parentReferenceName.Length == 0)
           return false;
-        IElementCollection iceElements = FindAllMembers(type, null, parentReferenceName);
-        return ContainsTypeAccessedElement(iceElements);
+        IElementCollection accessedMembers = FindAllMembers(type, null, parentReferenceName);
+        return ContainsTypeAccessedElement(accessedMembers);
       }
       // For a non-type element, the element's name must equal its type's name, the same Color
       // Color case. The accessed member is then looked up on that type.
@@ -393,8 +393,8 @@ namespace DevExpress.SolriNex.StructuralParser {
       if (parentReferenceName == null || parentReferenceName.Length == 0)
         return false;
 
-      IElementCollection members2 = FindAllMembers(startType, null, parentReferenceName);
-      return ContainsTypeAccessedElement(members2);
+      IElementCollection startTypeMembers = FindAllMembers(startType, null, parentReferenceName);
+      return ContainsTypeAccessedElement(startTypeMembers);
     }
 
     private ITypeElement ResolveCoreType(string typeName, bool isCaseSensitive) {
@@ -667,10 +667,10 @@ namespace DevExpress.SolriNex.StructuralParser {
       ITypeElement result = FindAttributeDeclaration(attribute, name);
       if (result != null)
         return result;
-      string name2 = FormAttributeName(attribute, AttributeSyffixAppendOptions.AppendIfAbsent);
+      string suffixedName = FormAttributeName(attribute, AttributeSyffixAppendOptions.AppendIfAbsent);
       // The retry is skipped when appending the suffix did not change the name.
-      if (name2 != name) {
-        result = FindAttributeDeclaration(attribute, name2);
+      if (suffixedName != name) {
+        result = FindAttributeDeclaration(attribute, suffixedName);
         if (result != null)
           return result;
       }
@@ -682,10 +682,10 @@ namespace DevExpress.SolriNex.StructuralParser {
       // 2. Instead of appending Suffix, strip it.
       // This reflects object oriented parsing a bit better, albeit differently
       // than the other languages.
-      string name3 = FormAttributeName(attribute, AttributeSyffixAppendOptions.Always);
-      if (name3 == name)
+      string alwaysSuffixedName = FormAttributeName(attribute, AttributeSyffixAppendOptions.Always);
+      if (alwaysSuffixedName == name)
         return null;
-      return FindAttributeDeclaration(attribute, name3);
+      return FindAttributeDeclaration(attribute, alwaysSuffixedName);
     }
 
     public IElementCollection FilterMembers(IElementCollection members, IExpressionCollection arguments) {
@@ -854,22 +854,22 @@ namespace DevExpress.SolriNex.StructuralParser {
 
       IExpression trueExpression = expression.TrueExpression;
 
-      IElement qualifier2 = null;
+      IElement trueType = null;
       if (trueExpression != null)
-        qualifier2 = trueExpression.Resolve(this);
+        trueType = trueExpression.Resolve(this);
 
       IExpression falseExpression = expression.FalseExpression;
 
-      IElement qualifierOfMember = null;
+      IElement falseType = null;
       if (falseExpression != null)
-        qualifierOfMember = falseExpression.Resolve(this);
+        falseType = falseExpression.Resolve(this);
 
-      if (qualifier2 == null)
-        return ResolveElementType(qualifierOfMember);
-      if (qualifierOfMember == null)
-        return ResolveElementType(qualifier2);
+      if (trueType == null)
+        return ResolveElementType(falseType);
+      if (falseType == null)
+        return ResolveElementType(trueType);
 
-      return ResolveElementType(qualifier2);
+      return ResolveElementType(trueType);
     }
 
     /// <summary>
@@ -1179,13 +1179,13 @@ namespace DevExpress.SolriNex.StructuralParser {
         return GenericElementActivator.ActivateGenericElementIfNeeded(this, result, expression);
       }
 
-      IQualifiedAliasExpression qaexp = qualifierReference as IQualifiedAliasExpression;
-      IElementCollection iceElementsQ;
-      if (qaexp != null) {
+      IQualifiedAliasExpression aliasExpression = qualifierReference as IQualifiedAliasExpression;
+      IElementCollection aliasDeclarations;
+      if (aliasExpression != null) {
         // this is MSC/C# specific, thus it is here 
-        iceElementsQ = FindExpressionDeclarationInAlias(qaexp, expression);
-        if (iceElementsQ != null && iceElementsQ.Count > 0)
-          return iceElementsQ[0];
+        aliasDeclarations = FindExpressionDeclarationInAlias(aliasExpression, expression);
+        if (aliasDeclarations != null && aliasDeclarations.Count > 0)
+          return aliasDeclarations[0];
       }
 
       // References with an element type or a nullable mark have no single declaration, so the
@@ -1198,9 +1198,9 @@ namespace DevExpress.SolriNex.StructuralParser {
       if (qualifierElement != null) {
         string typeName = LiteModelUtils.GetSignaturePart(expression);
 
-        IElementCollection iceElements = FindDeclarationsInContext(qualifierElement, expression, typeName);
-        if (iceElements != null && iceElements.Count > 0)
-          return GenericElementActivator.ActivateGenericElementIfNeeded(this, iceElements[0], expression);
+        IElementCollection declarations = FindDeclarationsInContext(qualifierElement, expression, typeName);
+        if (declarations != null && declarations.Count > 0)
+          return GenericElementActivator.ActivateGenericElementIfNeeded(this, declarations[0], expression);
 
         // If the qualifier is a namespace and the lookup in context found nothing, the namespace's
         // full name joined with the type name is tried.
@@ -1215,9 +1215,9 @@ namespace DevExpress.SolriNex.StructuralParser {
       // As a last resort, the whole signature is resolved as a full name, but only when the
       // references qualify as clean.
       if (QualifiedExpressionHelper.HasCleanReferences(expression)) {
-        IElement iceElement = FindElementByFullName(qualifier, expression.FullSignature);
-        if (iceElement != null)
-          return GenericElementActivator.ActivateGenericElementIfNeeded(this, iceElement, expression);
+        IElement element = FindElementByFullName(qualifier, expression.FullSignature);
+        if (element != null)
+          return GenericElementActivator.ActivateGenericElementIfNeeded(this, element, expression);
       }
       return null;
     }
@@ -1232,8 +1232,8 @@ namespace DevExpress.SolriNex.StructuralParser {
       if (start == null)
         return null;
 
-      string s = PrimitiveTypeUtils.GetFullTypeName(type);
-      return ResolveCoreType(start, s);
+      string typeName = PrimitiveTypeUtils.GetFullTypeName(type);
+      return ResolveCoreType(start, typeName);
     }
 
     public IElement Resolve(IPrimitiveExpression expression) {
