@@ -253,11 +253,11 @@ namespace DevExpress.SolriNex.StructuralParser {
 		private IElement GetDefaultConstructor(IElement type) {
 			if(type == null)
 				return null;
-			ITypeElement et = this.GetElementType(type);
-			if(et == null)
+			ITypeElement typeElement = this.GetElementType(type);
+			if(typeElement == null)
 				return null;
 			System.Collections.Hashtable checkedTypes = new System.Collections.Hashtable();
-			return this.GetBaseDefaultConstructor(checkedTypes, et);
+			return this.GetBaseDefaultConstructor(checkedTypes, typeElement);
 		}
 		/// <summary>
 		/// Depth-first over base types; each base's own parameterless constructor is checked before
@@ -272,12 +272,12 @@ namespace DevExpress.SolriNex.StructuralParser {
 			ITypeElement[] baseTypes = ResolveBaseTypes(type);
 			if(baseTypes == null)
 				return null;
-			foreach(ITypeElement t in baseTypes){
-				IElementCollection constructors = GetConstructorsFromType(t);
+			foreach(ITypeElement baseType in baseTypes){
+				IElementCollection constructors = GetConstructorsFromType(baseType);
 				IElement found = GetDefaultConstructor(constructors);
 				if(found != null)
 					return found;
-				found = GetBaseDefaultConstructor(checkedTypes, t);
+				found = GetBaseDefaultConstructor(checkedTypes, baseType);
 				if(found != null)
 					return found;
 			}
@@ -288,10 +288,10 @@ namespace DevExpress.SolriNex.StructuralParser {
 				return false;
 			if(!ElementFilters.IsConstructor(element))
 				return false;
-			IWithParameters wp = element as IWithParameters;
+			IWithParameters withParameters = element as IWithParameters;
 			// A constructor that has parameters, or that does not implement IWithParameters, does
 			// not count.
-			return ((wp != null) && ((wp.Parameters == null) || (wp.Parameters.Count == 0)));
+			return ((withParameters != null) && ((withParameters.Parameters == null) || (withParameters.Parameters.Count == 0)));
 		}
 		private IElement GetDefaultConstructor(IElementCollection constructors) {
 			if(constructors == null)
@@ -718,8 +718,8 @@ namespace DevExpress.SolriNex.StructuralParser {
 				return null;
 			// Only method prototypes and extern members are kept before signature matching.
 			Predicate<IElement> isPrototypeOrExtern = delegate(IElement element) {
-				bool b = element.ElementType == LanguageElementType.MethodPrototype;
-				return (b || ElementFilters.IsExternMember(element));
+				bool isMethodPrototype = element.ElementType == LanguageElementType.MethodPrototype;
+				return (isMethodPrototype || ElementFilters.IsExternMember(element));
 			};
 			PredicateElementFilter filter = new PredicateElementFilter(isPrototypeOrExtern);
 			members = filter.Apply(members);

@@ -173,13 +173,13 @@ namespace DevExpress.SolriNex.StructuralParser {
         /// </summary>
         private IElementCollection GetMemberDeclarationsList(IElementCollection elements) {
             IElementCollection declarations = new IElementCollection();
-            Hashtable temp = new Hashtable();
+            Hashtable added = new Hashtable();
             IElementCollection variables = GetMembersFromImplicitVariables(elements);
             if (variables != null)
-                AddRange(declarations, temp, variables);
+                AddRange(declarations, added, variables);
             ElementTypeFilter filter = new ElementTypeFilter(typeof(IWithParameters));
             IElementCollection retrieved = filter.Apply(elements);
-            AddRange(declarations, temp, retrieved);
+            AddRange(declarations, added, retrieved);
             return declarations;
         }
         private IElement ResolveLambdaType(IAnonymousMethodExpression expression) {
