@@ -594,10 +594,10 @@ namespace DevExpress.SolriNex.StructuralParser {
             private Hashtable _Locals;
             /// <summary>
             /// Locals are grouped by signature part, in source-collection order. Name comparison
-            /// follows isCaseSensetive.
+            /// follows isCaseSensitive.
             /// </summary>
-            public LocalDeclarationCache(IElementCollection locals, bool isCaseSensetive) {
-                _Locals = HashtableUtils.CreateHashtable(isCaseSensetive);
+            public LocalDeclarationCache(IElementCollection locals, bool isCaseSensitive) {
+                _Locals = HashtableUtils.CreateHashtable(isCaseSensitive);
                 if(locals == null || locals.Count == 0)
                     return;
                 foreach(IElement element in locals) {

@@ -373,7 +373,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			return resultCollection;
 		}
 		#endregion
-		#region Indentifiers
+		#region Identifiers
 		ArrayList ResolveUsingFullName(IElement start, string fullName) {
 			// Null and empty names give null. Any other name gives a list, which is empty when
 			// nothing is found.
@@ -389,32 +389,32 @@ namespace DevExpress.SolriNex.StructuralParser {
 			// "A.B.C", the names tried are "A", then "A.B", then "A.B.C".
 			string[] names = fullName.Split(new char[] { '.' });
 			string accumulated = string.Empty;
-			IElement foundedElement = null;
+			IElement foundElement = null;
 			for(int i = 0; i < names.Length; i++) {
 				string currentName = names[i];
-				string cuttedAccumulator = CutFullName(start, currentName);
-				if(i == 0) accumulated = cuttedAccumulator;
-				else accumulated = GetFullName(new String[] { accumulated, cuttedAccumulator });
+				string segment = CutFullName(start, currentName);
+				if(i == 0) accumulated = segment;
+				else accumulated = GetFullName(new String[] { accumulated, segment });
 				element = FindElementByFullName(start, accumulated);
 				if(element != null) {
-					foundedElement = element;
+					foundElement = element;
 				}
 				else {
 					// A segment not found by full name is looked up in the context of the element
 					// found for the segments before it. The first match is used.
-					IElementCollection list = FindDeclarationsInContext(foundedElement, start as IExpression, cuttedAccumulator);
+					IElementCollection list = FindDeclarationsInContext(foundElement, start as IExpression, segment);
 					if(list != null && list.Count > 0) {
-						foundedElement = list[0];
+						foundElement = list[0];
 					}
 					else {
 						// One segment that cannot be found fails the whole name, so the list is
 						// returned empty.
-						foundedElement = null;
+						foundElement = null;
 						break;
 					}
 				}
 			}
-			if(foundedElement != null) resultList.Add(foundedElement);
+			if(foundElement != null) resultList.Add(foundElement);
 			return resultList;
 		}
 		#endregion
@@ -870,7 +870,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 		IElementCollection FindExtensionMethodsInRootNamespace(IProjectElement activeProject, IExpression element, IExpressionCollection arguments, bool isCaseSensitive) {
 			if(element == null) return null;
 			IElementCollection typesList = null;
-#region Root Namespace types (i.e vb ProjectProperties | Application tab | Root Namesapce field)
+#region Root Namespace types (i.e vb ProjectProperties | Application tab | Root Namespace field)
 			if(activeProject != null) {
 #region root namespace
 				ProjectSourceModelCache sourceModel = activeProject.SourceModel;

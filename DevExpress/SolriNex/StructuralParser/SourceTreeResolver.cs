@@ -92,24 +92,24 @@ namespace DevExpress.SolriNex.StructuralParser {
 			return LiteModelUtils.GetSimpleName(GetProject(element), element);
 		}
 		private IElement GetResolvePoint(IElement element) {
-			IHasResolvePoint existine = element as IHasResolvePoint;
-			if(existine != null)
-				return existine.ResolvePoint;
+			IHasResolvePoint withResolvePoint = element as IHasResolvePoint;
+			if(withResolvePoint != null)
+				return withResolvePoint.ResolvePoint;
 			return element;
 		}
 		private string CutFullName(IElement start, string name) {
 			if(name == null || name.Length == 0)
 				return String.Empty;
-			StringBuilder s = new StringBuilder();
+			StringBuilder builder = new StringBuilder();
 			// Copies only the leading run of identifier characters; the first other character ends
 			// the name, for example "Foo.Bar" gives "Foo".
 			for(int i = 0; i < name.Length; i++) {
 				char symbol = name[i];
 				if(!LanguageService.IsTrailingIdentifierChar(symbol))
 					break;
-				s.Append(symbol);
+				builder.Append(symbol);
 			}
-			return s.ToString();
+			return builder.ToString();
 		}
 		private bool IsSystemString(IElement type) {
 			if(type == null)
@@ -730,7 +730,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			// path with no extension gives an empty string.
 			return ext.Trim(new char[] { '.' });
 		}
-		private bool IsSciptFile(string path) {
+		private bool IsScriptFile(string path) {
 			return String.Compare(GetFileExt(path), "js", true) == 0;
 		}
 		private bool IsAspxFile(string path) {
@@ -741,7 +741,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			// A non-script file searches only the scripts it includes, while a script file
 			// searches every other script and page file in the project.
 			StringCollection scriptFiles = file.IncludedScriptFiles;
-			if(IsSciptFile(fileNode.Name))
+			if(IsScriptFile(fileNode.Name))
 				scriptFiles = GetScriptFilesFromProject(project, fileNode.Name);
 			return FindElementInScriptFiles(project, cache, scriptFiles, name);
 		}
@@ -763,7 +763,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 				// script-file search.
 				if(name == activeFileName)
 					continue;
-				if(IsSciptFile(name) || IsAspxFile(name))
+				if(IsScriptFile(name) || IsAspxFile(name))
 					files.Add(name);
 			}
 			return files;
