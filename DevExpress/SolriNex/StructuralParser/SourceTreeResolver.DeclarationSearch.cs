@@ -152,7 +152,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			if(result == null || result.Count == 0) {
 				if(expr == null)
 					return result;
-				IQueryExpression queryExpression = ((IElement)expr).GetParent(LanguageElementType.QueryExpression) as IQueryExpression;
+				IQueryExpression queryExpression = expr.GetParent(LanguageElementType.QueryExpression) as IQueryExpression;
 				if(queryExpression == null)
 					return result;
 				IExpression translation = queryExpression.Translation;

@@ -600,7 +600,7 @@ namespace DevExpress.SolriNex.StructuralParser {
             if (element is IMethodCallStatement) {
                 IMethodCallStatement call = element as IMethodCallStatement;
                 if (call.Source is IMethodReferenceExpression) {
-                    IExpressionCollection arguments = ((IMethodCallStatement)call).Arguments;
+                    IExpressionCollection arguments = call.Arguments;
                     return FindMethodDeclarations((IMethodReferenceExpression)call.Source, arguments);
                 } else {
                     if (call.Source != null) {
@@ -771,13 +771,13 @@ namespace DevExpress.SolriNex.StructuralParser {
             } else if (expression is IMemberInitializerExpression) {
                 // For an initializer such as new T { X = 1 }, X is looked up among the members of
                 // the created type T.
-                IObjectCreationExpression creation = ((IElement)expression).GetParent(LanguageElementType.ObjectCreationExpression) as IObjectCreationExpression;
+                IObjectCreationExpression creation = expression.GetParent(LanguageElementType.ObjectCreationExpression) as IObjectCreationExpression;
                 if (creation == null)
                     return null;
                 IElement creationType = Resolve(creation);
                 if (creationType == null)
                     return null;
-                string signature = LiteModelUtils.GetSignaturePart((IElement)expression);
+                string signature = LiteModelUtils.GetSignaturePart(expression);
                 return FindDeclarationsInContext(creationType, expression, signature);
             }
             return FindDeclarationForQualifiedExpression(expression, out sourceType);

@@ -235,7 +235,7 @@ namespace DevExpress.SolriNex.StructuralParser {
             // A member access inside the With statement's own expression refers to the next
             // enclosing With, not this one.
             if(expression.IsParentedBy(expr))
-                withStatement = ((IElement)withStatement).GetParent(LanguageElementType.With) as IWithStatement;
+                withStatement = withStatement.GetParent(LanguageElementType.With) as IWithStatement;
             if(withStatement == null)
                 return null;
             expr = withStatement.Expression;
