@@ -288,14 +288,14 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// in an enclosing block, or a parameter of an enclosing method. The search stops at the
 		/// enclosing type; fields are not locals.
 		/// </summary>
-		public static IElement FindLocalDeclaration(IElement start, string name, SiblingHelper pegs)
+		public static IElement FindLocalDeclaration(IElement start, string name, SiblingHelper siblingHelper)
 		{
 			if (start == null || string.IsNullOrEmpty(name))
 				return null;
 			bool caseSensitive = IsCaseSensitive(start);
 			for (IElement current = start; current.Parent != null && !IsTypeDeclaration(current.Parent); current = current.Parent)
 			{
-				IElementCollection siblings = pegs != null ? pegs.GetPreviousSiblings(current) : GetPreviousSiblings(current);
+				IElementCollection siblings = siblingHelper != null ? siblingHelper.GetPreviousSiblings(current) : GetPreviousSiblings(current);
 				foreach (IElement sibling in siblings)
 				{
 					if (sibling is IBaseVariable && !(sibling is ITypeElement) && NamesMatch(sibling, name, caseSensitive))

@@ -700,18 +700,18 @@ namespace DevExpress.SolriNex.StructuralParser {
         /// </summary>
         public IElement FindLocalDeclaration(IElement start, string name) {
             LocalDeclarationCache cache = GetLocalDeclarationCache(start);
-            SiblingHelper pegs = null;
+            SiblingHelper siblingHelper = null;
             IResolvingCache providerCache = GetResolvingCache();
             if (providerCache != null)
-                pegs = providerCache.GetSiblingHelper(start);
+                siblingHelper = providerCache.GetSiblingHelper(start);
             if (cache == null)
-                return LiteModelUtils.FindLocalDeclaration(start, name, pegs);
+                return LiteModelUtils.FindLocalDeclaration(start, name, siblingHelper);
             if (CanUseLocalsCache(start)) {
                 IElement result = cache.FindDeclaration(start, name);
                 if (result != null)
                     return result;
             }
-            return LiteModelUtils.FindLocalDeclaration(start, name, pegs);
+            return LiteModelUtils.FindLocalDeclaration(start, name, siblingHelper);
         }
         public IElement FindFieldDeclaration(IElement element) {
             return LiteModelUtils.FindFieldDeclaration(element);
