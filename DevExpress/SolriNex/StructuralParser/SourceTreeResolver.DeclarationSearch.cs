@@ -523,8 +523,8 @@ namespace DevExpress.SolriNex.StructuralParser {
 						if(nameQualifier != null)
 							source = nameQualifier;
 					}
-					IReferenceExpression globalFlag = source as IReferenceExpression;
-					if(SourceModelUtils.IsGlobalReferenceExpression(globalFlag)) {
+					IReferenceExpression sourceAsReference = source as IReferenceExpression;
+					if(SourceModelUtils.IsGlobalReferenceExpression(sourceAsReference)) {
 						string globalSignature = LiteModelUtils.GetSignaturePart(expression);
 						IElement element = FindElementByFullName(expression, globalSignature);
 						IElementCollection nameFound = new IElementCollection();

@@ -254,9 +254,9 @@ namespace DevExpress.SolriNex.StructuralParser {
             IElement rightType = right != null ? ResolveElementType(right.Resolve(this)) : null;
             // +operator priority
             OperatorResolver operatorResolver = new OperatorResolver(this);
-            IElement sharpUnaryOperatorResult = operatorResolver.ResolveBinaryOperator(expression, leftType, rightType);
-            if (sharpUnaryOperatorResult != null)
-                return sharpUnaryOperatorResult;
+            IElement operatorResult = operatorResolver.ResolveBinaryOperator(expression, leftType, rightType);
+            if (operatorResult != null)
+                return operatorResult;
             // -operator priority
             ITypeReferenceExpression leftTypeRef = leftType as ITypeReferenceExpression;
             ITypeReferenceExpression rightTypeRef = rightType as ITypeReferenceExpression;
@@ -283,8 +283,8 @@ namespace DevExpress.SolriNex.StructuralParser {
             return ChooseAppropriateType(expression, left, right, leftType, rightType);
         }
         private IElement ResolveUnaryOperatorExpression(IUnaryOperatorExpression expression) {
-            IElement sourceTemp = ResolveExpression(expression);
-            IElement type = ResolveElementType(sourceTemp);
+            IElement resolved = ResolveExpression(expression);
+            IElement type = ResolveElementType(resolved);
             return ResolveUnaryOperatorExpression(expression, type);
         }
         private IElement ResolveUnaryOperatorExpression(IUnaryOperatorExpression expression, IElement type) {

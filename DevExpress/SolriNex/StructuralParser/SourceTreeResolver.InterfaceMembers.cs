@@ -217,17 +217,16 @@ namespace DevExpress.SolriNex.StructuralParser {
         return null;
       else if (type is IEnumerationElement)
         return ResolveType(type, "System.Enum");
-      ITypeElement csType = type;
       IElement result = null;
 
-      if (csType.PrimaryAncestor != null)
-        result = csType.PrimaryAncestor.Resolve(this);
+      if (type.PrimaryAncestor != null)
+        result = type.PrimaryAncestor.Resolve(this);
 
       // If the primary ancestor reference does not resolve, its full signature text is resolved by
       // name from this type instead.
-      if (result == null && csType.PrimaryAncestor != null)
-        if (csType.PrimaryAncestor.Name != null && csType.PrimaryAncestor.Name.Length > 0)
-          result = ResolveType(csType, csType.PrimaryAncestor.FullSignature);
+      if (result == null && type.PrimaryAncestor != null)
+        if (type.PrimaryAncestor.Name != null && type.PrimaryAncestor.Name.Length > 0)
+          result = ResolveType(type, type.PrimaryAncestor.FullSignature);
 
       if (result != null)
         return result;
@@ -237,16 +236,16 @@ namespace DevExpress.SolriNex.StructuralParser {
       // as references first, then by their full signatures.
       if (type.ElementType == LanguageElementType.Class
           || type.ElementType == LanguageElementType.Struct) {
-        bases.AddRange(csType.SecondaryAncestors);
-        result = FindAncestorClassOrStruct(csType, bases);
+        bases.AddRange(type.SecondaryAncestors);
+        result = FindAncestorClassOrStruct(type, bases);
         if (result == null)
-          result = FindAncestorClassOrStruct(csType, GetReferenceFullSignatures(csType.SecondaryAncestors));
+          result = FindAncestorClassOrStruct(type, GetReferenceFullSignatures(type.SecondaryAncestors));
         if (result != null)
           return result;
       }
       else if (type.ElementType == LanguageElementType.Interface) {
-        bases.AddRange(csType.SecondaryAncestors);
-        result = FindAncestorInterface(csType, bases);
+        bases.AddRange(type.SecondaryAncestors);
+        result = FindAncestorInterface(type, bases);
         if (result != null)
           return result;
       }
@@ -974,20 +973,20 @@ namespace DevExpress.SolriNex.StructuralParser {
       // A member initializer such as Name = value is typed from its value. A bare projection such
       // as x.Name is typed from the expression itself. Either way the member takes
       // expression.Name.
-      IElement doesntMatter = null;
+      IElement valueType = null;
       IMemberInitializerExpression memberInit = expression as IMemberInitializerExpression;
       if (memberInit != null) {
         IExpression memberExpr = memberInit.Value;
         if (memberExpr != null)
-          doesntMatter = ResolveExpression(memberExpr);
+          valueType = ResolveExpression(memberExpr);
       }
       else
-        doesntMatter = ResolveExpression(expression);
+        valueType = ResolveExpression(expression);
 
-      LiteTypeReferenceExpression anonymousTypeReference = LiteModelUtils.CreateTypeReferenceExpression(doesntMatter) as LiteTypeReferenceExpression;
+      LiteTypeReferenceExpression anonymousTypeReference = LiteModelUtils.CreateTypeReferenceExpression(valueType) as LiteTypeReferenceExpression;
       LiteTypeReferenceExpressionWrapper wrapper = new LiteTypeReferenceExpressionWrapper(anonymousTypeReference);
       // The wrapper carries the already resolved type together with the reference built from it.
-      wrapper.ResolvedType = doesntMatter;
+      wrapper.ResolvedType = valueType;
 
       return new LitePropertyElement(name, wrapper);
     }

@@ -42,13 +42,13 @@ namespace DevExpress.SolriNex.StructuralParser {
 			if(anonymousMethodExpression == null) return null;
 			// An explicitly typed parameter is not resolved here.
 			if(variableDeclarationStatement.Type != null) return null;
-			LambdaInferenceResult lambdaExpression = ResolveLambdaExpression(anonymousMethodExpression);
-			if(lambdaExpression == null) return null;
-			Hashtable hash = lambdaExpression.LambdaParameters;
-			if(hash == null) return null;
+			LambdaInferenceResult inference = ResolveLambdaExpression(anonymousMethodExpression);
+			if(inference == null) return null;
+			Hashtable lambdaParameters = inference.LambdaParameters;
+			if(lambdaParameters == null) return null;
 			// A name with no entry in the inference result gives a null reference, and ResolveType
 			// then returns null.
-			ITypeReferenceExpression typeReference = hash[variableDeclarationStatement.Name] as ITypeReferenceExpression;
+			ITypeReferenceExpression typeReference = lambdaParameters[variableDeclarationStatement.Name] as ITypeReferenceExpression;
 			return ResolveType(typeReference);
 		}
 		#endregion
@@ -561,8 +561,8 @@ namespace DevExpress.SolriNex.StructuralParser {
 			}
 			return result.ToArray();
 		}
-		void ResolveAllBaseTypes(ArrayList result, Hashtable hash, ITypeElement type) {
-			if(hash == null || result == null || type == null)
+		void ResolveAllBaseTypes(ArrayList result, Hashtable visited, ITypeElement type) {
+			if(visited == null || result == null || type == null)
 				return;
 			ITypeElement[] baseTypes = ResolveBaseTypes(type);
 			int count = baseTypes.Length;
@@ -570,10 +570,10 @@ namespace DevExpress.SolriNex.StructuralParser {
 				ITypeElement baseType = baseTypes[i];
 				// The hashtable keeps a type reached through several paths from being added twice.
 				// The result is in depth-first order.
-				if(baseType != null && !hash.ContainsKey(baseType)) {
-					hash.Add(baseType, baseType);
+				if(baseType != null && !visited.ContainsKey(baseType)) {
+					visited.Add(baseType, baseType);
 					result.Add(baseType);
-					ResolveAllBaseTypes(result, hash, baseType);
+					ResolveAllBaseTypes(result, visited, baseType);
 				}
 			}
 		}
@@ -702,12 +702,12 @@ namespace DevExpress.SolriNex.StructuralParser {
 		#region Local declaration cache
 		void GetLocalDeclarations(IElement element, IElementCollection result) {
 			if(element == null) return;
-			IMethodElement me;
+			IMethodElement method;
 			if(element is IMethodElement) {
-				me = (IMethodElement)element;
+				method = (IMethodElement)element;
 				// A method's implicit variable is listed before the locals declared in its body.
-				if(me.HasImplicitVariable) {
-					result.Add(me.ImplicitVariable);
+				if(method.HasImplicitVariable) {
+					result.Add(method.ImplicitVariable);
 				}
 			}
 			IEnumerable<IElement> allChildren = element.AllChildren;
@@ -799,9 +799,9 @@ namespace DevExpress.SolriNex.StructuralParser {
 			}
 			// Base types are searched only when nothing in the current class matched.
 			if(!searchOnlyInCurrentClass) {
-				Hashtable hashTable = new Hashtable();
+				Hashtable types = new Hashtable();
 				bool isInterface = CanCheckInterfaces(currentType);
-				return FindMethodDeclarationsInBaseTypes(hashTable, element, currentType, name, arguments, filterByArguments, isInterface);
+				return FindMethodDeclarationsInBaseTypes(types, element, currentType, name, arguments, filterByArguments, isInterface);
 			}
 			return null;
 		}

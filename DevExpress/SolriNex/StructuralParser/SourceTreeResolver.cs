@@ -147,9 +147,9 @@ namespace DevExpress.SolriNex.StructuralParser {
 				}else{
 					// The language service decides the binary result type when present; otherwise
 					// both operand types are promoted by the shared primitive rules.
-					ILanguageService cs = ParserServices.LanguageService;
-					if(cs != null)
-						result = cs.GetBinaryOperatorType(firstResult, secondResult);
+					ILanguageService languageService = ParserServices.LanguageService;
+					if(languageService != null)
+						result = languageService.GetBinaryOperatorType(firstResult, secondResult);
 					else
 						result = PrimitiveTypeUtils.PromoteTypes(firstType, secondType);
 				}
@@ -633,8 +633,8 @@ namespace DevExpress.SolriNex.StructuralParser {
 				return null;
 			// Locals are searched here, but parameters are not.
 			IElementFilter[] filters = new IElementFilter[] { ElementFilters.Local, ElementFilters.Field, ElementFilters.Method }; // Locals are searched here, but not parameters.
-			ElementFilterBase or = new ComplexOrFilter(filters);
-			return or.Apply(results);
+			ElementFilterBase orFilter = new ComplexOrFilter(filters);
+			return orFilter.Apply(results);
 		}
 		private IElementCollection FindMembers(IElementCollection children, string name) {
 			if(children == null)
@@ -703,12 +703,12 @@ namespace DevExpress.SolriNex.StructuralParser {
 			ProjectSourceModelCache cache = project.SourceModel;
 			if(cache == null || cache.FileTables == null)
 				return null;
-			FileReferencesCache tags = cache.FileTables[file] as FileReferencesCache;
-			if(tags == null)
+			FileReferencesCache fileCache = cache.FileTables[file] as FileReferencesCache;
+			if(fileCache == null)
 				return null;
 			// Lookup order: file-level elements first, then the page base type, the markup base
 			// type, and finally script files, stopping at the first non-empty result.
-			results = FindMembers(tags.LiteElements, name);
+			results = FindMembers(fileCache.LiteElements, name);
 			if(results != null && results.Count > 0)
 				return results;
 			results = FindMembersInAspxPageBaseType(start, file, name);
@@ -777,9 +777,9 @@ namespace DevExpress.SolriNex.StructuralParser {
 			for(int i = 0; i < scriptFiles.Count; i++) {
 				ISourceFile node = project.FindDiskFile(scriptFiles[i]);
 				if(node != null) {
-					FileReferencesCache tags = cache.FileTables[node] as FileReferencesCache;
-					if(tags != null) {
-						IElementCollection results = FindMembers(tags.LiteElements, name);
+					FileReferencesCache fileCache = cache.FileTables[node] as FileReferencesCache;
+					if(fileCache != null) {
+						IElementCollection results = FindMembers(fileCache.LiteElements, name);
 						if(results != null) {
 							result.AddRange(results);
 						}
@@ -833,10 +833,10 @@ namespace DevExpress.SolriNex.StructuralParser {
 		private IExpression GetMethodGroupReference(IExpression expression) {
 			if(expression == null)
 				return null;
-			ILanguageService cs = ParserServices.LanguageService;
+			ILanguageService languageService = ParserServices.LanguageService;
 			// In a language that allows calls without parentheses, a bare name is a call, so only
 			// address-of forms count as method-group references.
-			if(cs.SupportsParenslessCalls() && !(expression is IAddressOfExpression) && !(expression.Parent is IAddressOfExpression)) // Workaround for VB
+			if(languageService.SupportsParenslessCalls() && !(expression is IAddressOfExpression) && !(expression.Parent is IAddressOfExpression)) // Workaround for VB
 				return null;
 			IExpression methodGroupReference = null;
 			IElementReferenceExpression reference = expression as IElementReferenceExpression;
