@@ -173,13 +173,13 @@ namespace DevExpress.SolriNex.StructuralParser
 			{
 				foreach (IElement child in GetChildren(member, isLanguageElement))
 				{
-					IElement datatypeVariable = GetAliasDeclaration(start, name, isCaseSensitive, child);
-					if (datatypeVariable != null)
-						return datatypeVariable;
+					IElement aliasDeclaration = GetAliasDeclaration(start, name, isCaseSensitive, child);
+					if (aliasDeclaration != null)
+						return aliasDeclaration;
 
-					datatypeVariable = GetExternAliasDeclaration(start, name, isCaseSensitive, child);
-					if (datatypeVariable != null)
-						return datatypeVariable;
+					aliasDeclaration = GetExternAliasDeclaration(start, name, isCaseSensitive, child);
+					if (aliasDeclaration != null)
+						return aliasDeclaration;
 				}
 				// A non-file element that sits directly under a project jumps to start's first
 				// file, so file-level using directives are still searched before the walk leaves
