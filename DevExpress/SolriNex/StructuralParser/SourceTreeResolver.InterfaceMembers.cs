@@ -397,8 +397,7 @@ namespace DevExpress.SolriNex.StructuralParser {
     }
 
     private ITypeElement ResolveCoreType(string typeName, bool isCaseSensitive) {
-      ITypeElement type = FindElementInCoreAssembly(typeName, isCaseSensitive);
-      return type;
+      return FindElementInCoreAssembly(typeName, isCaseSensitive);
     }
 
     /// <summary>
@@ -406,8 +405,7 @@ namespace DevExpress.SolriNex.StructuralParser {
     /// </summary>
     public ITypeElement ResolveCoreType(IElement start, string typeName) {
       bool sensitive = IsLanguageCaseSensitive(start);
-      ITypeElement type = FindElementInCoreAssembly(typeName, sensitive);
-      return type;
+      return FindElementInCoreAssembly(typeName, sensitive);
     }
 
     public ITypeElement ResolveSystemObject(IElement start) {

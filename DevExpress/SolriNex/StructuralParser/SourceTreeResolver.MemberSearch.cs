@@ -799,8 +799,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 
           IElementCollection fields = LiteModelUtils.FindFields(typeMember, name, isCaseSensitive, useTypeArguments);
           if (fields != null && fields.Count > 0) {
-            IElementCollection resultFields = GenericElementActivator.ActivateGenericElements(this, fields, expr);
-            return resultFields;
+            return GenericElementActivator.ActivateGenericElements(this, fields, expr);
           }
 
           fields = FindFieldsInNestedTypes(typeMember, expr, name);

@@ -461,8 +461,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 				if(type == null) return new ITypeElement[0];
 				if(_BaseTypesCache == null)	return null;
 				object baseTypesObject = _BaseTypesCache[type];
-				ITypeElement[] baseTypes = baseTypesObject as ITypeElement[];
-				return baseTypes;
+				return baseTypesObject as ITypeElement[];
 			}
 		}
 		void AddToBaseTypesCache(ITypeElement type, ITypeElement[] baseTypes) {
@@ -662,8 +661,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 		}
 
 		ITypeElement GetParentType(IElement element) {
-			ITypeElement type = FindParentType(element);
-			return type;
+			return FindParentType(element);
 		}
 		#region Attributes Elements
 		bool IsAttributeInitializerLeft(IExpression expression) {

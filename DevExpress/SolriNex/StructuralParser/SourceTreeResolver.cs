@@ -198,8 +198,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			AssemblyReferenceManager manager = AssemblyReferenceManager.Instance;
 			if(manager == null)
 				return null;
-			AssemblyReferenceCollection result = manager.Assemblies;
-			return result;
+			return manager.Assemblies;
 		}
 		private IProjectElement GetProject(IElement start) {
 			// Locked because the active-project weak reference can be read while it is being
