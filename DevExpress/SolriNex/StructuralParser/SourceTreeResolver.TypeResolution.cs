@@ -258,8 +258,8 @@ namespace DevExpress.SolriNex.StructuralParser {
 		#endregion
 		#region Core Type New
 		ITypeElement FindElementInCoreAssembly(string fullName, bool isCaseSensitive) {
-			string aCorePath = AssemblyReferenceManager.Instance.GetCoreAssemblyPath();
-			return FindElementInAssembly(aCorePath, fullName, isCaseSensitive);
+			string corePath = AssemblyReferenceManager.Instance.GetCoreAssemblyPath();
+			return FindElementInAssembly(corePath, fullName, isCaseSensitive);
 		}
 
 		ITypeElement FindElementInAssembly(string assemblyPath, string fullName, bool isCaseSensitive) {
