@@ -580,16 +580,16 @@ namespace DevExpress.SolriNex.StructuralParser {
         /// one element is tracked at a time, and the finally block resets it.
         /// </summary>
         public IElement FindFirstElementDeclaration(IElement element) {
-            if (_ElementDeclaration == element)
+            if (_ElementBeingResolved == element)
                 return null;
-            _ElementDeclaration = element;
+            _ElementBeingResolved = element;
             try {
                 IElementCollection declarations = FindElementDeclarations(element);
                 if (declarations == null || declarations.Count == 0)
                     return null;
                 return declarations[0];
             } finally {
-                _ElementDeclaration = null;
+                _ElementBeingResolved = null;
             }
         }
         /// <summary>

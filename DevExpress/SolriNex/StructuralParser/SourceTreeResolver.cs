@@ -22,7 +22,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 		Hashtable _FullNameCache;
 		int _ResolveCounter;
 		ResolverDeclarationsCache _DeclarationsCache;
-		IElement _ElementDeclaration;
+		IElement _ElementBeingResolved;
 		IResolvingCache _ResolvingCache;
 		object _FullNameCacheLock = new object();
 
