@@ -764,9 +764,9 @@ namespace DevExpress.SolriNex.StructuralParser {
                 return FindDeclarationForQualifiedExpression(methodExpression, out sourceType);
             } else if (expression is IIndexerExpression) {
                 IIndexerExpression indexer = (IIndexerExpression)expression;
-                IElement retrieveIndexer = FindIndexerDeclaration(indexer);
-                if (retrieveIndexer != null)
-                    retrieved.Add(retrieveIndexer);
+                IElement indexerDeclaration = FindIndexerDeclaration(indexer);
+                if (indexerDeclaration != null)
+                    retrieved.Add(indexerDeclaration);
                 return retrieved;
             } else if (expression is IMemberInitializerExpression) {
                 // For an initializer such as new T { X = 1 }, X is looked up among the members of
