@@ -22,7 +22,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 		Hashtable _FullNameCache;
 		int _ResolveCounter;
 		ResolverDeclarationsCache _DeclarationsCache;
-		IElement _ElementDeclaration;
+		IElement _ElementBeingResolved;
 		IResolvingCache _ResolvingCache;
 		object _FullNameCacheLock = new object();
 
@@ -92,24 +92,24 @@ namespace DevExpress.SolriNex.StructuralParser {
 			return LiteModelUtils.GetSimpleName(GetProject(element), element);
 		}
 		private IElement GetResolvePoint(IElement element) {
-			IHasResolvePoint existine = element as IHasResolvePoint;
-			if(existine != null)
-				return existine.ResolvePoint;
+			IHasResolvePoint withResolvePoint = element as IHasResolvePoint;
+			if(withResolvePoint != null)
+				return withResolvePoint.ResolvePoint;
 			return element;
 		}
 		private string CutFullName(IElement start, string name) {
 			if(name == null || name.Length == 0)
 				return String.Empty;
-			StringBuilder s = new StringBuilder();
+			StringBuilder builder = new StringBuilder();
 			// Copies only the leading run of identifier characters; the first other character ends
 			// the name, for example "Foo.Bar" gives "Foo".
 			for(int i = 0; i < name.Length; i++) {
 				char symbol = name[i];
 				if(!LanguageService.IsTrailingIdentifierChar(symbol))
 					break;
-				s.Append(symbol);
+				builder.Append(symbol);
 			}
-			return s.ToString();
+			return builder.ToString();
 		}
 		private bool IsSystemString(IElement type) {
 			if(type == null)
@@ -147,9 +147,9 @@ namespace DevExpress.SolriNex.StructuralParser {
 				}else{
 					// The language service decides the binary result type when present; otherwise
 					// both operand types are promoted by the shared primitive rules.
-					ILanguageService cs = ParserServices.LanguageService;
-					if(cs != null)
-						result = cs.GetBinaryOperatorType(firstResult, secondResult);
+					ILanguageService languageService = ParserServices.LanguageService;
+					if(languageService != null)
+						result = languageService.GetBinaryOperatorType(firstResult, secondResult);
 					else
 						result = PrimitiveTypeUtils.PromoteTypes(firstType, secondType);
 				}
@@ -198,8 +198,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			AssemblyReferenceManager manager = AssemblyReferenceManager.Instance;
 			if(manager == null)
 				return null;
-			AssemblyReferenceCollection result = manager.Assemblies;
-			return result;
+			return manager.Assemblies;
 		}
 		private IProjectElement GetProject(IElement start) {
 			// Locked because the active-project weak reference can be read while it is being
@@ -633,8 +632,8 @@ namespace DevExpress.SolriNex.StructuralParser {
 				return null;
 			// Locals are searched here, but parameters are not.
 			IElementFilter[] filters = new IElementFilter[] { ElementFilters.Local, ElementFilters.Field, ElementFilters.Method }; // Locals are searched here, but not parameters.
-			ElementFilterBase or = new ComplexOrFilter(filters);
-			return or.Apply(results);
+			ElementFilterBase orFilter = new ComplexOrFilter(filters);
+			return orFilter.Apply(results);
 		}
 		private IElementCollection FindMembers(IElementCollection children, string name) {
 			if(children == null)
@@ -703,12 +702,12 @@ namespace DevExpress.SolriNex.StructuralParser {
 			ProjectSourceModelCache cache = project.SourceModel;
 			if(cache == null || cache.FileTables == null)
 				return null;
-			FileReferencesCache tags = cache.FileTables[file] as FileReferencesCache;
-			if(tags == null)
+			FileReferencesCache fileCache = cache.FileTables[file] as FileReferencesCache;
+			if(fileCache == null)
 				return null;
 			// Lookup order: file-level elements first, then the page base type, the markup base
 			// type, and finally script files, stopping at the first non-empty result.
-			results = FindMembers(tags.LiteElements, name);
+			results = FindMembers(fileCache.LiteElements, name);
 			if(results != null && results.Count > 0)
 				return results;
 			results = FindMembersInAspxPageBaseType(start, file, name);
@@ -730,7 +729,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			// path with no extension gives an empty string.
 			return ext.Trim(new char[] { '.' });
 		}
-		private bool IsSciptFile(string path) {
+		private bool IsScriptFile(string path) {
 			return String.Compare(GetFileExt(path), "js", true) == 0;
 		}
 		private bool IsAspxFile(string path) {
@@ -741,7 +740,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			// A non-script file searches only the scripts it includes, while a script file
 			// searches every other script and page file in the project.
 			StringCollection scriptFiles = file.IncludedScriptFiles;
-			if(IsSciptFile(fileNode.Name))
+			if(IsScriptFile(fileNode.Name))
 				scriptFiles = GetScriptFilesFromProject(project, fileNode.Name);
 			return FindElementInScriptFiles(project, cache, scriptFiles, name);
 		}
@@ -763,7 +762,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 				// script-file search.
 				if(name == activeFileName)
 					continue;
-				if(IsSciptFile(name) || IsAspxFile(name))
+				if(IsScriptFile(name) || IsAspxFile(name))
 					files.Add(name);
 			}
 			return files;
@@ -777,9 +776,9 @@ namespace DevExpress.SolriNex.StructuralParser {
 			for(int i = 0; i < scriptFiles.Count; i++) {
 				ISourceFile node = project.FindDiskFile(scriptFiles[i]);
 				if(node != null) {
-					FileReferencesCache tags = cache.FileTables[node] as FileReferencesCache;
-					if(tags != null) {
-						IElementCollection results = FindMembers(tags.LiteElements, name);
+					FileReferencesCache fileCache = cache.FileTables[node] as FileReferencesCache;
+					if(fileCache != null) {
+						IElementCollection results = FindMembers(fileCache.LiteElements, name);
 						if(results != null) {
 							result.AddRange(results);
 						}
@@ -833,10 +832,10 @@ namespace DevExpress.SolriNex.StructuralParser {
 		private IExpression GetMethodGroupReference(IExpression expression) {
 			if(expression == null)
 				return null;
-			ILanguageService cs = ParserServices.LanguageService;
+			ILanguageService languageService = ParserServices.LanguageService;
 			// In a language that allows calls without parentheses, a bare name is a call, so only
 			// address-of forms count as method-group references.
-			if(cs.SupportsParenslessCalls() && !(expression is IAddressOfExpression) && !(expression.Parent is IAddressOfExpression)) // Workaround for VB
+			if(languageService.SupportsParenslessCalls() && !(expression is IAddressOfExpression) && !(expression.Parent is IAddressOfExpression)) // Workaround for VB
 				return null;
 			IExpression methodGroupReference = null;
 			IElementReferenceExpression reference = expression as IElementReferenceExpression;

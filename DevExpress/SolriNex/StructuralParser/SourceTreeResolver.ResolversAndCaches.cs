@@ -235,7 +235,7 @@ namespace DevExpress.SolriNex.StructuralParser {
             // A member access inside the With statement's own expression refers to the next
             // enclosing With, not this one.
             if(expression.IsParentedBy(expr))
-                withStatement = ((IElement)withStatement).GetParent(LanguageElementType.With) as IWithStatement;
+                withStatement = withStatement.GetParent(LanguageElementType.With) as IWithStatement;
             if(withStatement == null)
                 return null;
             expr = withStatement.Expression;
@@ -594,10 +594,10 @@ namespace DevExpress.SolriNex.StructuralParser {
             private Hashtable _Locals;
             /// <summary>
             /// Locals are grouped by signature part, in source-collection order. Name comparison
-            /// follows isCaseSensetive.
+            /// follows isCaseSensitive.
             /// </summary>
-            public LocalDeclarationCache(IElementCollection locals, bool isCaseSensetive) {
-                _Locals = HashtableUtils.CreateHashtable(isCaseSensetive);
+            public LocalDeclarationCache(IElementCollection locals, bool isCaseSensitive) {
+                _Locals = HashtableUtils.CreateHashtable(isCaseSensitive);
                 if(locals == null || locals.Count == 0)
                     return;
                 foreach(IElement element in locals) {

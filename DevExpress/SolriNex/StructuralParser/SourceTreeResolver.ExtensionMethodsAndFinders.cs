@@ -173,13 +173,13 @@ namespace DevExpress.SolriNex.StructuralParser {
         /// </summary>
         private IElementCollection GetMemberDeclarationsList(IElementCollection elements) {
             IElementCollection declarations = new IElementCollection();
-            Hashtable temp = new Hashtable();
+            Hashtable added = new Hashtable();
             IElementCollection variables = GetMembersFromImplicitVariables(elements);
             if (variables != null)
-                AddRange(declarations, temp, variables);
+                AddRange(declarations, added, variables);
             ElementTypeFilter filter = new ElementTypeFilter(typeof(IWithParameters));
             IElementCollection retrieved = filter.Apply(elements);
-            AddRange(declarations, temp, retrieved);
+            AddRange(declarations, added, retrieved);
             return declarations;
         }
         private IElement ResolveLambdaType(IAnonymousMethodExpression expression) {
@@ -254,9 +254,9 @@ namespace DevExpress.SolriNex.StructuralParser {
             IElement rightType = right != null ? ResolveElementType(right.Resolve(this)) : null;
             // +operator priority
             OperatorResolver operatorResolver = new OperatorResolver(this);
-            IElement sharpUnaryOperatorResult = operatorResolver.ResolveBinaryOperator(expression, leftType, rightType);
-            if (sharpUnaryOperatorResult != null)
-                return sharpUnaryOperatorResult;
+            IElement operatorResult = operatorResolver.ResolveBinaryOperator(expression, leftType, rightType);
+            if (operatorResult != null)
+                return operatorResult;
             // -operator priority
             ITypeReferenceExpression leftTypeRef = leftType as ITypeReferenceExpression;
             ITypeReferenceExpression rightTypeRef = rightType as ITypeReferenceExpression;
@@ -283,8 +283,8 @@ namespace DevExpress.SolriNex.StructuralParser {
             return ChooseAppropriateType(expression, left, right, leftType, rightType);
         }
         private IElement ResolveUnaryOperatorExpression(IUnaryOperatorExpression expression) {
-            IElement sourceTemp = ResolveExpression(expression);
-            IElement type = ResolveElementType(sourceTemp);
+            IElement resolved = ResolveExpression(expression);
+            IElement type = ResolveElementType(resolved);
             return ResolveUnaryOperatorExpression(expression, type);
         }
         private IElement ResolveUnaryOperatorExpression(IUnaryOperatorExpression expression, IElement type) {
@@ -580,16 +580,16 @@ namespace DevExpress.SolriNex.StructuralParser {
         /// one element is tracked at a time, and the finally block resets it.
         /// </summary>
         public IElement FindFirstElementDeclaration(IElement element) {
-            if (_ElementDeclaration == element)
+            if (_ElementBeingResolved == element)
                 return null;
-            _ElementDeclaration = element;
+            _ElementBeingResolved = element;
             try {
                 IElementCollection declarations = FindElementDeclarations(element);
                 if (declarations == null || declarations.Count == 0)
                     return null;
                 return declarations[0];
             } finally {
-                _ElementDeclaration = null;
+                _ElementBeingResolved = null;
             }
         }
         /// <summary>
@@ -600,7 +600,7 @@ namespace DevExpress.SolriNex.StructuralParser {
             if (element is IMethodCallStatement) {
                 IMethodCallStatement call = element as IMethodCallStatement;
                 if (call.Source is IMethodReferenceExpression) {
-                    IExpressionCollection arguments = ((IMethodCallStatement)call).Arguments;
+                    IExpressionCollection arguments = call.Arguments;
                     return FindMethodDeclarations((IMethodReferenceExpression)call.Source, arguments);
                 } else {
                     if (call.Source != null) {
@@ -700,18 +700,18 @@ namespace DevExpress.SolriNex.StructuralParser {
         /// </summary>
         public IElement FindLocalDeclaration(IElement start, string name) {
             LocalDeclarationCache cache = GetLocalDeclarationCache(start);
-            SiblingHelper pegs = null;
+            SiblingHelper siblingHelper = null;
             IResolvingCache providerCache = GetResolvingCache();
             if (providerCache != null)
-                pegs = providerCache.GetSiblingHelper(start);
+                siblingHelper = providerCache.GetSiblingHelper(start);
             if (cache == null)
-                return LiteModelUtils.FindLocalDeclaration(start, name, pegs);
+                return LiteModelUtils.FindLocalDeclaration(start, name, siblingHelper);
             if (CanUseLocalsCache(start)) {
                 IElement result = cache.FindDeclaration(start, name);
                 if (result != null)
                     return result;
             }
-            return LiteModelUtils.FindLocalDeclaration(start, name, pegs);
+            return LiteModelUtils.FindLocalDeclaration(start, name, siblingHelper);
         }
         public IElement FindFieldDeclaration(IElement element) {
             return LiteModelUtils.FindFieldDeclaration(element);
@@ -764,20 +764,20 @@ namespace DevExpress.SolriNex.StructuralParser {
                 return FindDeclarationForQualifiedExpression(methodExpression, out sourceType);
             } else if (expression is IIndexerExpression) {
                 IIndexerExpression indexer = (IIndexerExpression)expression;
-                IElement retrieveIndexer = FindIndexerDeclaration(indexer);
-                if (retrieveIndexer != null)
-                    retrieved.Add(retrieveIndexer);
+                IElement indexerDeclaration = FindIndexerDeclaration(indexer);
+                if (indexerDeclaration != null)
+                    retrieved.Add(indexerDeclaration);
                 return retrieved;
             } else if (expression is IMemberInitializerExpression) {
                 // For an initializer such as new T { X = 1 }, X is looked up among the members of
                 // the created type T.
-                IObjectCreationExpression creation = ((IElement)expression).GetParent(LanguageElementType.ObjectCreationExpression) as IObjectCreationExpression;
+                IObjectCreationExpression creation = expression.GetParent(LanguageElementType.ObjectCreationExpression) as IObjectCreationExpression;
                 if (creation == null)
                     return null;
                 IElement creationType = Resolve(creation);
                 if (creationType == null)
                     return null;
-                string signature = LiteModelUtils.GetSignaturePart((IElement)expression);
+                string signature = LiteModelUtils.GetSignaturePart(expression);
                 return FindDeclarationsInContext(creationType, expression, signature);
             }
             return FindDeclarationForQualifiedExpression(expression, out sourceType);

@@ -42,13 +42,13 @@ namespace DevExpress.SolriNex.StructuralParser {
 			if(anonymousMethodExpression == null) return null;
 			// An explicitly typed parameter is not resolved here.
 			if(variableDeclarationStatement.Type != null) return null;
-			LambdaInferenceResult lambdaExpression = ResolveLambdaExpression(anonymousMethodExpression);
-			if(lambdaExpression == null) return null;
-			Hashtable hash = lambdaExpression.LambdaParameters;
-			if(hash == null) return null;
+			LambdaInferenceResult inference = ResolveLambdaExpression(anonymousMethodExpression);
+			if(inference == null) return null;
+			Hashtable lambdaParameters = inference.LambdaParameters;
+			if(lambdaParameters == null) return null;
 			// A name with no entry in the inference result gives a null reference, and ResolveType
 			// then returns null.
-			ITypeReferenceExpression typeReference = hash[variableDeclarationStatement.Name] as ITypeReferenceExpression;
+			ITypeReferenceExpression typeReference = lambdaParameters[variableDeclarationStatement.Name] as ITypeReferenceExpression;
 			return ResolveType(typeReference);
 		}
 		#endregion
@@ -258,8 +258,8 @@ namespace DevExpress.SolriNex.StructuralParser {
 		#endregion
 		#region Core Type New
 		ITypeElement FindElementInCoreAssembly(string fullName, bool isCaseSensitive) {
-			string aCorePath = AssemblyReferenceManager.Instance.GetCoreAssemblyPath();
-			return FindElementInAssembly(aCorePath, fullName, isCaseSensitive);
+			string corePath = AssemblyReferenceManager.Instance.GetCoreAssemblyPath();
+			return FindElementInAssembly(corePath, fullName, isCaseSensitive);
 		}
 
 		ITypeElement FindElementInAssembly(string assemblyPath, string fullName, bool isCaseSensitive) {
@@ -373,7 +373,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			return resultCollection;
 		}
 		#endregion
-		#region Indentifiers
+		#region Identifiers
 		ArrayList ResolveUsingFullName(IElement start, string fullName) {
 			// Null and empty names give null. Any other name gives a list, which is empty when
 			// nothing is found.
@@ -389,32 +389,32 @@ namespace DevExpress.SolriNex.StructuralParser {
 			// "A.B.C", the names tried are "A", then "A.B", then "A.B.C".
 			string[] names = fullName.Split(new char[] { '.' });
 			string accumulated = string.Empty;
-			IElement foundedElement = null;
+			IElement foundElement = null;
 			for(int i = 0; i < names.Length; i++) {
 				string currentName = names[i];
-				string cuttedAccumulator = CutFullName(start, currentName);
-				if(i == 0) accumulated = cuttedAccumulator;
-				else accumulated = GetFullName(new String[] { accumulated, cuttedAccumulator });
+				string segment = CutFullName(start, currentName);
+				if(i == 0) accumulated = segment;
+				else accumulated = GetFullName(new String[] { accumulated, segment });
 				element = FindElementByFullName(start, accumulated);
 				if(element != null) {
-					foundedElement = element;
+					foundElement = element;
 				}
 				else {
 					// A segment not found by full name is looked up in the context of the element
 					// found for the segments before it. The first match is used.
-					IElementCollection list = FindDeclarationsInContext(foundedElement, start as IExpression, cuttedAccumulator);
+					IElementCollection list = FindDeclarationsInContext(foundElement, start as IExpression, segment);
 					if(list != null && list.Count > 0) {
-						foundedElement = list[0];
+						foundElement = list[0];
 					}
 					else {
 						// One segment that cannot be found fails the whole name, so the list is
 						// returned empty.
-						foundedElement = null;
+						foundElement = null;
 						break;
 					}
 				}
 			}
-			if(foundedElement != null) resultList.Add(foundedElement);
+			if(foundElement != null) resultList.Add(foundElement);
 			return resultList;
 		}
 		#endregion
@@ -461,8 +461,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 				if(type == null) return new ITypeElement[0];
 				if(_BaseTypesCache == null)	return null;
 				object baseTypesObject = _BaseTypesCache[type];
-				ITypeElement[] baseTypes = baseTypesObject as ITypeElement[];
-				return baseTypes;
+				return baseTypesObject as ITypeElement[];
 			}
 		}
 		void AddToBaseTypesCache(ITypeElement type, ITypeElement[] baseTypes) {
@@ -561,8 +560,8 @@ namespace DevExpress.SolriNex.StructuralParser {
 			}
 			return result.ToArray();
 		}
-		void ResolveAllBaseTypes(ArrayList result, Hashtable hash, ITypeElement type) {
-			if(hash == null || result == null || type == null)
+		void ResolveAllBaseTypes(ArrayList result, Hashtable visited, ITypeElement type) {
+			if(visited == null || result == null || type == null)
 				return;
 			ITypeElement[] baseTypes = ResolveBaseTypes(type);
 			int count = baseTypes.Length;
@@ -570,10 +569,10 @@ namespace DevExpress.SolriNex.StructuralParser {
 				ITypeElement baseType = baseTypes[i];
 				// The hashtable keeps a type reached through several paths from being added twice.
 				// The result is in depth-first order.
-				if(baseType != null && !hash.ContainsKey(baseType)) {
-					hash.Add(baseType, baseType);
+				if(baseType != null && !visited.ContainsKey(baseType)) {
+					visited.Add(baseType, baseType);
 					result.Add(baseType);
-					ResolveAllBaseTypes(result, hash, baseType);
+					ResolveAllBaseTypes(result, visited, baseType);
 				}
 			}
 		}
@@ -662,8 +661,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 		}
 
 		ITypeElement GetParentType(IElement element) {
-			ITypeElement type = FindParentType(element);
-			return type;
+			return FindParentType(element);
 		}
 		#region Attributes Elements
 		bool IsAttributeInitializerLeft(IExpression expression) {
@@ -702,12 +700,12 @@ namespace DevExpress.SolriNex.StructuralParser {
 		#region Local declaration cache
 		void GetLocalDeclarations(IElement element, IElementCollection result) {
 			if(element == null) return;
-			IMethodElement me;
+			IMethodElement method;
 			if(element is IMethodElement) {
-				me = (IMethodElement)element;
+				method = (IMethodElement)element;
 				// A method's implicit variable is listed before the locals declared in its body.
-				if(me.HasImplicitVariable) {
-					result.Add(me.ImplicitVariable);
+				if(method.HasImplicitVariable) {
+					result.Add(method.ImplicitVariable);
 				}
 			}
 			IEnumerable<IElement> allChildren = element.AllChildren;
@@ -799,9 +797,9 @@ namespace DevExpress.SolriNex.StructuralParser {
 			}
 			// Base types are searched only when nothing in the current class matched.
 			if(!searchOnlyInCurrentClass) {
-				Hashtable hashTable = new Hashtable();
+				Hashtable types = new Hashtable();
 				bool isInterface = CanCheckInterfaces(currentType);
-				return FindMethodDeclarationsInBaseTypes(hashTable, element, currentType, name, arguments, filterByArguments, isInterface);
+				return FindMethodDeclarationsInBaseTypes(types, element, currentType, name, arguments, filterByArguments, isInterface);
 			}
 			return null;
 		}
@@ -870,7 +868,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 		IElementCollection FindExtensionMethodsInRootNamespace(IProjectElement activeProject, IExpression element, IExpressionCollection arguments, bool isCaseSensitive) {
 			if(element == null) return null;
 			IElementCollection typesList = null;
-#region Root Namespace types (i.e vb ProjectProperties | Application tab | Root Namesapce field)
+#region Root Namespace types (i.e vb ProjectProperties | Application tab | Root Namespace field)
 			if(activeProject != null) {
 #region root namespace
 				ProjectSourceModelCache sourceModel = activeProject.SourceModel;
