@@ -85,7 +85,7 @@ namespace ShareLINK
             DiskDeviceDriverKeys.DiskDevice disk;
             foreach (string sHardwareKey in new DeviceScan(Win32.GUID_DEVINTERFACE_USB_DEVICE).Keys)
             {
-                if (cScan.Contains(sHardwareKey) && cScan[sHardwareKey] is USBMassSorageDevice
+                if (cScan.Contains(sHardwareKey) && cScan[sHardwareKey] is USBMassStorageDevice
                     && dDisks.TryGetValue(cScan[sHardwareKey].SoftwareKey, out disk) && disk._sDevNumId != null)
                 {
                     if (dDrives.ContainsKey(disk._sDevNumId))

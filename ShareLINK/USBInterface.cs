@@ -106,7 +106,7 @@ namespace ShareLINK
             // leaves only the devices added before it.
             _dictUSB.Clear();
             string[] asIDErrors = { "blah" };
-            List<USBMassSorageDevice> lPortableDevices = new List<USBMassSorageDevice>();
+            List<USBMassStorageDevice> lPortableDevices = new List<USBMassStorageDevice>();
 
             // topology is: 0 usb-controller
             //                  N 'hub'
@@ -130,7 +130,7 @@ namespace ShareLINK
             }
         }
 
-        private void ProcessHub(USBHub h, string[] iidList, List<USBMassSorageDevice> l, string sBasePath)
+        private void ProcessHub(USBHub h, string[] iidList, List<USBMassStorageDevice> l, string sBasePath)
         {
             // Only hubs and connected devices consume a number, and both share one counter. The
             // index is therefore the position among occupied ports, not the physical port number.

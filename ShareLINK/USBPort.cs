@@ -36,7 +36,7 @@ namespace ShareLINK
         internal USBDevice GetDevice()
         {
             USBDevice d = string.Equals(Property(Win32.SPDRP_SERVICE), "USBSTOR", StringComparison.OrdinalIgnoreCase)
-                ? new USBMassSorageDevice() : new USBDevice();
+                ? new USBMassStorageDevice() : new USBDevice();
             d.HardwareKey = InstanceID();
             d.SoftwareKey = Property(Win32.SPDRP_DRIVER) ?? "";
             d.ProductDescription = Property(Win32.SPDRP_DEVICEDESC) ?? d.ProductDescription;
