@@ -10,7 +10,7 @@ namespace ShareLINK
 {
     /// <summary>
     /// The account part of the main window: the "Activity" tab shows the activity a card's "View Activity"
-    /// asked for (LoadActivty: title, body, image and the shared files with their authors); the "Account" tab
+    /// asked for (LoadActivity: title, body, image and the shared files with their authors); the "Account" tab
     /// logs in (s_UserName, s_Password on the helper), registers a new portal user and uploads recordings of one
     /// activity from the pen (ZipFiles, UploadToSite, SendMail).
     /// </summary>
@@ -99,7 +99,7 @@ namespace ShareLINK
         {
             try
             {
-                cActivityDetails activity = m_Helper.LoadActivty(nid);
+                cActivityDetails activity = m_Helper.LoadActivity(nid);
                 lb_ActivityTitle.Text = activity.STitle;
                 tb_ActivityBody.Text = activity.SBody;
                 pb_ActivityImage.Image = null;

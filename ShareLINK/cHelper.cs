@@ -265,7 +265,7 @@ namespace ShareLINK
             return hash;
         }
 
-        public cActivityDetails LoadActivty(int Nid)
+        public cActivityDetails LoadActivity(int Nid)
         {
             XmlRpc.XmlRpcStruct node = GetNode(Nid);
             cActivityDetails activity = CreateActivity(node);

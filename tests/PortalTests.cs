@@ -52,9 +52,9 @@ public class PortalTests : IDisposable
     }
 
     [Fact]
-    public void LoadActivty_GivesTitleImageAndFilesWithAuthors()
+    public void LoadActivity_GivesTitleImageAndFilesWithAuthors()
     {
-        cActivityDetails activity = Helper(null, null).LoadActivty(1);
+        cActivityDetails activity = Helper(null, null).LoadActivity(1);
         Assert.Equal("Plant growth", activity.STitle);
         Assert.Equal(m_Uri + "/images/plants.png", activity.SImageLocation);
         Assert.Equal(new[] { "plants_class5.zip", "plants_tom.zip" }, activity.DFiles.Keys.OrderBy(k => k));
@@ -77,7 +77,7 @@ public class PortalTests : IDisposable
     }
 
     [Fact]
-    public void UploadToSite_ThenLoadActivtyListsTheFile_AndSendMailWritesTheMail()
+    public void UploadToSite_ThenLoadActivityListsTheFile_AndSendMailWritesTheMail()
     {
         string wav = Path.Combine(m_Data, "REC17.WAV");
         File.WriteAllBytes(wav, new byte[] { 1, 2, 3 });
@@ -90,7 +90,7 @@ public class PortalTests : IDisposable
         Assert.True(helper.UploadToSite(2, zip, "weather_up.zip", "Monday", "Portuguese"));
         Assert.True(helper.SendMail(new Dictionary<cActivityPreview, List<cTitleFile>> { { pair.Key, pair.Value } }));
 
-        cFile uploaded = Helper(null, null).LoadActivty(2).DFiles["weather_up.zip"];
+        cFile uploaded = Helper(null, null).LoadActivity(2).DFiles["weather_up.zip"];
         Assert.Equal(new[] { "Maria Lopes", "Escola Nova", "Monday LguSeperatr Portuguese" }, new[] { uploaded.SUserName, uploaded.Instituition1, uploaded.SFileDescription });
         Assert.Equal(File.ReadAllBytes(zip), new WebClient().DownloadData(uploaded.SFileLocation));
         string mail = File.ReadAllText(Directory.GetFiles(Path.Combine(m_Data, "mail")).Single());
