@@ -322,7 +322,7 @@ namespace ShareLINK
         private string sUri = System.Configuration.ConfigurationManager.AppSettings["PortalUri"];
         private string sAuthorDetails = "/getuserdetails.xml/";
 
-        private string sDomian = "ShareLINKDomainName";
+        private string sDomain = "ShareLINKDomainName";
         private string sKey = "YOUR_API_KEY";
         private string sSavePath = "sites/portal.example/files/";
 
@@ -349,7 +349,7 @@ namespace ShareLINK
             {
                 string time_stamp = this.GetUnixTimestamp();
                 string nonce = this.GetNonce(10);
-                string hash = this.GetHMAC(time_stamp + ";" + sDomian + ";" + nonce + ";user.save", sKey);
+                string hash = this.GetHMAC(time_stamp + ";" + sDomain + ";" + nonce + ";user.save", sKey);
 
                 XmlRpc.XmlRpcStruct nodeS = new XmlRpc.XmlRpcStruct();
                 nodeS.Add("name", d_Values["username"].ToString());
@@ -360,7 +360,7 @@ namespace ShareLINK
                 nodeS.Add("profile_country", "United Kingdom");
                 nodeS.Add("user_roles", d_Values["user_roles"].ToString());
                 nodeS.Add("profile_registerdetails", "Software - ShareLINK");
-                file = drupal.Newuser(hash, sDomian, time_stamp, nonce, value.sessid, nodeS);
+                file = drupal.Newuser(hash, sDomain, time_stamp, nonce, value.sessid, nodeS);
             }
             catch (Exception ex)
             {
@@ -379,12 +379,12 @@ namespace ShareLINK
             {
                 string time_stamp = this.GetUnixTimestamp();
                 string nonce = this.GetNonce(10);
-                string hash = this.GetHMAC(time_stamp + ";" + sDomian + ";" + nonce + ";node_resource.retrieve", sKey);
+                string hash = this.GetHMAC(time_stamp + ";" + sDomain + ";" + nonce + ";node_resource.retrieve", sKey);
                 string[] fields = new string[]
 				{
 
 				};
-                file = drupal.NodeLoad(hash, sDomian, time_stamp, nonce, user.sessid, nid, fields);
+                file = drupal.NodeLoad(hash, sDomain, time_stamp, nonce, user.sessid, nid, fields);
             }
             catch (Exception ex)
             {
@@ -404,9 +404,9 @@ namespace ShareLINK
             {
                 string time_stamp = this.GetUnixTimestamp();
                 string nonce = this.GetNonce(10);
-                string hash = this.GetHMAC(time_stamp + ";" + sDomian + ";" + nonce + ";user.login", sKey);
+                string hash = this.GetHMAC(time_stamp + ";" + sDomain + ";" + nonce + ";user.login", sKey);
 
-                user = drupal.Login(hash, sDomian, time_stamp, nonce, connection.sessid, s_UserName, s_Password);
+                user = drupal.Login(hash, sDomain, time_stamp, nonce, connection.sessid, s_UserName, s_Password);
             }
             catch (Exception)
             {
@@ -698,7 +698,7 @@ namespace ShareLINK
             {
                 string time_stamp = this.GetUnixTimestamp();
                 string nonce = this.GetNonce(10);
-                string domain = sDomian;
+                string domain = sDomain;
                 string key = sKey;
                 string hash = this.GetHMAC(time_stamp + ";" + domain + ";" + nonce + ";node.saveUploads", key);
 
@@ -725,7 +725,7 @@ namespace ShareLINK
             {
                 string time_stamp = this.GetUnixTimestamp();
                 string nonce = this.GetNonce(10);
-                string hash = this.GetHMAC(time_stamp + ";" + sDomian + ";" + nonce + ";file.save", sKey);
+                string hash = this.GetHMAC(time_stamp + ";" + sDomain + ";" + nonce + ";file.save", sKey);
                 XmlRpc.XmlRpcStruct fields2 = new XmlRpc.XmlRpcStruct();
 
                 //Gets the file to load.
@@ -750,7 +750,7 @@ namespace ShareLINK
                 fields2.Add("filesize", FI.Length.ToString());
                 fields2.Add("status", 1);
                 fields2.Add("timestamp", time_stamp);
-                fid = drupal.FileSave(hash, sDomian, time_stamp, nonce, user.sessid, fields2);
+                fid = drupal.FileSave(hash, sDomain, time_stamp, nonce, user.sessid, fields2);
             }
             catch (Exception ex)
             {
@@ -776,8 +776,8 @@ namespace ShareLINK
             {
                 string time_stamp = this.GetUnixTimestamp();
                 string nonce = this.GetNonce(10);
-                string hash = this.GetHMAC(time_stamp + ";" + sDomian + ";" + nonce + ";file.get", sKey);
-                file = drupal.GetFileData(hash, sDomian, time_stamp, nonce, user.sessid, Fid);
+                string hash = this.GetHMAC(time_stamp + ";" + sDomain + ";" + nonce + ";file.get", sKey);
+                file = drupal.GetFileData(hash, sDomain, time_stamp, nonce, user.sessid, Fid);
             }
             catch (Exception ex)
             {
@@ -839,7 +839,7 @@ namespace ShareLINK
             {
                 string time_stamp = this.GetUnixTimestamp();
                 string nonce = this.GetNonce(10);
-                string domain = sDomian;
+                string domain = sDomain;
                 string key = sKey;
                 string hash = this.GetHMAC(time_stamp + ";" + domain + ";" + nonce + ";system.mail", key);
 
