@@ -178,12 +178,12 @@ namespace ShareLINK
                                 ref iRequiredSize, ref d.da))
                             {
                                 d._sDevNumId = Win32.GetDeviceNumberId(d.didd.DevicePath);
-                                int iRegDataType = 0;
-                                int nRequiredSize2 = 1;
+                                int nRequiredSize2 = 0;
+                                int iRegDataType = 1;
                                 // If the driver property cannot be read, DriverKey keeps the "" set by
                                 // the constructor.
                                 if (Win32.SetupDiGetDeviceRegistryProperty(hDevInfoSet, ref d.da, Win32.SPDRP_DRIVER,
-                                    ref nRequiredSize2, pBuff, 2048, ref iRegDataType))
+                                    ref iRegDataType, pBuff, 2048, ref nRequiredSize2))
                                 {
                                     d.DriverKey = Marshal.PtrToStringAuto(pBuff);
                                 }
@@ -203,8 +203,8 @@ namespace ShareLINK
 
                                 if (Win32.SetupDiOpenDeviceInfo(hDevInfoSet, d.BusInstanceID, IntPtr.Zero, 0, ref d.bus_da))
                                 {
-                                    if (Win32.SetupDiGetDeviceRegistryProperty(hDevInfoSet, ref d.bus_da, 9,
-                                        ref nRequiredSize2, pBuff, 2048, ref iRegDataType))
+                                    if (Win32.SetupDiGetDeviceRegistryProperty(hDevInfoSet, ref d.bus_da, Win32.SPDRP_DRIVER,
+                                        ref iRegDataType, pBuff, 2048, ref nRequiredSize2))
                                     {
                                         d.BusDriverKey = Marshal.PtrToStringAuto(pBuff);
                                         // A null key is refused here. Dictionary.Add would throw
@@ -261,10 +261,10 @@ namespace ShareLINK
                             ref iRequiredSize, ref d.da))
                         {
                             d._sDevNumId = Win32.GetDeviceNumberId(d.didd.DevicePath);
-                            int iRegDataType = 0;
-                            int nRequiredSize2 = 1;
+                            int nRequiredSize2 = 0;
+                            int iRegDataType = 1;
                             if (Win32.SetupDiGetDeviceRegistryProperty(hDevInfoSet, ref d.da, Win32.SPDRP_DRIVER,
-                                ref nRequiredSize2, pBuff, 2048, ref iRegDataType))
+                                ref iRegDataType, pBuff, 2048, ref nRequiredSize2))
                             {
                                 d.DriverKey = Marshal.PtrToStringAuto(pBuff);
                             }
@@ -281,8 +281,8 @@ namespace ShareLINK
 
                             if (Win32.SetupDiOpenDeviceInfo(hDevInfoSet, d.BusInstanceID, IntPtr.Zero, 0, ref d.bus_da))
                             {
-                                if (Win32.SetupDiGetDeviceRegistryProperty(hDevInfoSet, ref d.bus_da, 9,
-                                    ref nRequiredSize2, pBuff, 2048, ref iRegDataType))
+                                if (Win32.SetupDiGetDeviceRegistryProperty(hDevInfoSet, ref d.bus_da, Win32.SPDRP_DRIVER,
+                                    ref iRegDataType, pBuff, 2048, ref nRequiredSize2))
                                 {
                                     d.BusDriverKey = Marshal.PtrToStringAuto(pBuff);
 
