@@ -21,22 +21,22 @@ namespace ShareLINK
         {
             // One buffer is refilled by every FindNextVolume call, so its text is read out before
             // the next call overwrites it.
-            StringBuilder DriveLetter = new StringBuilder(1024, 1024);
+            StringBuilder VolumeName = new StringBuilder(1024, 1024);
 
-            IntPtr hVol = Win32.FindFirstVolume(DriveLetter, 1024);
+            IntPtr hVol = Win32.FindFirstVolume(VolumeName, 1024);
             do
             {
-                string sDriveLetter = DriveLetter.ToString();
-                string sDeviceID = Win32.GetDeviceNumberId(sDriveLetter);
+                string sVolumeName = VolumeName.ToString();
+                string sDeviceID = Win32.GetDeviceNumberId(sVolumeName);
                 // QueryDosDevice takes the name without its trailing backslash. The links it
                 // returns are only logged.
-                string[] asDevLinks = Win32.QueryDosDevice(sDriveLetter.TrimEnd('\\'));
+                string[] asDevLinks = Win32.QueryDosDevice(sVolumeName.TrimEnd('\\'));
                 if (sDeviceID == null)
                 {
-                    MLTrace.Log("DiskVolumeDeviceIDs: Could not identity volume 'NULL' -> '{0}'", sDriveLetter);
+                    MLTrace.Log("DiskVolumeDeviceIDs: Could not identity volume 'NULL' -> '{0}'", sVolumeName);
                     foreach (string sDevLink in asDevLinks)
                     {
-                        MLTrace.Log("DiskVolumeDeviceIDs:        '{0}' links to '{1}'", sDriveLetter, sDevLink);
+                        MLTrace.Log("DiskVolumeDeviceIDs:        '{0}' links to '{1}'", sVolumeName, sDevLink);
                     }
                     if (asDevLinks.GetLength(0) > 0)
                     {
@@ -46,10 +46,10 @@ namespace ShareLINK
                 }
                 else
                 {
-                    MLTrace.Log("DiskVolumeDeviceIDs: Identified '{0}' -> '{1}'", sDeviceID, sDriveLetter);
+                    MLTrace.Log("DiskVolumeDeviceIDs: Identified '{0}' -> '{1}'", sDeviceID, sVolumeName);
                     foreach (string sDevLink in asDevLinks)
                     {
-                        MLTrace.Log("DiskVolumeDeviceIDs:        '{0}' links to '{1}'", sDriveLetter, sDevLink);
+                        MLTrace.Log("DiskVolumeDeviceIDs:        '{0}' links to '{1}'", sVolumeName, sDevLink);
                     }
                     if (asDevLinks.GetLength(0) > 0)
                     {
@@ -63,10 +63,10 @@ namespace ShareLINK
                     }
                     else
                     {
-                        this.Add(sDeviceID, DriveLetter.ToString());
+                        this.Add(sDeviceID, VolumeName.ToString());
                     }
                 }
-            } while (Win32.FindNextVolume(hVol, DriveLetter, 1024));
+            } while (Win32.FindNextVolume(hVol, VolumeName, 1024));
             Win32.FindVolumeClose(hVol);
         }
     }
