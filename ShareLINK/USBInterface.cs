@@ -120,12 +120,12 @@ namespace ShareLINK
             DOSDrivesByDeviceID DosDrivesByDevID = new DOSDrivesByDeviceID();
             DiskDeviceDriverKeys DiskDevDriverKeys = new DiskDeviceDriverKeys();
 
-            int nryBus = 0;
+            int nBus = 0;
             foreach (USBController cBus in USBController.GetHostControllers())
             {
                 // Controllers are numbered in the order GetHostControllers returns them, so "Bus0"
                 // means the first one returned, not a fixed physical controller.
-                string sStartingBusPath = string.Format("Bus{0}", nryBus++);
+                string sStartingBusPath = string.Format("Bus{0}", nBus++);
                 ProcessHub(cBus.GetRootHub(), asIDErrors, lPortableDevices, sStartingBusPath);
             }
         }
@@ -354,7 +354,7 @@ namespace ShareLINK
         //	Serial number
         //	From the driver, via DeviceIOControl calls and hard-coded registry values.
 
-        private string _nBusPath;
+        private string _sBusPath;
         //	BusPath -- an interface specific physical location for the device, e.g., the USB port path "Bus0/Hub1/Port2"
 
         private string _sHubDevicePath;
@@ -370,7 +370,7 @@ namespace ShareLINK
             // Placeholder shown when nothing supplies a description.
             _sProductDescription = "Unknown USB Device";
             _sSerialNumber = "";
-            _nBusPath = "";
+            _sBusPath = "";
             _sHubDevicePath = "";
         }
 
@@ -384,7 +384,7 @@ namespace ShareLINK
             _sManufacturer = sManufacturer;
             _sProductDescription = sProduct;
             _sSerialNumber = sSerialNumber;
-            _nBusPath = sBusPath;
+            _sBusPath = sBusPath;
             _sHubDevicePath = sHubDevicePath;
         }
 
@@ -425,8 +425,8 @@ namespace ShareLINK
         }
         public string BusPath
         {
-            get { return _nBusPath; }
-            set { _nBusPath = value; }
+            get { return _sBusPath; }
+            set { _sBusPath = value; }
         }
         public string HubDevicePath
         {
