@@ -20,14 +20,14 @@ namespace ShareLINK
         public List<cTitleFile> LabelNumbers(cActivityPreview cp, string DriveName)
         {
             int StartNumber = Convert.ToInt32(cp.IStartFile);
-            int cFile = cp.INoofFiles;
+            int iNoofFiles = cp.INoofFiles;
             int INumber = Convert.ToInt32(cp.IStartFile);
             string prefix = "Label ";
             string sFolderName = cp.SFolderName;
 
             List<cTitleFile> titlefiles = new List<cTitleFile>();
 
-            int iLastWord = StartNumber + cFile;
+            int iLastWord = StartNumber + iNoofFiles;
             int Value = 1;
             for (int i = StartNumber; i <= iLastWord; i++)
             {
@@ -112,9 +112,9 @@ namespace ShareLINK
                 }
                 else
                 {
-                    List<string> adict = new List<string>();
-                    adict.Add(file.FullName);
-                    l_tempPenTitles.Add(masterfolder, adict);
+                    List<string> files = new List<string>();
+                    files.Add(file.FullName);
+                    l_tempPenTitles.Add(masterfolder, files);
                 }
             }
         }
@@ -328,8 +328,8 @@ namespace ShareLINK
 
         public string Register(Dictionary<string, string> d_CollectedValues)
         {
-            IDrupalServices _test = null;
-            string value = AnonDrupalServices(d_CollectedValues, out _test);
+            IDrupalServices drupal = null;
+            string value = AnonDrupalServices(d_CollectedValues, out drupal);
             return value;
         }
 
@@ -342,9 +342,9 @@ namespace ShareLINK
             proxy.Credentials = System.Net.CredentialCache.DefaultCredentials;
 
             drupal.Proxy = proxy;
-            Drupal value = drupal.Connect();
+            Drupal connection = drupal.Connect();
 
-            object file;
+            object answer;
             try
             {
                 string time_stamp = this.GetUnixTimestamp();
@@ -360,13 +360,13 @@ namespace ShareLINK
                 nodeS.Add("profile_country", "United Kingdom");
                 nodeS.Add("user_roles", d_Values["user_roles"].ToString());
                 nodeS.Add("profile_registerdetails", "Software - ShareLINK");
-                file = drupal.Newuser(hash, sDomain, time_stamp, nonce, value.sessid, nodeS);
+                answer = drupal.Newuser(hash, sDomain, time_stamp, nonce, connection.sessid, nodeS);
             }
             catch (Exception ex)
             {
-                file = ex.ToString();
+                answer = ex.ToString();
             }
-            return file.ToString();
+            return answer.ToString();
         }
 
 
@@ -374,7 +374,7 @@ namespace ShareLINK
         {
             IDrupalServices drupal = null;
             var user = this.DrupalServices(out drupal);
-            object file;
+            object node;
             try
             {
                 string time_stamp = this.GetUnixTimestamp();
@@ -384,13 +384,13 @@ namespace ShareLINK
 				{
 
 				};
-                file = drupal.NodeLoad(hash, sDomain, time_stamp, nonce, user.sessid, nid, fields);
+                node = drupal.NodeLoad(hash, sDomain, time_stamp, nonce, user.sessid, nid, fields);
             }
             catch (Exception ex)
             {
                 throw ex;
             }
-            return file;
+            return node;
         }
 
         #region Authentication
@@ -618,9 +618,9 @@ namespace ShareLINK
                 Ionic.Zip.ZipFile zip = new Ionic.Zip.ZipFile();
                 foreach (KeyValuePair<cActivityPreview, List<cTitleFile>> AC in cBackupFiles.ActivityFiles1)
                 {
-                    foreach (cTitleFile sDpath in AC.Value)
+                    foreach (cTitleFile titleFile in AC.Value)
                     {
-                        zip.AddFile(sDpath.FileLocation.ToString());
+                        zip.AddFile(titleFile.FileLocation.ToString());
                     }
                 }
                 zip.Save(zipName);
@@ -637,9 +637,9 @@ namespace ShareLINK
             try
             {
                 Ionic.Zip.ZipFile zip = new Ionic.Zip.ZipFile();
-                foreach (cTitleFile sDpath in dUploadFiles.Value)
+                foreach (cTitleFile titleFile in dUploadFiles.Value)
                 {
-                    zip.AddFile(sDpath.FileLocation.ToString());
+                    zip.AddFile(titleFile.FileLocation.ToString());
                     // access things from the list
                 }
                 zip.Save(sNameFile);
@@ -666,8 +666,8 @@ namespace ShareLINK
             file = GetFileData(Convert.ToInt32(fid));
 
             xMLFiles = value["files"] as XmlRpc.XmlRpcStruct;
-            string kkk = Description + " LguSeperatr " + Language;
-            file.Add("description", kkk);
+            string sDescription = Description + " LguSeperatr " + Language;
+            file.Add("description", sDescription);
             file.Add("list", "1");
             file.Add("vid", nid);
             file.Add("nid", nid);
@@ -743,8 +743,8 @@ namespace ShareLINK
                 string contents = System.Convert.ToBase64String(buffer);
                 fields2.Add("file", contents);
 
-                string Pathly = sSavePath + FileName;
-                fields2.Add("filepath", Pathly);
+                string sFilePath = sSavePath + FileName;
+                fields2.Add("filepath", sFilePath);
                 fields2.Add("uid", user.user.uid);
                 System.IO.FileInfo FI = new System.IO.FileInfo(sPath);
                 fields2.Add("filesize", FI.Length.ToString());
@@ -791,12 +791,12 @@ namespace ShareLINK
         #region unzip
         public string UnZipFiles(string sFinalPath, string sExtractPath)
         {
-            string iii = GetTempDirectory(sExtractPath);
+            string sTempDir = GetTempDirectory(sExtractPath);
             try
             {
                 using (Ionic.Zip.ZipFile zip = Ionic.Zip.ZipFile.Read(sFinalPath))
                 {
-                    string baseDir = Path.GetFullPath(iii);
+                    string baseDir = Path.GetFullPath(sTempDir);
                     if (!baseDir.EndsWith(Path.DirectorySeparatorChar.ToString()))
                     {
                         baseDir += Path.DirectorySeparatorChar;
@@ -809,15 +809,15 @@ namespace ShareLINK
                             throw new IOException("Archive entry lies outside the extraction folder: " + entry.FileName);
                         }
                     }
-                    zip.ExtractAll(iii);
+                    zip.ExtractAll(sTempDir);
                 }
             }
             catch (Exception e)
             {
-                System.IO.Directory.Delete(iii, true);
+                System.IO.Directory.Delete(sTempDir, true);
                 throw e;
             }
-            return iii;
+            return sTempDir;
         }
 
         public string GetTempDirectory(string location)
@@ -845,7 +845,7 @@ namespace ShareLINK
 
                 string from = "uploads@portal.example";
                 string to = user.user.mail;
-                string uid = "YOUR_MAIL_KEY";
+                string mailkey = "YOUR_MAIL_KEY";
                 string subject = "New File Upload";
                 string providedDetails = "";
                 foreach (KeyValuePair<cActivityPreview, List<cTitleFile>> ap in dUploadFiles)
@@ -857,7 +857,7 @@ namespace ShareLINK
                 string message = "A New Upload has been done by a  user " + user.user.name + " in Activities , Details :" + providedDetails;
                 XmlRpc.XmlRpcStruct headers = new XmlRpc.XmlRpcStruct();
                 headers.Add("CC", "support@portal.example");
-                drupal.SendMail(hash, domain, time_stamp, nonce, user.sessid, uid, from, subject, message, to, headers);
+                drupal.SendMail(hash, domain, time_stamp, nonce, user.sessid, mailkey, from, subject, message, to, headers);
                 b = true;
             }
             catch (Exception ex)
