@@ -224,8 +224,7 @@ namespace ShareLINK
         public string CheckXml(XmlNode xNode, string sElementName)
         {
             object element = xNode.SelectSingleNode(sElementName);
-            string value = element != null ? System.Web.HttpUtility.UrlDecode(xNode.SelectSingleNode(sElementName).InnerText) : "";
-            return value;
+            return element != null ? System.Web.HttpUtility.UrlDecode(xNode.SelectSingleNode(sElementName).InnerText) : "";
         }
 
         public string GetUnixTimestamp()
@@ -268,8 +267,7 @@ namespace ShareLINK
         public cActivityDetails LoadActivity(int Nid)
         {
             XmlRpc.XmlRpcStruct node = GetNode(Nid);
-            cActivityDetails activity = CreateActivity(node);
-            return activity;
+            return CreateActivity(node);
         }
 
         public cActivityDetails CreateActivity(XmlRpc.XmlRpcStruct xNode)
@@ -310,8 +308,7 @@ namespace ShareLINK
                 }
             }
 
-            cActivityDetails activity = new cActivityDetails(Title, ImagePath, Body, files);
-            return activity;
+            return new cActivityDetails(Title, ImagePath, Body, files);
         }
 
         #endregion
@@ -329,8 +326,7 @@ namespace ShareLINK
         public string Register(Dictionary<string, string> d_CollectedValues)
         {
             IDrupalServices drupal = null;
-            string value = AnonDrupalServices(d_CollectedValues, out drupal);
-            return value;
+            return AnonDrupalServices(d_CollectedValues, out drupal);
         }
 
         public string AnonDrupalServices(Dictionary<string, string> d_Values, out IDrupalServices drupal)
@@ -420,8 +416,7 @@ namespace ShareLINK
             Dictionary<cActivityPreview, List<cTitleFile>> actFiles = new Dictionary<cActivityPreview, List<cTitleFile>>();
             foreach (cActivityPreview AC in _ap)
             {
-                List<cTitleFile> ActivityFiles = new List<cTitleFile>();
-                ActivityFiles = LabelNumbers(AC, sDrive);
+                List<cTitleFile> ActivityFiles = LabelNumbers(AC, sDrive);
                 actFiles.Add(AC, ActivityFiles);
             }
             return actFiles;
@@ -662,8 +657,7 @@ namespace ShareLINK
             XmlRpc.XmlRpcStruct value = this.GetNode(nid);
             XmlRpc.XmlRpcStruct xMLFiles = new XmlRpc.XmlRpcStruct();
 
-            XmlRpc.XmlRpcStruct file = new XmlRpc.XmlRpcStruct();
-            file = GetFileData(Convert.ToInt32(fid));
+            XmlRpc.XmlRpcStruct file = GetFileData(Convert.ToInt32(fid));
 
             xMLFiles = value["files"] as XmlRpc.XmlRpcStruct;
             string sDescription = Description + " LguSeperatr " + Language;
@@ -703,9 +697,7 @@ namespace ShareLINK
                 string hash = this.GetHMAC(time_stamp + ";" + domain + ";" + nonce + ";node.saveUploads", key);
 
                 file["uid"] = user.user.uid;
-                XmlRpc.XmlRpcStruct upload = new XmlRpc.XmlRpcStruct();
-                upload = file;
-                drupal.AddFileToNode(hash, domain, time_stamp, nonce, user.sessid, nid, upload);
+                drupal.AddFileToNode(hash, domain, time_stamp, nonce, user.sessid, nid, file);
             }
             catch(Exception)
             {
@@ -761,10 +753,7 @@ namespace ShareLINK
 
         public XmlRpc.XmlRpcStruct GetNode(int nid)
         {
-            XmlRpc.XmlRpcStruct node = new XmlRpc.XmlRpcStruct();
-            object oload = this.NodeLoad(nid);
-            node = (XmlRpc.XmlRpcStruct)oload;
-            return node;
+            return (XmlRpc.XmlRpcStruct)this.NodeLoad(nid);
         }
 
         public XmlRpc.XmlRpcStruct GetFileData(int Fid)
@@ -825,8 +814,7 @@ namespace ShareLINK
             //Get a random name for the folder:
 
             string filename = Path.GetRandomFileName();
-            string dir1 = Directory.CreateDirectory(location + "\\" + filename).FullName;
-            return dir1;
+            return Directory.CreateDirectory(location + "\\" + filename).FullName;
         }
         #endregion unzip
 
