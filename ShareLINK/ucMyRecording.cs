@@ -231,8 +231,6 @@ namespace ShareLINK
             this.l_FilesFound = lf;
             groupControl1.Text = number.ToString() + ". " + cp.SName.ToString();
             lb_RecordingsFound.Text = "Number of Recordings " + lf.Count.ToString();
-            Int32 iNoOfFiles = cp.INoofFiles;
-            Int32 ifilesFound = lf.Count;
 
             // PictureBox.Load blocks while it reads the path and throws if the image cannot be
             // loaded, which stops construction.
