@@ -429,52 +429,52 @@ namespace ShareLINK
             string notes = System.Web.HttpUtility.UrlEncode(_cBackupRestore.Notes1);
             string bfile = System.Web.HttpUtility.UrlEncode(_cBackupRestore.SSaveFile);
             string times = System.Web.HttpUtility.UrlEncode(_cBackupRestore.Time1);
-            XmlDocument doc1 = new XmlDocument();
+            XmlDocument doc = new XmlDocument();
 
-            XmlNode node2 = doc1.CreateElement("Project");
-            doc1.AppendChild(node2);
-            XmlNode node5 = doc1.CreateElement("ProjectName");
-            node5.AppendChild(doc1.CreateTextNode(pName));
-            node2.AppendChild(node5);
+            XmlNode projectNode = doc.CreateElement("Project");
+            doc.AppendChild(projectNode);
+            XmlNode nameNode = doc.CreateElement("ProjectName");
+            nameNode.AppendChild(doc.CreateTextNode(pName));
+            projectNode.AppendChild(nameNode);
 
-            XmlNode node8 = doc1.CreateElement("Created_Date");
-            node8.AppendChild(doc1.CreateTextNode(Cdate));
-            node2.AppendChild(node8);
+            XmlNode dateNode = doc.CreateElement("Created_Date");
+            dateNode.AppendChild(doc.CreateTextNode(Cdate));
+            projectNode.AppendChild(dateNode);
 
-            XmlNode node4 = doc1.CreateElement("Notes");
-            node4.AppendChild(doc1.CreateTextNode(notes));
-            node2.AppendChild(node4);
+            XmlNode notesNode = doc.CreateElement("Notes");
+            notesNode.AppendChild(doc.CreateTextNode(notes));
+            projectNode.AppendChild(notesNode);
 
-            XmlNode node9 = doc1.CreateElement("BackFile");
-            node9.AppendChild(doc1.CreateTextNode(bfile));
-            node2.AppendChild(node9);
+            XmlNode backFileNode = doc.CreateElement("BackFile");
+            backFileNode.AppendChild(doc.CreateTextNode(bfile));
+            projectNode.AppendChild(backFileNode);
 
-            XmlNode node10 = doc1.CreateElement("Time");
-            node10.AppendChild(doc1.CreateTextNode(times));
-            node2.AppendChild(node10);
+            XmlNode timeNode = doc.CreateElement("Time");
+            timeNode.AppendChild(doc.CreateTextNode(times));
+            projectNode.AppendChild(timeNode);
 
-            XmlNode node6 = doc1.CreateElement("Activities");
-            node2.AppendChild(node6);
+            XmlNode activitiesNode = doc.CreateElement("Activities");
+            projectNode.AppendChild(activitiesNode);
             foreach (KeyValuePair<cActivityPreview, List<cTitleFile>> kd in _cBackupRestore.ActivityFiles1)
             {
-                XmlNode node1 = doc1.CreateElement("Activity");
-                node6.AppendChild(node1);
+                XmlNode activityNode = doc.CreateElement("Activity");
+                activitiesNode.AppendChild(activityNode);
 
                 XmlNode outer1 = ClassSerializer(kd.Key);
-                node1.InnerXml = outer1.InnerXml;
+                activityNode.InnerXml = outer1.InnerXml;
 
-                XmlNode node3 = doc1.CreateElement("Files");
-                node1.AppendChild(node3);
+                XmlNode filesNode = doc.CreateElement("Files");
+                activityNode.AppendChild(filesNode);
                 foreach (var item in kd.Value)
                 {
-                    XmlNode node7 = doc1.CreateElement("File");
-                    node3.AppendChild(node7);
+                    XmlNode fileNode = doc.CreateElement("File");
+                    filesNode.AppendChild(fileNode);
 
                     XmlNode outer2 = ClassSerializer(item);
-                    node7.InnerXml = outer2.InnerXml;
+                    fileNode.InnerXml = outer2.InnerXml;
                 }
             }
-            return doc1;
+            return doc;
         }
 
         public System.Xml.XmlNode ClassSerializer(Object o)
