@@ -491,25 +491,25 @@ namespace ShareLINK
             return xmlNode;
         }
 
-        public Dictionary<string, string> NamesandInstituitions(string sUrL)
+        public Dictionary<string, string> NamesandInstituitions(string sUrl)
         {
             Dictionary<string, string> nI = new Dictionary<string, string>();
 
-            XmlDocument doc2 = new XmlDocument();
+            XmlDocument doc = new XmlDocument();
             XmlReaderSettings settings = new XmlReaderSettings();
             settings.DtdProcessing = DtdProcessing.Ignore;
-            using (XmlReader reader = XmlReader.Create(sUrL, settings))
+            using (XmlReader reader = XmlReader.Create(sUrl, settings))
             {
-                doc2.Load(reader);
+                doc.Load(reader);
             }
 
             string Fullname = "";
             string Instituition = "";
             string Country = "";
 
-            XmlNodeList nodeList2 = doc2.GetElementsByTagName("node");
+            XmlNodeList nodeList = doc.GetElementsByTagName("node");
 
-            foreach (XmlNode xNode in nodeList2)
+            foreach (XmlNode xNode in nodeList)
             {
                 Fullname = CheckXml(xNode, "FullName");
                 Instituition = CheckXml(xNode, "Instituition");
@@ -536,8 +536,8 @@ namespace ShareLINK
                 string BackupFile = CheckXml(xNode, "BackFile");
                 string Time = CheckXml(xNode, "Time");
 
-                XmlNodeList xmlProperty = xNode.SelectNodes("Activities");
-                foreach (XmlNode xmlActivities in xmlProperty)
+                XmlNodeList xmlActivitiesList = xNode.SelectNodes("Activities");
+                foreach (XmlNode xmlActivities in xmlActivitiesList)
                 {
                     Dictionary<cActivityPreview, List<cTitleFile>> actFiles = new Dictionary<cActivityPreview, List<cTitleFile>>();
 
@@ -552,14 +552,13 @@ namespace ShareLINK
                             string activitypreview = xMLCactivity.OuterXml;
                             StringReader sr= new StringReader(activitypreview);
                             XmlSerializer xs= new XmlSerializer(typeof(cActivityPreview));
-                            object o= xs.Deserialize(sr);
-                            ap=(cActivityPreview)o;
+                            ap=(cActivityPreview)xs.Deserialize(sr);
                         }
 
 
 
-                        XmlNode files1 = xmlActivity1.SelectSingleNode("Files");
-                        XmlNodeList files = files1.SelectNodes("File");
+                        XmlNode filesNode = xmlActivity1.SelectSingleNode("Files");
+                        XmlNodeList files = filesNode.SelectNodes("File");
                         List<cTitleFile> listoffiles = new List<cTitleFile>();
                         
                         foreach(XmlNode file in files)
@@ -567,12 +566,10 @@ namespace ShareLINK
                             XmlNodeList xmlTitleFile = file.SelectNodes("cTitleFile");
                             foreach (XmlNode xmlCTitleFile in xmlTitleFile)
                             {
-                                cTitleFile Ctitlefile = new cTitleFile();
                                 string sCTitleFile = xmlCTitleFile.OuterXml;
                                 StringReader sr1 = new StringReader(sCTitleFile);
                                 XmlSerializer xs1 = new XmlSerializer(typeof(cTitleFile));
-                                object o1 = xs1.Deserialize(sr1);
-                                Ctitlefile = (cTitleFile)o1;
+                                cTitleFile Ctitlefile = (cTitleFile)xs1.Deserialize(sr1);
                                 listoffiles.Add(Ctitlefile);
                             }
                         }
