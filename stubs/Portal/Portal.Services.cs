@@ -32,26 +32,26 @@ namespace Portal
             }
         }
 
-        private object Invoke(string method, object[] a)
+        private object Invoke(string method, object[] args)
         {
             if (method == "system.connect")
                 return Session("0");
-            string hash = Hmac(a[2] + ";" + a[1] + ";" + a[3] + ";" + method);
-            if ((string)a[1] != m_Domain || (string)a[0] != hash)
+            string hash = Hmac(args[2] + ";" + args[1] + ";" + args[3] + ";" + method);
+            if ((string)args[1] != m_Domain || (string)args[0] != hash)
                 throw new XmlRpcFaultException(401, "Invalid API key or hash");
             string uid;
-            if (!m_Sessions.TryGetValue((string)a[4], out uid))
+            if (!m_Sessions.TryGetValue((string)args[4], out uid))
                 uid = "0";
             switch (method)
             {
                 case "user.login":
-                    XElement user = Site("user").FirstOrDefault(u => (string)u.Attribute("name") == (string)a[5] && (string)u.Attribute("pass") == (string)a[6]);
+                    XElement user = Site("user").FirstOrDefault(u => (string)u.Attribute("name") == (string)args[5] && (string)u.Attribute("pass") == (string)args[6]);
                     if (user == null)
                         throw new XmlRpcFaultException(401, "Wrong username or password.");
-                    m_Sessions.Remove((string)a[4]);
+                    m_Sessions.Remove((string)args[4]);
                     return Session((string)user.Attribute("uid"));
                 case "user.save":
-                    XmlRpcStruct account = (XmlRpcStruct)a[5];
+                    XmlRpcStruct account = (XmlRpcStruct)args[5];
                     if (new[] { "name", "pass", "mail" }.Any(k => string.IsNullOrEmpty(account[k] as string)))
                         throw new XmlRpcFaultException(406, "User name, password and e-mail are required.");
                     if (Site("user").Any(u => (string)u.Attribute("name") == (string)account["name"]))
@@ -64,7 +64,7 @@ namespace Portal
                     Save();
                     return newUid;
                 case "node_resource.retrieve":
-                    XElement node = Find("node", "nid", a[5]);
+                    XElement node = Find("node", "nid", args[5]);
                     XmlRpcStruct files = new XmlRpcStruct();
                     foreach (XElement f in node.Elements("file"))
                         files[(string)f.Attribute("fid")] = Struct(f);
@@ -80,7 +80,7 @@ namespace Portal
             switch (method)
             {
                 case "file.save":
-                    XmlRpcStruct file = (XmlRpcStruct)a[5];
+                    XmlRpcStruct file = (XmlRpcStruct)args[5];
                     string full = Path.GetFullPath(Path.Combine(m_Data, (string)file["filepath"]));
                     if (!full.StartsWith(m_Data + Path.DirectorySeparatorChar))
                         throw new XmlRpcFaultException(406, "The file path lies outside the files folder.");
@@ -93,11 +93,11 @@ namespace Portal
                     Save();
                     return fid;
                 case "file.get":
-                    return Struct(Find("file", "fid", a[5]));
+                    return Struct(Find("file", "fid", args[5]));
                 case "node.saveUploads":
-                    XElement target = Find("node", "nid", a[5]);
+                    XElement target = Find("node", "nid", args[5]);
                     List<XElement> linked = new List<XElement>();
-                    foreach (XmlRpcStruct entry in ((XmlRpcStruct)a[6]).Values.OfType<XmlRpcStruct>())
+                    foreach (XmlRpcStruct entry in ((XmlRpcStruct)args[6]).Values.OfType<XmlRpcStruct>())
                     {
                         XElement stored = Find("file", "fid", entry["fid"]);
                         stored.Remove();
@@ -109,9 +109,9 @@ namespace Portal
                     Save();
                     return true;
                 case "system.mail":
-                    XmlRpcStruct headers = (XmlRpcStruct)a[10];
-                    string mail = "Mail-Key: " + a[5] + "\r\nFrom: " + a[6] + "\r\nTo: " + a[9] + "\r\nSubject: " + a[7] + "\r\n"
-                        + string.Concat(headers.Keys.Cast<object>().Select(k => k + ": " + headers[k] + "\r\n")) + "\r\n" + a[8] + "\r\n";
+                    XmlRpcStruct headers = (XmlRpcStruct)args[10];
+                    string mail = "Mail-Key: " + args[5] + "\r\nFrom: " + args[6] + "\r\nTo: " + args[9] + "\r\nSubject: " + args[7] + "\r\n"
+                        + string.Concat(headers.Keys.Cast<object>().Select(k => k + ": " + headers[k] + "\r\n")) + "\r\n" + args[8] + "\r\n";
                     Directory.CreateDirectory(Path.Combine(m_Data, "mail"));
                     File.WriteAllText(Path.Combine(m_Data, "mail", DateTime.Now.ToString("yyyyMMdd-HHmmss-fff") + ".txt"), mail);
                     return true;
