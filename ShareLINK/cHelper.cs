@@ -71,8 +71,8 @@ namespace ShareLINK
             }
             else
             {   // otherwise return the multiple of the divisor just below it
-                int valgivenbydevision = i_dividend / i_divisor;
-                upperdivisible = valgivenbydevision * i_divisor;
+                int quotient = i_dividend / i_divisor;
+                upperdivisible = quotient * i_divisor;
             }
             return upperdivisible;
         }
@@ -347,16 +347,16 @@ namespace ShareLINK
                 string nonce = this.GetNonce(10);
                 string hash = this.GetHMAC(time_stamp + ";" + sDomain + ";" + nonce + ";user.save", sKey);
 
-                XmlRpc.XmlRpcStruct nodeS = new XmlRpc.XmlRpcStruct();
-                nodeS.Add("name", d_Values["username"].ToString());
-                nodeS.Add("pass", d_Values["password"].ToString());
-                nodeS.Add("mail", d_Values["email"].ToString());
-                nodeS.Add("profile_fullname", d_Values["fullname"].ToString());
-                nodeS.Add("profile_instituition", d_Values["instituition"].ToString());
-                nodeS.Add("profile_country", "United Kingdom");
-                nodeS.Add("user_roles", d_Values["user_roles"].ToString());
-                nodeS.Add("profile_registerdetails", "Software - ShareLINK");
-                answer = drupal.Newuser(hash, sDomain, time_stamp, nonce, connection.sessid, nodeS);
+                XmlRpc.XmlRpcStruct account = new XmlRpc.XmlRpcStruct();
+                account.Add("name", d_Values["username"].ToString());
+                account.Add("pass", d_Values["password"].ToString());
+                account.Add("mail", d_Values["email"].ToString());
+                account.Add("profile_fullname", d_Values["fullname"].ToString());
+                account.Add("profile_instituition", d_Values["instituition"].ToString());
+                account.Add("profile_country", "United Kingdom");
+                account.Add("user_roles", d_Values["user_roles"].ToString());
+                account.Add("profile_registerdetails", "Software - ShareLINK");
+                answer = drupal.Newuser(hash, sDomain, time_stamp, nonce, connection.sessid, account);
             }
             catch (Exception ex)
             {
@@ -715,31 +715,31 @@ namespace ShareLINK
                 string time_stamp = this.GetUnixTimestamp();
                 string nonce = this.GetNonce(10);
                 string hash = this.GetHMAC(time_stamp + ";" + sDomain + ";" + nonce + ";file.save", sKey);
-                XmlRpc.XmlRpcStruct fields2 = new XmlRpc.XmlRpcStruct();
+                XmlRpc.XmlRpcStruct fields = new XmlRpc.XmlRpcStruct();
 
                 //Gets the file to load.
                 byte[] buffer;
-                using (System.IO.FileStream File = new System.IO.FileStream(sPath, System.IO.FileMode.Open, System.IO.FileAccess.Read))
+                using (System.IO.FileStream stream = new System.IO.FileStream(sPath, System.IO.FileMode.Open, System.IO.FileAccess.Read))
                 {
-                    int length = (int)File.Length;
+                    int length = (int)stream.Length;
                     buffer = new byte[length];
                     int read, sum = 0;
-                    while ((read = File.Read(buffer, sum, length - sum)) > 0)
+                    while ((read = stream.Read(buffer, sum, length - sum)) > 0)
                     {
                         sum += read;
                     }
                 }
                 string contents = System.Convert.ToBase64String(buffer);
-                fields2.Add("file", contents);
+                fields.Add("file", contents);
 
                 string sFilePath = sSavePath + FileName;
-                fields2.Add("filepath", sFilePath);
-                fields2.Add("uid", user.user.uid);
+                fields.Add("filepath", sFilePath);
+                fields.Add("uid", user.user.uid);
                 System.IO.FileInfo FI = new System.IO.FileInfo(sPath);
-                fields2.Add("filesize", FI.Length.ToString());
-                fields2.Add("status", 1);
-                fields2.Add("timestamp", time_stamp);
-                fid = drupal.FileSave(hash, sDomain, time_stamp, nonce, user.sessid, fields2);
+                fields.Add("filesize", FI.Length.ToString());
+                fields.Add("status", 1);
+                fields.Add("timestamp", time_stamp);
+                fid = drupal.FileSave(hash, sDomain, time_stamp, nonce, user.sessid, fields);
             }
             catch (Exception ex)
             {
