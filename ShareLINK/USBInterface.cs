@@ -295,7 +295,7 @@ namespace ShareLINK
             // 0x5 matches DBT_DEVTYP_DEVICEINTERFACE above. The class filter limits interface
             // notifications to USB device interfaces. Volume notifications arrive without
             // registration, because they are broadcast to top-level windows.
-            hDevIF.dbcc_devicetype = (uint)0x5; // DBT_DEVTYP_DEVICEINTERFACE;
+            hDevIF.dbcc_devicetype = 0x5; // DBT_DEVTYP_DEVICEINTERFACE;
             hDevIF.dbcc_reserved = 0;
             hDevIF.dbcc_classguid = Win32.GUID_DEVINTERFACE_USB_DEVICE;
             hDevIF.dbcc_name = "";
