@@ -21,22 +21,22 @@ namespace ShareLINK
         {
             // One buffer is refilled by every FindNextVolume call, so its text is read out before
             // the next call overwrites it.
-            StringBuilder DriveLetter = new StringBuilder(1024, 1024);
+            StringBuilder VolumeName = new StringBuilder(1024, 1024);
 
-            IntPtr hVol = Win32.FindFirstVolume(DriveLetter, 1024);
+            IntPtr hVol = Win32.FindFirstVolume(VolumeName, 1024);
             do
             {
-                string sDriveLetter = DriveLetter.ToString();
-                string sDeviceID = Win32.GetDeviceNumberId(sDriveLetter);
+                string sVolumeName = VolumeName.ToString();
+                string sDeviceID = Win32.GetDeviceNumberId(sVolumeName);
                 // QueryDosDevice takes the name without its trailing backslash. The links it
                 // returns are only logged.
-                string[] asDevLinks = Win32.QueryDosDevice(sDriveLetter.TrimEnd('\\'));
+                string[] asDevLinks = Win32.QueryDosDevice(sVolumeName.TrimEnd('\\'));
                 if (sDeviceID == null)
                 {
-                    MLTrace.Log("DiskVolumeDeviceIDs: Could not identity volume 'NULL' -> '{0}'", sDriveLetter);
+                    MLTrace.Log("DiskVolumeDeviceIDs: Could not identity volume 'NULL' -> '{0}'", sVolumeName);
                     foreach (string sDevLink in asDevLinks)
                     {
-                        MLTrace.Log("DiskVolumeDeviceIDs:        '{0}' links to '{1}'", sDriveLetter, sDevLink);
+                        MLTrace.Log("DiskVolumeDeviceIDs:        '{0}' links to '{1}'", sVolumeName, sDevLink);
                     }
                     if (asDevLinks.GetLength(0) > 0)
                     {
@@ -46,10 +46,10 @@ namespace ShareLINK
                 }
                 else
                 {
-                    MLTrace.Log("DiskVolumeDeviceIDs: Identified '{0}' -> '{1}'", sDeviceID, sDriveLetter);
+                    MLTrace.Log("DiskVolumeDeviceIDs: Identified '{0}' -> '{1}'", sDeviceID, sVolumeName);
                     foreach (string sDevLink in asDevLinks)
                     {
-                        MLTrace.Log("DiskVolumeDeviceIDs:        '{0}' links to '{1}'", sDriveLetter, sDevLink);
+                        MLTrace.Log("DiskVolumeDeviceIDs:        '{0}' links to '{1}'", sVolumeName, sDevLink);
                     }
                     if (asDevLinks.GetLength(0) > 0)
                     {
@@ -63,10 +63,10 @@ namespace ShareLINK
                     }
                     else
                     {
-                        this.Add(sDeviceID, DriveLetter.ToString());
+                        this.Add(sDeviceID, VolumeName.ToString());
                     }
                 }
-            } while (Win32.FindNextVolume(hVol, DriveLetter, 1024));
+            } while (Win32.FindNextVolume(hVol, VolumeName, 1024));
             Win32.FindVolumeClose(hVol);
         }
     }
@@ -178,12 +178,12 @@ namespace ShareLINK
                                 ref iRequiredSize, ref d.da))
                             {
                                 d._sDevNumId = Win32.GetDeviceNumberId(d.didd.DevicePath);
-                                int iRegDataType = 0;
-                                int nRequiredSize2 = 1;
+                                int nRequiredSize2 = 0;
+                                int iRegDataType = 1;
                                 // If the driver property cannot be read, DriverKey keeps the "" set by
                                 // the constructor.
                                 if (Win32.SetupDiGetDeviceRegistryProperty(hDevInfoSet, ref d.da, Win32.SPDRP_DRIVER,
-                                    ref nRequiredSize2, pBuff, 2048, ref iRegDataType))
+                                    ref iRegDataType, pBuff, 2048, ref nRequiredSize2))
                                 {
                                     d.DriverKey = Marshal.PtrToStringAuto(pBuff);
                                 }
@@ -203,8 +203,8 @@ namespace ShareLINK
 
                                 if (Win32.SetupDiOpenDeviceInfo(hDevInfoSet, d.BusInstanceID, IntPtr.Zero, 0, ref d.bus_da))
                                 {
-                                    if (Win32.SetupDiGetDeviceRegistryProperty(hDevInfoSet, ref d.bus_da, 9,
-                                        ref nRequiredSize2, pBuff, 2048, ref iRegDataType))
+                                    if (Win32.SetupDiGetDeviceRegistryProperty(hDevInfoSet, ref d.bus_da, Win32.SPDRP_DRIVER,
+                                        ref iRegDataType, pBuff, 2048, ref nRequiredSize2))
                                     {
                                         d.BusDriverKey = Marshal.PtrToStringAuto(pBuff);
                                         // A null key is refused here. Dictionary.Add would throw
@@ -261,10 +261,10 @@ namespace ShareLINK
                             ref iRequiredSize, ref d.da))
                         {
                             d._sDevNumId = Win32.GetDeviceNumberId(d.didd.DevicePath);
-                            int iRegDataType = 0;
-                            int nRequiredSize2 = 1;
+                            int nRequiredSize2 = 0;
+                            int iRegDataType = 1;
                             if (Win32.SetupDiGetDeviceRegistryProperty(hDevInfoSet, ref d.da, Win32.SPDRP_DRIVER,
-                                ref nRequiredSize2, pBuff, 2048, ref iRegDataType))
+                                ref iRegDataType, pBuff, 2048, ref nRequiredSize2))
                             {
                                 d.DriverKey = Marshal.PtrToStringAuto(pBuff);
                             }
@@ -281,8 +281,8 @@ namespace ShareLINK
 
                             if (Win32.SetupDiOpenDeviceInfo(hDevInfoSet, d.BusInstanceID, IntPtr.Zero, 0, ref d.bus_da))
                             {
-                                if (Win32.SetupDiGetDeviceRegistryProperty(hDevInfoSet, ref d.bus_da, 9,
-                                    ref nRequiredSize2, pBuff, 2048, ref iRegDataType))
+                                if (Win32.SetupDiGetDeviceRegistryProperty(hDevInfoSet, ref d.bus_da, Win32.SPDRP_DRIVER,
+                                    ref iRegDataType, pBuff, 2048, ref nRequiredSize2))
                                 {
                                     d.BusDriverKey = Marshal.PtrToStringAuto(pBuff);
 

@@ -106,7 +106,7 @@ namespace ShareLINK
             // leaves only the devices added before it.
             _dictUSB.Clear();
             string[] asIDErrors = { "blah" };
-            List<USBMassSorageDevice> lPortableDevices = new List<USBMassSorageDevice>();
+            List<USBMassStorageDevice> lPortableDevices = new List<USBMassStorageDevice>();
 
             // topology is: 0 usb-controller
             //                  N 'hub'
@@ -120,17 +120,17 @@ namespace ShareLINK
             DOSDrivesByDeviceID DosDrivesByDevID = new DOSDrivesByDeviceID();
             DiskDeviceDriverKeys DiskDevDriverKeys = new DiskDeviceDriverKeys();
 
-            int nryBus = 0;
+            int nBus = 0;
             foreach (USBController cBus in USBController.GetHostControllers())
             {
                 // Controllers are numbered in the order GetHostControllers returns them, so "Bus0"
                 // means the first one returned, not a fixed physical controller.
-                string sStartingBusPath = string.Format("Bus{0}", nryBus++);
+                string sStartingBusPath = string.Format("Bus{0}", nBus++);
                 ProcessHub(cBus.GetRootHub(), asIDErrors, lPortableDevices, sStartingBusPath);
             }
         }
 
-        private void ProcessHub(USBHub h, string[] iidList, List<USBMassSorageDevice> l, string sBasePath)
+        private void ProcessHub(USBHub h, string[] iidList, List<USBMassStorageDevice> l, string sBasePath)
         {
             // Only hubs and connected devices consume a number, and both share one counter. The
             // index is therefore the position among occupied ports, not the physical port number.
@@ -295,7 +295,7 @@ namespace ShareLINK
             // 0x5 matches DBT_DEVTYP_DEVICEINTERFACE above. The class filter limits interface
             // notifications to USB device interfaces. Volume notifications arrive without
             // registration, because they are broadcast to top-level windows.
-            hDevIF.dbcc_devicetype = (uint)0x5; // DBT_DEVTYP_DEVICEINTERFACE;
+            hDevIF.dbcc_devicetype = 0x5; // DBT_DEVTYP_DEVICEINTERFACE;
             hDevIF.dbcc_reserved = 0;
             hDevIF.dbcc_classguid = Win32.GUID_DEVINTERFACE_USB_DEVICE;
             hDevIF.dbcc_name = "";
@@ -354,7 +354,7 @@ namespace ShareLINK
         //	Serial number
         //	From the driver, via DeviceIOControl calls and hard-coded registry values.
 
-        private string _nBusPath;
+        private string _sBusPath;
         //	BusPath -- an interface specific physical location for the device, e.g., the USB port path "Bus0/Hub1/Port2"
 
         private string _sHubDevicePath;
@@ -370,7 +370,7 @@ namespace ShareLINK
             // Placeholder shown when nothing supplies a description.
             _sProductDescription = "Unknown USB Device";
             _sSerialNumber = "";
-            _nBusPath = "";
+            _sBusPath = "";
             _sHubDevicePath = "";
         }
 
@@ -384,7 +384,7 @@ namespace ShareLINK
             _sManufacturer = sManufacturer;
             _sProductDescription = sProduct;
             _sSerialNumber = sSerialNumber;
-            _nBusPath = sBusPath;
+            _sBusPath = sBusPath;
             _sHubDevicePath = sHubDevicePath;
         }
 
@@ -425,8 +425,8 @@ namespace ShareLINK
         }
         public string BusPath
         {
-            get { return _nBusPath; }
-            set { _nBusPath = value; }
+            get { return _sBusPath; }
+            set { _sBusPath = value; }
         }
         public string HubDevicePath
         {

@@ -20,14 +20,14 @@ namespace ShareLINK
         public List<cTitleFile> LabelNumbers(cActivityPreview cp, string DriveName)
         {
             int StartNumber = Convert.ToInt32(cp.IStartFile);
-            int cFile = cp.INoofFiles;
+            int iNoofFiles = cp.INoofFiles;
             int INumber = Convert.ToInt32(cp.IStartFile);
             string prefix = "Label ";
             string sFolderName = cp.SFolderName;
 
             List<cTitleFile> titlefiles = new List<cTitleFile>();
 
-            int iLastWord = StartNumber + cFile;
+            int iLastWord = StartNumber + iNoofFiles;
             int Value = 1;
             for (int i = StartNumber; i <= iLastWord; i++)
             {
@@ -71,8 +71,8 @@ namespace ShareLINK
             }
             else
             {   // otherwise return the multiple of the divisor just below it
-                int valgivenbydevision = i_dividend / i_divisor;
-                upperdivisible = valgivenbydevision * i_divisor;
+                int quotient = i_dividend / i_divisor;
+                upperdivisible = quotient * i_divisor;
             }
             return upperdivisible;
         }
@@ -112,9 +112,9 @@ namespace ShareLINK
                 }
                 else
                 {
-                    List<string> adict = new List<string>();
-                    adict.Add(file.FullName);
-                    l_tempPenTitles.Add(masterfolder, adict);
+                    List<string> files = new List<string>();
+                    files.Add(file.FullName);
+                    l_tempPenTitles.Add(masterfolder, files);
                 }
             }
         }
@@ -224,8 +224,7 @@ namespace ShareLINK
         public string CheckXml(XmlNode xNode, string sElementName)
         {
             object element = xNode.SelectSingleNode(sElementName);
-            string value = element != null ? System.Web.HttpUtility.UrlDecode(xNode.SelectSingleNode(sElementName).InnerText) : "";
-            return value;
+            return element != null ? System.Web.HttpUtility.UrlDecode(xNode.SelectSingleNode(sElementName).InnerText) : "";
         }
 
         public string GetUnixTimestamp()
@@ -265,11 +264,10 @@ namespace ShareLINK
             return hash;
         }
 
-        public cActivityDetails LoadActivty(int Nid)
+        public cActivityDetails LoadActivity(int Nid)
         {
             XmlRpc.XmlRpcStruct node = GetNode(Nid);
-            cActivityDetails activity = CreateActivity(node);
-            return activity;
+            return CreateActivity(node);
         }
 
         public cActivityDetails CreateActivity(XmlRpc.XmlRpcStruct xNode)
@@ -310,8 +308,7 @@ namespace ShareLINK
                 }
             }
 
-            cActivityDetails activity = new cActivityDetails(Title, ImagePath, Body, files);
-            return activity;
+            return new cActivityDetails(Title, ImagePath, Body, files);
         }
 
         #endregion
@@ -322,15 +319,14 @@ namespace ShareLINK
         private string sUri = System.Configuration.ConfigurationManager.AppSettings["PortalUri"];
         private string sAuthorDetails = "/getuserdetails.xml/";
 
-        private string sDomian = "ShareLINKDomainName";
+        private string sDomain = "ShareLINKDomainName";
         private string sKey = "YOUR_API_KEY";
         private string sSavePath = "sites/portal.example/files/";
 
         public string Register(Dictionary<string, string> d_CollectedValues)
         {
-            IDrupalServices _test = null;
-            string value = AnonDrupalServices(d_CollectedValues, out _test);
-            return value;
+            IDrupalServices drupal = null;
+            return AnonDrupalServices(d_CollectedValues, out drupal);
         }
 
         public string AnonDrupalServices(Dictionary<string, string> d_Values, out IDrupalServices drupal)
@@ -342,31 +338,31 @@ namespace ShareLINK
             proxy.Credentials = System.Net.CredentialCache.DefaultCredentials;
 
             drupal.Proxy = proxy;
-            Drupal value = drupal.Connect();
+            Drupal connection = drupal.Connect();
 
-            object file;
+            object answer;
             try
             {
                 string time_stamp = this.GetUnixTimestamp();
                 string nonce = this.GetNonce(10);
-                string hash = this.GetHMAC(time_stamp + ";" + sDomian + ";" + nonce + ";user.save", sKey);
+                string hash = this.GetHMAC(time_stamp + ";" + sDomain + ";" + nonce + ";user.save", sKey);
 
-                XmlRpc.XmlRpcStruct nodeS = new XmlRpc.XmlRpcStruct();
-                nodeS.Add("name", d_Values["username"].ToString());
-                nodeS.Add("pass", d_Values["password"].ToString());
-                nodeS.Add("mail", d_Values["email"].ToString());
-                nodeS.Add("profile_fullname", d_Values["fullname"].ToString());
-                nodeS.Add("profile_instituition", d_Values["instituition"].ToString());
-                nodeS.Add("profile_country", "United Kingdom");
-                nodeS.Add("user_roles", d_Values["user_roles"].ToString());
-                nodeS.Add("profile_registerdetails", "Software - ShareLINK");
-                file = drupal.Newuser(hash, sDomian, time_stamp, nonce, value.sessid, nodeS);
+                XmlRpc.XmlRpcStruct account = new XmlRpc.XmlRpcStruct();
+                account.Add("name", d_Values["username"].ToString());
+                account.Add("pass", d_Values["password"].ToString());
+                account.Add("mail", d_Values["email"].ToString());
+                account.Add("profile_fullname", d_Values["fullname"].ToString());
+                account.Add("profile_instituition", d_Values["instituition"].ToString());
+                account.Add("profile_country", "United Kingdom");
+                account.Add("user_roles", d_Values["user_roles"].ToString());
+                account.Add("profile_registerdetails", "Software - ShareLINK");
+                answer = drupal.Newuser(hash, sDomain, time_stamp, nonce, connection.sessid, account);
             }
             catch (Exception ex)
             {
-                file = ex.ToString();
+                answer = ex.ToString();
             }
-            return file.ToString();
+            return answer.ToString();
         }
 
 
@@ -374,23 +370,23 @@ namespace ShareLINK
         {
             IDrupalServices drupal = null;
             var user = this.DrupalServices(out drupal);
-            object file;
+            object node;
             try
             {
                 string time_stamp = this.GetUnixTimestamp();
                 string nonce = this.GetNonce(10);
-                string hash = this.GetHMAC(time_stamp + ";" + sDomian + ";" + nonce + ";node_resource.retrieve", sKey);
+                string hash = this.GetHMAC(time_stamp + ";" + sDomain + ";" + nonce + ";node_resource.retrieve", sKey);
                 string[] fields = new string[]
 				{
 
 				};
-                file = drupal.NodeLoad(hash, sDomian, time_stamp, nonce, user.sessid, nid, fields);
+                node = drupal.NodeLoad(hash, sDomain, time_stamp, nonce, user.sessid, nid, fields);
             }
             catch (Exception ex)
             {
                 throw ex;
             }
-            return file;
+            return node;
         }
 
         #region Authentication
@@ -404,9 +400,9 @@ namespace ShareLINK
             {
                 string time_stamp = this.GetUnixTimestamp();
                 string nonce = this.GetNonce(10);
-                string hash = this.GetHMAC(time_stamp + ";" + sDomian + ";" + nonce + ";user.login", sKey);
+                string hash = this.GetHMAC(time_stamp + ";" + sDomain + ";" + nonce + ";user.login", sKey);
 
-                user = drupal.Login(hash, sDomian, time_stamp, nonce, connection.sessid, s_UserName, s_Password);
+                user = drupal.Login(hash, sDomain, time_stamp, nonce, connection.sessid, s_UserName, s_Password);
             }
             catch (Exception)
             {
@@ -420,8 +416,7 @@ namespace ShareLINK
             Dictionary<cActivityPreview, List<cTitleFile>> actFiles = new Dictionary<cActivityPreview, List<cTitleFile>>();
             foreach (cActivityPreview AC in _ap)
             {
-                List<cTitleFile> ActivityFiles = new List<cTitleFile>();
-                ActivityFiles = LabelNumbers(AC, sDrive);
+                List<cTitleFile> ActivityFiles = LabelNumbers(AC, sDrive);
                 actFiles.Add(AC, ActivityFiles);
             }
             return actFiles;
@@ -434,52 +429,52 @@ namespace ShareLINK
             string notes = System.Web.HttpUtility.UrlEncode(_cBackupRestore.Notes1);
             string bfile = System.Web.HttpUtility.UrlEncode(_cBackupRestore.SSaveFile);
             string times = System.Web.HttpUtility.UrlEncode(_cBackupRestore.Time1);
-            XmlDocument doc1 = new XmlDocument();
+            XmlDocument doc = new XmlDocument();
 
-            XmlNode node2 = doc1.CreateElement("Project");
-            doc1.AppendChild(node2);
-            XmlNode node5 = doc1.CreateElement("ProjectName");
-            node5.AppendChild(doc1.CreateTextNode(pName));
-            node2.AppendChild(node5);
+            XmlNode projectNode = doc.CreateElement("Project");
+            doc.AppendChild(projectNode);
+            XmlNode nameNode = doc.CreateElement("ProjectName");
+            nameNode.AppendChild(doc.CreateTextNode(pName));
+            projectNode.AppendChild(nameNode);
 
-            XmlNode node8 = doc1.CreateElement("Created_Date");
-            node8.AppendChild(doc1.CreateTextNode(Cdate));
-            node2.AppendChild(node8);
+            XmlNode dateNode = doc.CreateElement("Created_Date");
+            dateNode.AppendChild(doc.CreateTextNode(Cdate));
+            projectNode.AppendChild(dateNode);
 
-            XmlNode node4 = doc1.CreateElement("Notes");
-            node4.AppendChild(doc1.CreateTextNode(notes));
-            node2.AppendChild(node4);
+            XmlNode notesNode = doc.CreateElement("Notes");
+            notesNode.AppendChild(doc.CreateTextNode(notes));
+            projectNode.AppendChild(notesNode);
 
-            XmlNode node9 = doc1.CreateElement("BackFile");
-            node9.AppendChild(doc1.CreateTextNode(bfile));
-            node2.AppendChild(node9);
+            XmlNode backFileNode = doc.CreateElement("BackFile");
+            backFileNode.AppendChild(doc.CreateTextNode(bfile));
+            projectNode.AppendChild(backFileNode);
 
-            XmlNode node10 = doc1.CreateElement("Time");
-            node10.AppendChild(doc1.CreateTextNode(times));
-            node2.AppendChild(node10);
+            XmlNode timeNode = doc.CreateElement("Time");
+            timeNode.AppendChild(doc.CreateTextNode(times));
+            projectNode.AppendChild(timeNode);
 
-            XmlNode node6 = doc1.CreateElement("Activities");
-            node2.AppendChild(node6);
+            XmlNode activitiesNode = doc.CreateElement("Activities");
+            projectNode.AppendChild(activitiesNode);
             foreach (KeyValuePair<cActivityPreview, List<cTitleFile>> kd in _cBackupRestore.ActivityFiles1)
             {
-                XmlNode node1 = doc1.CreateElement("Activity");
-                node6.AppendChild(node1);
+                XmlNode activityNode = doc.CreateElement("Activity");
+                activitiesNode.AppendChild(activityNode);
 
                 XmlNode outer1 = ClassSerializer(kd.Key);
-                node1.InnerXml = outer1.InnerXml;
+                activityNode.InnerXml = outer1.InnerXml;
 
-                XmlNode node3 = doc1.CreateElement("Files");
-                node1.AppendChild(node3);
+                XmlNode filesNode = doc.CreateElement("Files");
+                activityNode.AppendChild(filesNode);
                 foreach (var item in kd.Value)
                 {
-                    XmlNode node7 = doc1.CreateElement("File");
-                    node3.AppendChild(node7);
+                    XmlNode fileNode = doc.CreateElement("File");
+                    filesNode.AppendChild(fileNode);
 
                     XmlNode outer2 = ClassSerializer(item);
-                    node7.InnerXml = outer2.InnerXml;
+                    fileNode.InnerXml = outer2.InnerXml;
                 }
             }
-            return doc1;
+            return doc;
         }
 
         public System.Xml.XmlNode ClassSerializer(Object o)
@@ -496,25 +491,25 @@ namespace ShareLINK
             return xmlNode;
         }
 
-        public Dictionary<string, string> NamesandInstituitions(string sUrL)
+        public Dictionary<string, string> NamesandInstituitions(string sUrl)
         {
             Dictionary<string, string> nI = new Dictionary<string, string>();
 
-            XmlDocument doc2 = new XmlDocument();
+            XmlDocument doc = new XmlDocument();
             XmlReaderSettings settings = new XmlReaderSettings();
             settings.DtdProcessing = DtdProcessing.Ignore;
-            using (XmlReader reader = XmlReader.Create(sUrL, settings))
+            using (XmlReader reader = XmlReader.Create(sUrl, settings))
             {
-                doc2.Load(reader);
+                doc.Load(reader);
             }
 
             string Fullname = "";
             string Instituition = "";
             string Country = "";
 
-            XmlNodeList nodeList2 = doc2.GetElementsByTagName("node");
+            XmlNodeList nodeList = doc.GetElementsByTagName("node");
 
-            foreach (XmlNode xNode in nodeList2)
+            foreach (XmlNode xNode in nodeList)
             {
                 Fullname = CheckXml(xNode, "FullName");
                 Instituition = CheckXml(xNode, "Instituition");
@@ -541,8 +536,8 @@ namespace ShareLINK
                 string BackupFile = CheckXml(xNode, "BackFile");
                 string Time = CheckXml(xNode, "Time");
 
-                XmlNodeList xmlProperty = xNode.SelectNodes("Activities");
-                foreach (XmlNode xmlActivities in xmlProperty)
+                XmlNodeList xmlActivitiesList = xNode.SelectNodes("Activities");
+                foreach (XmlNode xmlActivities in xmlActivitiesList)
                 {
                     Dictionary<cActivityPreview, List<cTitleFile>> actFiles = new Dictionary<cActivityPreview, List<cTitleFile>>();
 
@@ -557,14 +552,13 @@ namespace ShareLINK
                             string activitypreview = xMLCactivity.OuterXml;
                             StringReader sr= new StringReader(activitypreview);
                             XmlSerializer xs= new XmlSerializer(typeof(cActivityPreview));
-                            object o= xs.Deserialize(sr);
-                            ap=(cActivityPreview)o;
+                            ap=(cActivityPreview)xs.Deserialize(sr);
                         }
 
 
 
-                        XmlNode files1 = xmlActivity1.SelectSingleNode("Files");
-                        XmlNodeList files = files1.SelectNodes("File");
+                        XmlNode filesNode = xmlActivity1.SelectSingleNode("Files");
+                        XmlNodeList files = filesNode.SelectNodes("File");
                         List<cTitleFile> listoffiles = new List<cTitleFile>();
                         
                         foreach(XmlNode file in files)
@@ -572,12 +566,10 @@ namespace ShareLINK
                             XmlNodeList xmlTitleFile = file.SelectNodes("cTitleFile");
                             foreach (XmlNode xmlCTitleFile in xmlTitleFile)
                             {
-                                cTitleFile Ctitlefile = new cTitleFile();
                                 string sCTitleFile = xmlCTitleFile.OuterXml;
                                 StringReader sr1 = new StringReader(sCTitleFile);
                                 XmlSerializer xs1 = new XmlSerializer(typeof(cTitleFile));
-                                object o1 = xs1.Deserialize(sr1);
-                                Ctitlefile = (cTitleFile)o1;
+                                cTitleFile Ctitlefile = (cTitleFile)xs1.Deserialize(sr1);
                                 listoffiles.Add(Ctitlefile);
                             }
                         }
@@ -618,9 +610,9 @@ namespace ShareLINK
                 Ionic.Zip.ZipFile zip = new Ionic.Zip.ZipFile();
                 foreach (KeyValuePair<cActivityPreview, List<cTitleFile>> AC in cBackupFiles.ActivityFiles1)
                 {
-                    foreach (cTitleFile sDpath in AC.Value)
+                    foreach (cTitleFile titleFile in AC.Value)
                     {
-                        zip.AddFile(sDpath.FileLocation.ToString());
+                        zip.AddFile(titleFile.FileLocation.ToString());
                     }
                 }
                 zip.Save(zipName);
@@ -637,9 +629,9 @@ namespace ShareLINK
             try
             {
                 Ionic.Zip.ZipFile zip = new Ionic.Zip.ZipFile();
-                foreach (cTitleFile sDpath in dUploadFiles.Value)
+                foreach (cTitleFile titleFile in dUploadFiles.Value)
                 {
-                    zip.AddFile(sDpath.FileLocation.ToString());
+                    zip.AddFile(titleFile.FileLocation.ToString());
                     // access things from the list
                 }
                 zip.Save(sNameFile);
@@ -662,12 +654,11 @@ namespace ShareLINK
             XmlRpc.XmlRpcStruct value = this.GetNode(nid);
             XmlRpc.XmlRpcStruct xMLFiles = new XmlRpc.XmlRpcStruct();
 
-            XmlRpc.XmlRpcStruct file = new XmlRpc.XmlRpcStruct();
-            file = GetFileData(Convert.ToInt32(fid));
+            XmlRpc.XmlRpcStruct file = GetFileData(Convert.ToInt32(fid));
 
             xMLFiles = value["files"] as XmlRpc.XmlRpcStruct;
-            string kkk = Description + " LguSeperatr " + Language;
-            file.Add("description", kkk);
+            string sDescription = Description + " LguSeperatr " + Language;
+            file.Add("description", sDescription);
             file.Add("list", "1");
             file.Add("vid", nid);
             file.Add("nid", nid);
@@ -698,14 +689,12 @@ namespace ShareLINK
             {
                 string time_stamp = this.GetUnixTimestamp();
                 string nonce = this.GetNonce(10);
-                string domain = sDomian;
+                string domain = sDomain;
                 string key = sKey;
                 string hash = this.GetHMAC(time_stamp + ";" + domain + ";" + nonce + ";node.saveUploads", key);
 
                 file["uid"] = user.user.uid;
-                XmlRpc.XmlRpcStruct upload = new XmlRpc.XmlRpcStruct();
-                upload = file;
-                drupal.AddFileToNode(hash, domain, time_stamp, nonce, user.sessid, nid, upload);
+                drupal.AddFileToNode(hash, domain, time_stamp, nonce, user.sessid, nid, file);
             }
             catch(Exception)
             {
@@ -725,32 +714,32 @@ namespace ShareLINK
             {
                 string time_stamp = this.GetUnixTimestamp();
                 string nonce = this.GetNonce(10);
-                string hash = this.GetHMAC(time_stamp + ";" + sDomian + ";" + nonce + ";file.save", sKey);
-                XmlRpc.XmlRpcStruct fields2 = new XmlRpc.XmlRpcStruct();
+                string hash = this.GetHMAC(time_stamp + ";" + sDomain + ";" + nonce + ";file.save", sKey);
+                XmlRpc.XmlRpcStruct fields = new XmlRpc.XmlRpcStruct();
 
                 //Gets the file to load.
                 byte[] buffer;
-                using (System.IO.FileStream File = new System.IO.FileStream(sPath, System.IO.FileMode.Open, System.IO.FileAccess.Read))
+                using (System.IO.FileStream stream = new System.IO.FileStream(sPath, System.IO.FileMode.Open, System.IO.FileAccess.Read))
                 {
-                    int length = (int)File.Length;
+                    int length = (int)stream.Length;
                     buffer = new byte[length];
                     int read, sum = 0;
-                    while ((read = File.Read(buffer, sum, length - sum)) > 0)
+                    while ((read = stream.Read(buffer, sum, length - sum)) > 0)
                     {
                         sum += read;
                     }
                 }
                 string contents = System.Convert.ToBase64String(buffer);
-                fields2.Add("file", contents);
+                fields.Add("file", contents);
 
-                string Pathly = sSavePath + FileName;
-                fields2.Add("filepath", Pathly);
-                fields2.Add("uid", user.user.uid);
+                string sFilePath = sSavePath + FileName;
+                fields.Add("filepath", sFilePath);
+                fields.Add("uid", user.user.uid);
                 System.IO.FileInfo FI = new System.IO.FileInfo(sPath);
-                fields2.Add("filesize", FI.Length.ToString());
-                fields2.Add("status", 1);
-                fields2.Add("timestamp", time_stamp);
-                fid = drupal.FileSave(hash, sDomian, time_stamp, nonce, user.sessid, fields2);
+                fields.Add("filesize", FI.Length.ToString());
+                fields.Add("status", 1);
+                fields.Add("timestamp", time_stamp);
+                fid = drupal.FileSave(hash, sDomain, time_stamp, nonce, user.sessid, fields);
             }
             catch (Exception ex)
             {
@@ -761,10 +750,7 @@ namespace ShareLINK
 
         public XmlRpc.XmlRpcStruct GetNode(int nid)
         {
-            XmlRpc.XmlRpcStruct node = new XmlRpc.XmlRpcStruct();
-            object oload = this.NodeLoad(nid);
-            node = (XmlRpc.XmlRpcStruct)oload;
-            return node;
+            return (XmlRpc.XmlRpcStruct)this.NodeLoad(nid);
         }
 
         public XmlRpc.XmlRpcStruct GetFileData(int Fid)
@@ -776,8 +762,8 @@ namespace ShareLINK
             {
                 string time_stamp = this.GetUnixTimestamp();
                 string nonce = this.GetNonce(10);
-                string hash = this.GetHMAC(time_stamp + ";" + sDomian + ";" + nonce + ";file.get", sKey);
-                file = drupal.GetFileData(hash, sDomian, time_stamp, nonce, user.sessid, Fid);
+                string hash = this.GetHMAC(time_stamp + ";" + sDomain + ";" + nonce + ";file.get", sKey);
+                file = drupal.GetFileData(hash, sDomain, time_stamp, nonce, user.sessid, Fid);
             }
             catch (Exception ex)
             {
@@ -791,12 +777,12 @@ namespace ShareLINK
         #region unzip
         public string UnZipFiles(string sFinalPath, string sExtractPath)
         {
-            string iii = GetTempDirectory(sExtractPath);
+            string sTempDir = GetTempDirectory(sExtractPath);
             try
             {
                 using (Ionic.Zip.ZipFile zip = Ionic.Zip.ZipFile.Read(sFinalPath))
                 {
-                    string baseDir = Path.GetFullPath(iii);
+                    string baseDir = Path.GetFullPath(sTempDir);
                     if (!baseDir.EndsWith(Path.DirectorySeparatorChar.ToString()))
                     {
                         baseDir += Path.DirectorySeparatorChar;
@@ -809,15 +795,15 @@ namespace ShareLINK
                             throw new IOException("Archive entry lies outside the extraction folder: " + entry.FileName);
                         }
                     }
-                    zip.ExtractAll(iii);
+                    zip.ExtractAll(sTempDir);
                 }
             }
             catch (Exception e)
             {
-                System.IO.Directory.Delete(iii, true);
+                System.IO.Directory.Delete(sTempDir, true);
                 throw e;
             }
-            return iii;
+            return sTempDir;
         }
 
         public string GetTempDirectory(string location)
@@ -825,8 +811,7 @@ namespace ShareLINK
             //Get a random name for the folder:
 
             string filename = Path.GetRandomFileName();
-            string dir1 = Directory.CreateDirectory(location + "\\" + filename).FullName;
-            return dir1;
+            return Directory.CreateDirectory(location + "\\" + filename).FullName;
         }
         #endregion unzip
 
@@ -839,13 +824,13 @@ namespace ShareLINK
             {
                 string time_stamp = this.GetUnixTimestamp();
                 string nonce = this.GetNonce(10);
-                string domain = sDomian;
+                string domain = sDomain;
                 string key = sKey;
                 string hash = this.GetHMAC(time_stamp + ";" + domain + ";" + nonce + ";system.mail", key);
 
                 string from = "uploads@portal.example";
                 string to = user.user.mail;
-                string uid = "YOUR_MAIL_KEY";
+                string mailkey = "YOUR_MAIL_KEY";
                 string subject = "New File Upload";
                 string providedDetails = "";
                 foreach (KeyValuePair<cActivityPreview, List<cTitleFile>> ap in dUploadFiles)
@@ -857,7 +842,7 @@ namespace ShareLINK
                 string message = "A New Upload has been done by a  user " + user.user.name + " in Activities , Details :" + providedDetails;
                 XmlRpc.XmlRpcStruct headers = new XmlRpc.XmlRpcStruct();
                 headers.Add("CC", "support@portal.example");
-                drupal.SendMail(hash, domain, time_stamp, nonce, user.sessid, uid, from, subject, message, to, headers);
+                drupal.SendMail(hash, domain, time_stamp, nonce, user.sessid, mailkey, from, subject, message, to, headers);
                 b = true;
             }
             catch (Exception ex)
